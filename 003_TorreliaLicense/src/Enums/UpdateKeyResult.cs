@@ -1,0 +1,13 @@
+namespace Torrelia.License.Enums
+{
+    public enum UpdateKeyResult
+    {
+        Success,
+        NotAllowed,
+        InvalidInput,
+        NotAllowedUnlimitedKey,
+        NotExists,
+        FailedToUpdate,
+        LicenseNotValid
+    }
+}

@@ -1,0 +1,11 @@
+namespace Common.Enums
+{
+    /// <summary>
+    /// Distinguishes attachments from appendices among additional documents.
+    /// </summary>
+    public enum AdditionalDocumentType
+    {
+        Attachments,
+        Appendices
+    }
+}

@@ -1,0 +1,15 @@
+using Common.Models;
+using Pdf.Controls.SignatureField;
+using Pdf.Managers;
+
+namespace NotaryArchiveUI.View.NotaryServices.PDF
+{
+    /// <summary>
+    /// Pairs the viewer control with its total page count.
+    /// </summary>
+    public class PdfViewerData : IPdfViewerData
+    {
+        public UCPdfViewer PdfViewer { get; set; }
+        public int TotalPages { get; set; }
+    }
+}
