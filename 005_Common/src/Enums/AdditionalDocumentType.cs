@@ -6,6 +6,7 @@ namespace Common.Enums
     public enum AdditionalDocumentType
     {
         Attachments,
-        Appendices
+        Appendices,
+        Cancellation
     }
 }

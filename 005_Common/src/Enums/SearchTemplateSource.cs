@@ -7,6 +7,9 @@ namespace Common.Enums
     {
         Remote,
         Manually,
-        Both
+        Both,
+        None,
+        GenerateByAnswers,
+        Image
     }
 }

@@ -20,8 +20,8 @@ namespace Common.Models
         {
             this.NotaryDataType = notaryDataType;
             // Book or printed-book searches cover all template types; any other data type is
-            // limited to notary templates.
-            this.TemplateType = notaryDataType.HasFlag(NotaryDataType.NotaryBook) || notaryDataType.HasFlag(NotaryDataType.NotaryBookPrinted) ? TemplateType.All : TemplateType.Notary;
+            // limited to will approval templates.
+            this.TemplateType = notaryDataType.HasFlag(NotaryDataType.NotaryBook) || notaryDataType.HasFlag(NotaryDataType.NotaryBookPrinted) ? TemplateType.All : TemplateType.WillApproval;
             this.Top = 50;
         }
     }
