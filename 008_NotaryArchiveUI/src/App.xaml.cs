@@ -200,11 +200,11 @@ namespace NotaryArchiveUI
                     var userSettings = new UserSettings
                     {
                         RootFilePath = !string.IsNullOrWhiteSpace(ConfigurationManager.AppSettings["rootFilePath"]) ? ConfigurationManager.AppSettings["rootFilePath"] : @"c:\torrelia\NotaryArchive",
-                        BackUpType = Common.Enums.BackUpType.OnExit,
+                        BackUpType = Common.Enums.BackUpType.Auto,
                         LastBackupDate = DateTime.UtcNow.ToString("dd'/'MM'/'yyyy"),
                         BackupPath = @"c:\torrelia\NotaryArchiveBackup",
                         BackupWarningInDays = "14",
-                        ScannerType = Common.Enums.ScanDriverType.Normal
+                        ScannerType = Common.Enums.ScanDriverType.Twain
                     };
                     bl.Settings.CreateOnceUserSettingsDB(userSettings);
                 }
@@ -225,9 +225,9 @@ namespace NotaryArchiveUI
                     {
                         settings.BackupWarningInDays = "14";
                     }
-                    if (settings.ScannerType == Common.Enums.ScanDriverType.Unknown)
+                    if (settings.ScannerType == Common.Enums.ScanDriverType.None)
                     {
-                        settings.ScannerType = Common.Enums.ScanDriverType.Normal;
+                        settings.ScannerType = Common.Enums.ScanDriverType.Twain;
                     }
                     bl.Settings.UpdateUserSettingsDB(settings, false);
 
@@ -373,7 +373,6 @@ namespace NotaryArchiveUI
 
             // ContentViewer
             containerBuilder.RegisterType<BL.ValidationPDFHandler>().As<Common.Interfaces.IValidationPDF>();
-            containerBuilder.RegisterType<Pdf.DebenuPDFLibrary>().As<Common.Interfaces.IDebenuPdfLibrary>();
             containerBuilder.RegisterType<Pdf.PdfHandler>().As<Common.Interfaces.IPdf>();
 
             // Scan

@@ -39,7 +39,7 @@ namespace NotaryArchiveUI.Models
             // and any unmatched request would fail at the return.
             var bmp = _notaryFetchModelMappers
                 .FirstOrDefault(x => x.NotaryGender == NotaryGender.Male
-            && x.NotarySealMandatoryLanguages == NotarySealMandatoryLanguages.Language2
+            && x.NotarySealMandatoryLanguages == NotarySealMandatoryLanguages.HebAndArab
             && x.NotarySealSecondaryLanguages == NotarySealSecondaryLanguages.None);
 
 
@@ -65,222 +65,222 @@ namespace NotaryArchiveUI.Models
             // set the secondary language and Bitmap before adding. A block without a Bitmap would
             // pass a null image to the encoder.
             var notaryFetchModelMapper = CreateEmptyMapper(NotaryGender.Male,
-                NotarySealMandatoryLanguages.Language3);
+                NotarySealMandatoryLanguages.Heb);
             notaryFetchModelMapper.NotarySealSecondaryLanguages = NotarySealSecondaryLanguages.None;
             notaryFetchModelMapper.Bitmap = Properties.Resources.Not_HE_AR_EN;
             _notaryFetchModelMappers.Add(notaryFetchModelMapper);
 
             notaryFetchModelMapper = CreateEmptyMapper(NotaryGender.Male,
-                NotarySealMandatoryLanguages.Language3);
-            notaryFetchModelMapper.NotarySealSecondaryLanguages = NotarySealSecondaryLanguages.HebrewFrench;
+                NotarySealMandatoryLanguages.Heb);
+            notaryFetchModelMapper.NotarySealSecondaryLanguages = NotarySealSecondaryLanguages.EngAndFra;
             notaryFetchModelMapper.Bitmap = Properties.Resources.Not_HE_EN_FR;
             _notaryFetchModelMappers.Add(notaryFetchModelMapper);
 
             notaryFetchModelMapper = CreateEmptyMapper(NotaryGender.Male,
-                NotarySealMandatoryLanguages.Language3);
-            notaryFetchModelMapper.NotarySealSecondaryLanguages = NotarySealSecondaryLanguages.HebrewGermany;
+                NotarySealMandatoryLanguages.Heb);
+            notaryFetchModelMapper.NotarySealSecondaryLanguages = NotarySealSecondaryLanguages.EngAndGer;
             notaryFetchModelMapper.Bitmap = Properties.Resources.Not_HE_EN_DE;
             _notaryFetchModelMappers.Add(notaryFetchModelMapper);
 
             notaryFetchModelMapper = CreateEmptyMapper(NotaryGender.Male,
-                NotarySealMandatoryLanguages.Language3);
-            notaryFetchModelMapper.NotarySealSecondaryLanguages = NotarySealSecondaryLanguages.LanguagesEnglish;
+                NotarySealMandatoryLanguages.Heb);
+            notaryFetchModelMapper.NotarySealSecondaryLanguages = NotarySealSecondaryLanguages.Fra;
             notaryFetchModelMapper.Bitmap = Properties.Resources.Not_HE_AR_FR;
             _notaryFetchModelMappers.Add(notaryFetchModelMapper);
 
             notaryFetchModelMapper = CreateEmptyMapper(NotaryGender.Male,
-                NotarySealMandatoryLanguages.Language3);
-            notaryFetchModelMapper.NotarySealSecondaryLanguages = NotarySealSecondaryLanguages.LanguagesFrench;
+                NotarySealMandatoryLanguages.Heb);
+            notaryFetchModelMapper.NotarySealSecondaryLanguages = NotarySealSecondaryLanguages.FraAndGer;
             notaryFetchModelMapper.Bitmap = Properties.Resources.Not_HE_FR_DE;
             _notaryFetchModelMappers.Add(notaryFetchModelMapper);
 
             notaryFetchModelMapper = CreateEmptyMapper(NotaryGender.Male,
-                NotarySealMandatoryLanguages.Language3);
-            notaryFetchModelMapper.NotarySealSecondaryLanguages = NotarySealSecondaryLanguages.HebrewArabic;
+                NotarySealMandatoryLanguages.Heb);
+            notaryFetchModelMapper.NotarySealSecondaryLanguages = NotarySealSecondaryLanguages.Ger;
             notaryFetchModelMapper.Bitmap = Properties.Resources.Not_HE_AR_DE;
             _notaryFetchModelMappers.Add(notaryFetchModelMapper);
 
             notaryFetchModelMapper = CreateEmptyMapper(NotaryGender.Male,
-                NotarySealMandatoryLanguages.Language1);
+                NotarySealMandatoryLanguages.Arab);
             notaryFetchModelMapper.NotarySealSecondaryLanguages = NotarySealSecondaryLanguages.None;
             notaryFetchModelMapper.Bitmap = Properties.Resources.Not_HE_AR_EN;
             _notaryFetchModelMappers.Add(notaryFetchModelMapper);
 
             notaryFetchModelMapper = CreateEmptyMapper(NotaryGender.Male,
-                NotarySealMandatoryLanguages.Language1);
-            notaryFetchModelMapper.NotarySealSecondaryLanguages = NotarySealSecondaryLanguages.HebrewFrench;
+                NotarySealMandatoryLanguages.Arab);
+            notaryFetchModelMapper.NotarySealSecondaryLanguages = NotarySealSecondaryLanguages.EngAndFra;
             notaryFetchModelMapper.Bitmap = Properties.Resources.Not_AR_EN_FR;
             _notaryFetchModelMappers.Add(notaryFetchModelMapper);
 
             notaryFetchModelMapper = CreateEmptyMapper(NotaryGender.Male,
-                NotarySealMandatoryLanguages.Language1);
-            notaryFetchModelMapper.NotarySealSecondaryLanguages = NotarySealSecondaryLanguages.HebrewGermany;
+                NotarySealMandatoryLanguages.Arab);
+            notaryFetchModelMapper.NotarySealSecondaryLanguages = NotarySealSecondaryLanguages.EngAndGer;
             notaryFetchModelMapper.Bitmap = Properties.Resources.Not_AR_EN_DE;
             _notaryFetchModelMappers.Add(notaryFetchModelMapper);
 
             notaryFetchModelMapper = CreateEmptyMapper(NotaryGender.Male,
-                NotarySealMandatoryLanguages.Language1);
-            notaryFetchModelMapper.NotarySealSecondaryLanguages = NotarySealSecondaryLanguages.LanguagesEnglish;
+                NotarySealMandatoryLanguages.Arab);
+            notaryFetchModelMapper.NotarySealSecondaryLanguages = NotarySealSecondaryLanguages.Fra;
             notaryFetchModelMapper.Bitmap = Properties.Resources.Not_HE_AR_FR;
             _notaryFetchModelMappers.Add(notaryFetchModelMapper);
 
             notaryFetchModelMapper = CreateEmptyMapper(NotaryGender.Male,
-                NotarySealMandatoryLanguages.Language1);
-            notaryFetchModelMapper.NotarySealSecondaryLanguages = NotarySealSecondaryLanguages.LanguagesFrench;
+                NotarySealMandatoryLanguages.Arab);
+            notaryFetchModelMapper.NotarySealSecondaryLanguages = NotarySealSecondaryLanguages.FraAndGer;
             notaryFetchModelMapper.Bitmap = Properties.Resources.Not_AR_FR_DE;
             _notaryFetchModelMappers.Add(notaryFetchModelMapper);
 
             notaryFetchModelMapper = CreateEmptyMapper(NotaryGender.Male,
-                NotarySealMandatoryLanguages.Language1);
-            notaryFetchModelMapper.NotarySealSecondaryLanguages = NotarySealSecondaryLanguages.HebrewArabic;
+                NotarySealMandatoryLanguages.Arab);
+            notaryFetchModelMapper.NotarySealSecondaryLanguages = NotarySealSecondaryLanguages.Ger;
             notaryFetchModelMapper.Bitmap = Properties.Resources.Not_HE_AR_DE;
             _notaryFetchModelMappers.Add(notaryFetchModelMapper);
 
             // The first entry of this group (Male, Language2, None) is the fallback that
             // GetNotarySeal depends on.
             notaryFetchModelMapper = CreateEmptyMapper(NotaryGender.Male,
-                NotarySealMandatoryLanguages.Language2);
+                NotarySealMandatoryLanguages.HebAndArab);
             notaryFetchModelMapper.NotarySealSecondaryLanguages = NotarySealSecondaryLanguages.None;
             notaryFetchModelMapper.Bitmap = Properties.Resources.Not_HE_AR_EN;
             _notaryFetchModelMappers.Add(notaryFetchModelMapper);
 
             notaryFetchModelMapper = CreateEmptyMapper(NotaryGender.Male,
-                NotarySealMandatoryLanguages.Language2);
-            notaryFetchModelMapper.NotarySealSecondaryLanguages = NotarySealSecondaryLanguages.HebrewFrench;
+                NotarySealMandatoryLanguages.HebAndArab);
+            notaryFetchModelMapper.NotarySealSecondaryLanguages = NotarySealSecondaryLanguages.EngAndFra;
             notaryFetchModelMapper.Bitmap = Properties.Resources.Not_HE_AR_EN;
             _notaryFetchModelMappers.Add(notaryFetchModelMapper);
 
             notaryFetchModelMapper = CreateEmptyMapper(NotaryGender.Male,
-                NotarySealMandatoryLanguages.Language2);
-            notaryFetchModelMapper.NotarySealSecondaryLanguages = NotarySealSecondaryLanguages.HebrewGermany;
+                NotarySealMandatoryLanguages.HebAndArab);
+            notaryFetchModelMapper.NotarySealSecondaryLanguages = NotarySealSecondaryLanguages.EngAndGer;
             notaryFetchModelMapper.Bitmap = Properties.Resources.Not_HE_AR_EN;
             _notaryFetchModelMappers.Add(notaryFetchModelMapper);
 
             notaryFetchModelMapper = CreateEmptyMapper(NotaryGender.Male,
-                NotarySealMandatoryLanguages.Language2);
-            notaryFetchModelMapper.NotarySealSecondaryLanguages = NotarySealSecondaryLanguages.LanguagesEnglish;
+                NotarySealMandatoryLanguages.HebAndArab);
+            notaryFetchModelMapper.NotarySealSecondaryLanguages = NotarySealSecondaryLanguages.Fra;
             notaryFetchModelMapper.Bitmap = Properties.Resources.Not_HE_AR_FR;
             _notaryFetchModelMappers.Add(notaryFetchModelMapper);
 
             notaryFetchModelMapper = CreateEmptyMapper(NotaryGender.Male,
-                NotarySealMandatoryLanguages.Language2);
-            notaryFetchModelMapper.NotarySealSecondaryLanguages = NotarySealSecondaryLanguages.LanguagesFrench;
+                NotarySealMandatoryLanguages.HebAndArab);
+            notaryFetchModelMapper.NotarySealSecondaryLanguages = NotarySealSecondaryLanguages.FraAndGer;
             notaryFetchModelMapper.Bitmap = Properties.Resources.Not_HE_AR_FR;
             _notaryFetchModelMappers.Add(notaryFetchModelMapper);
 
             notaryFetchModelMapper = CreateEmptyMapper(NotaryGender.Male,
-                NotarySealMandatoryLanguages.Language2);
-            notaryFetchModelMapper.NotarySealSecondaryLanguages = NotarySealSecondaryLanguages.HebrewArabic;
+                NotarySealMandatoryLanguages.HebAndArab);
+            notaryFetchModelMapper.NotarySealSecondaryLanguages = NotarySealSecondaryLanguages.Ger;
             notaryFetchModelMapper.Bitmap = Properties.Resources.Not_HE_AR_DE;
             _notaryFetchModelMappers.Add(notaryFetchModelMapper);
 
             // The female entries cover the same 18 key combinations as the male ones, in the same
             // order.
             notaryFetchModelMapper = CreateEmptyMapper(NotaryGender.Female,
-                NotarySealMandatoryLanguages.Language3);
+                NotarySealMandatoryLanguages.Heb);
             notaryFetchModelMapper.NotarySealSecondaryLanguages = NotarySealSecondaryLanguages.None;
             notaryFetchModelMapper.Bitmap = Properties.Resources.Not_HE_AR_EN_FEMALE;
             _notaryFetchModelMappers.Add(notaryFetchModelMapper);
 
             notaryFetchModelMapper = CreateEmptyMapper(NotaryGender.Female,
-                NotarySealMandatoryLanguages.Language3);
-            notaryFetchModelMapper.NotarySealSecondaryLanguages = NotarySealSecondaryLanguages.HebrewFrench;
+                NotarySealMandatoryLanguages.Heb);
+            notaryFetchModelMapper.NotarySealSecondaryLanguages = NotarySealSecondaryLanguages.EngAndFra;
             notaryFetchModelMapper.Bitmap = Properties.Resources.Not_HE_EN_FR_FEMALE;
             _notaryFetchModelMappers.Add(notaryFetchModelMapper);
 
             notaryFetchModelMapper = CreateEmptyMapper(NotaryGender.Female,
-                NotarySealMandatoryLanguages.Language3);
-            notaryFetchModelMapper.NotarySealSecondaryLanguages = NotarySealSecondaryLanguages.HebrewGermany;
+                NotarySealMandatoryLanguages.Heb);
+            notaryFetchModelMapper.NotarySealSecondaryLanguages = NotarySealSecondaryLanguages.EngAndGer;
             notaryFetchModelMapper.Bitmap = Properties.Resources.Not_HE_EN_DE_FEMALE;
             _notaryFetchModelMappers.Add(notaryFetchModelMapper);
 
             notaryFetchModelMapper = CreateEmptyMapper(NotaryGender.Female,
-                NotarySealMandatoryLanguages.Language3);
-            notaryFetchModelMapper.NotarySealSecondaryLanguages = NotarySealSecondaryLanguages.LanguagesEnglish;
+                NotarySealMandatoryLanguages.Heb);
+            notaryFetchModelMapper.NotarySealSecondaryLanguages = NotarySealSecondaryLanguages.Fra;
             notaryFetchModelMapper.Bitmap = Properties.Resources.Not_HE_AR_FR_FEMALE;
             _notaryFetchModelMappers.Add(notaryFetchModelMapper);
 
             notaryFetchModelMapper = CreateEmptyMapper(NotaryGender.Female,
-                NotarySealMandatoryLanguages.Language3);
-            notaryFetchModelMapper.NotarySealSecondaryLanguages = NotarySealSecondaryLanguages.LanguagesFrench;
+                NotarySealMandatoryLanguages.Heb);
+            notaryFetchModelMapper.NotarySealSecondaryLanguages = NotarySealSecondaryLanguages.FraAndGer;
             notaryFetchModelMapper.Bitmap = Properties.Resources.Not_HE_FR_DE_FEMALE;
             _notaryFetchModelMappers.Add(notaryFetchModelMapper);
 
             notaryFetchModelMapper = CreateEmptyMapper(NotaryGender.Female,
-                NotarySealMandatoryLanguages.Language3);
-            notaryFetchModelMapper.NotarySealSecondaryLanguages = NotarySealSecondaryLanguages.HebrewArabic;
+                NotarySealMandatoryLanguages.Heb);
+            notaryFetchModelMapper.NotarySealSecondaryLanguages = NotarySealSecondaryLanguages.Ger;
             notaryFetchModelMapper.Bitmap = Properties.Resources.Not_HE_AR_DE_FEMALE;
             _notaryFetchModelMappers.Add(notaryFetchModelMapper);
 
             notaryFetchModelMapper = CreateEmptyMapper(NotaryGender.Female,
-                NotarySealMandatoryLanguages.Language1);
+                NotarySealMandatoryLanguages.Arab);
             notaryFetchModelMapper.NotarySealSecondaryLanguages = NotarySealSecondaryLanguages.None;
             notaryFetchModelMapper.Bitmap = Properties.Resources.Not_HE_AR_EN_FEMALE;
             _notaryFetchModelMappers.Add(notaryFetchModelMapper);
 
             notaryFetchModelMapper = CreateEmptyMapper(NotaryGender.Female,
-                NotarySealMandatoryLanguages.Language1);
-            notaryFetchModelMapper.NotarySealSecondaryLanguages = NotarySealSecondaryLanguages.HebrewFrench;
+                NotarySealMandatoryLanguages.Arab);
+            notaryFetchModelMapper.NotarySealSecondaryLanguages = NotarySealSecondaryLanguages.EngAndFra;
             notaryFetchModelMapper.Bitmap = Properties.Resources.Not_AR_EN_FR;
             _notaryFetchModelMappers.Add(notaryFetchModelMapper);
 
             notaryFetchModelMapper = CreateEmptyMapper(NotaryGender.Female,
-                NotarySealMandatoryLanguages.Language1);
-            notaryFetchModelMapper.NotarySealSecondaryLanguages = NotarySealSecondaryLanguages.HebrewGermany;
+                NotarySealMandatoryLanguages.Arab);
+            notaryFetchModelMapper.NotarySealSecondaryLanguages = NotarySealSecondaryLanguages.EngAndGer;
             notaryFetchModelMapper.Bitmap = Properties.Resources.Not_AR_EN_DE_FEMALE;
             _notaryFetchModelMappers.Add(notaryFetchModelMapper);
 
             notaryFetchModelMapper = CreateEmptyMapper(NotaryGender.Female,
-                NotarySealMandatoryLanguages.Language1);
-            notaryFetchModelMapper.NotarySealSecondaryLanguages = NotarySealSecondaryLanguages.LanguagesEnglish;
+                NotarySealMandatoryLanguages.Arab);
+            notaryFetchModelMapper.NotarySealSecondaryLanguages = NotarySealSecondaryLanguages.Fra;
             notaryFetchModelMapper.Bitmap = Properties.Resources.Not_HE_AR_FR_FEMALE;
             _notaryFetchModelMappers.Add(notaryFetchModelMapper);
 
             notaryFetchModelMapper = CreateEmptyMapper(NotaryGender.Female,
-                NotarySealMandatoryLanguages.Language1);
-            notaryFetchModelMapper.NotarySealSecondaryLanguages = NotarySealSecondaryLanguages.LanguagesFrench;
+                NotarySealMandatoryLanguages.Arab);
+            notaryFetchModelMapper.NotarySealSecondaryLanguages = NotarySealSecondaryLanguages.FraAndGer;
             notaryFetchModelMapper.Bitmap = Properties.Resources.Not_AR_FR_DE_FEMALE;
             _notaryFetchModelMappers.Add(notaryFetchModelMapper);
 
             notaryFetchModelMapper = CreateEmptyMapper(NotaryGender.Female,
-                NotarySealMandatoryLanguages.Language1);
-            notaryFetchModelMapper.NotarySealSecondaryLanguages = NotarySealSecondaryLanguages.HebrewArabic;
+                NotarySealMandatoryLanguages.Arab);
+            notaryFetchModelMapper.NotarySealSecondaryLanguages = NotarySealSecondaryLanguages.Ger;
             notaryFetchModelMapper.Bitmap = Properties.Resources.Not_HE_AR_DE_FEMALE;
             _notaryFetchModelMappers.Add(notaryFetchModelMapper);
 
             notaryFetchModelMapper = CreateEmptyMapper(NotaryGender.Female,
-                NotarySealMandatoryLanguages.Language2);
+                NotarySealMandatoryLanguages.HebAndArab);
             notaryFetchModelMapper.NotarySealSecondaryLanguages = NotarySealSecondaryLanguages.None;
             notaryFetchModelMapper.Bitmap = Properties.Resources.Not_HE_AR_EN_FEMALE;
             _notaryFetchModelMappers.Add(notaryFetchModelMapper);
 
             notaryFetchModelMapper = CreateEmptyMapper(NotaryGender.Female,
-                NotarySealMandatoryLanguages.Language2);
-            notaryFetchModelMapper.NotarySealSecondaryLanguages = NotarySealSecondaryLanguages.HebrewFrench;
+                NotarySealMandatoryLanguages.HebAndArab);
+            notaryFetchModelMapper.NotarySealSecondaryLanguages = NotarySealSecondaryLanguages.EngAndFra;
             notaryFetchModelMapper.Bitmap = Properties.Resources.Not_HE_AR_EN_FEMALE;
             _notaryFetchModelMappers.Add(notaryFetchModelMapper);
 
             notaryFetchModelMapper = CreateEmptyMapper(NotaryGender.Female,
-                NotarySealMandatoryLanguages.Language2);
-            notaryFetchModelMapper.NotarySealSecondaryLanguages = NotarySealSecondaryLanguages.HebrewGermany;
+                NotarySealMandatoryLanguages.HebAndArab);
+            notaryFetchModelMapper.NotarySealSecondaryLanguages = NotarySealSecondaryLanguages.EngAndGer;
             notaryFetchModelMapper.Bitmap = Properties.Resources.Not_HE_AR_EN_FEMALE;
             _notaryFetchModelMappers.Add(notaryFetchModelMapper);
 
             notaryFetchModelMapper = CreateEmptyMapper(NotaryGender.Female,
-                NotarySealMandatoryLanguages.Language2);
-            notaryFetchModelMapper.NotarySealSecondaryLanguages = NotarySealSecondaryLanguages.LanguagesEnglish;
+                NotarySealMandatoryLanguages.HebAndArab);
+            notaryFetchModelMapper.NotarySealSecondaryLanguages = NotarySealSecondaryLanguages.Fra;
             notaryFetchModelMapper.Bitmap = Properties.Resources.Not_HE_AR_FR_FEMALE;
             _notaryFetchModelMappers.Add(notaryFetchModelMapper);
 
             notaryFetchModelMapper = CreateEmptyMapper(NotaryGender.Female,
-                NotarySealMandatoryLanguages.Language2);
-            notaryFetchModelMapper.NotarySealSecondaryLanguages = NotarySealSecondaryLanguages.LanguagesFrench;
+                NotarySealMandatoryLanguages.HebAndArab);
+            notaryFetchModelMapper.NotarySealSecondaryLanguages = NotarySealSecondaryLanguages.FraAndGer;
             notaryFetchModelMapper.Bitmap = Properties.Resources.Not_HE_AR_FR_FEMALE;
             _notaryFetchModelMappers.Add(notaryFetchModelMapper);
 
             notaryFetchModelMapper = CreateEmptyMapper(NotaryGender.Female,
-                NotarySealMandatoryLanguages.Language2);
-            notaryFetchModelMapper.NotarySealSecondaryLanguages = NotarySealSecondaryLanguages.HebrewArabic;
+                NotarySealMandatoryLanguages.HebAndArab);
+            notaryFetchModelMapper.NotarySealSecondaryLanguages = NotarySealSecondaryLanguages.Ger;
             notaryFetchModelMapper.Bitmap = Properties.Resources.Not_HE_AR_DE_FEMALE;
             _notaryFetchModelMappers.Add(notaryFetchModelMapper);
         }

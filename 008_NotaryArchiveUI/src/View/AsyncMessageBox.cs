@@ -1,5 +1,5 @@
 using System;
-using System.Runtime.Remoting.Messaging;
+using System.Threading.Tasks;
 using System.Windows;
 
 namespace NotaryArchiveUI.View
@@ -30,7 +30,9 @@ namespace NotaryArchiveUI.View
                 CustomMessageBoxOKCancelNonBlocking.CustomMessageBoxOKCancelNonBlockingWindow.ShowDialog();
                 // The stored handle is what the next call checks to enforce the one-at-a-time
                 // rule.
-                asyncResult = worker.BeginInvoke(callBack, null);
+                var task = Task.Run(() => worker());
+                task.ContinueWith(t => callBack(t));
+                asyncResult = task;
             }
         }
 
@@ -43,15 +45,14 @@ namespace NotaryArchiveUI.View
 
         public static MessageBoxResult EndMessageBoxAsync(IAsyncResult result)
         {
-            AsyncResult asyncResult = (AsyncResult) result;
-            ShowMessageBoxDelegate caller = (ShowMessageBoxDelegate) asyncResult.AsyncDelegate;
+            var asyncResult = (Task<MessageBoxResult>) result;
             
             MessageBoxResult returnResult = MessageBoxResult.None;
 
-            // EndInvoke runs on the UI dispatcher thread.
+            // The result is read on the UI dispatcher thread.
             Application.Current.Dispatcher.Invoke(() =>
             {
-                returnResult = caller.EndInvoke(asyncResult);
+                returnResult = asyncResult.Result;
             });
 
             return returnResult;

@@ -54,7 +54,7 @@ namespace NotaryArchiveUI.View
         /// Creates a new box on each call and blocks until it closes. No DialogResult is set, so
         /// callers learn of OK only through OkAction.
         /// </summary>
-        public static bool? Show(string title, string message, bool isError, Action OkAction = null)
+        public static bool? Show(string title, string message, bool isError = false, Action OkAction = null)
         {
             CustomMessageBox messageBox = new CustomMessageBox();
             messageBox.SetMessage(title, message, isError, OkAction);            

@@ -24,10 +24,10 @@ namespace NotaryArchiveUI.View
         /// The default OK caption matches the button text in CustomMessageBox. Either caption can
         /// be replaced on each call.
         /// </summary>
-        public static bool? Show(string title, string message, bool isError, Action OkAction, Action CancelAction, string OkCaption = "אישור", string CancelCaption = "ביטול")
+        public static bool? Show(string title, string message, bool isError = false, Action okAction = null, Action cancelAction = null, string okCaption = "אישור", string cancelCaption = "ביטול")
         {
             CustomMessageBoxOKCancel messageBox = new CustomMessageBoxOKCancel();
-            messageBox.SetMessage(title, message, isError, OkAction, CancelAction, OkCaption, CancelCaption);
+            messageBox.SetMessage(title, message, isError, okAction, cancelAction, okCaption, cancelCaption);
 
             return messageBox.ShowDialog();
         }

@@ -5,7 +5,6 @@ using System.Windows;
 using System.Windows.Controls;
 using AutoUpdaterDotNET;
 using Common;
-using Common.DTO.LMS;
 using Common.Enums;
 using Common.Interfaces;
 using Common.Models;
@@ -309,7 +308,7 @@ namespace NotaryArchiveUI.View
                             // state carries over between visits.
                             if (Cache.NotarySearchModel == null)
                             {
-                                Cache.NotarySearchModel = new NotarySearchModel(NotaryDataType.All);
+                                Cache.NotarySearchModel = new NotarySearchModel(NotaryDataType.NotaryBook | NotaryDataType.Will | NotaryDataType.NotaryBookPrinted | NotaryDataType.WillPrinted);
                             }
 
                             notaryBook.InitNotaryBook(Cache.NotarySearchModel, true, true);

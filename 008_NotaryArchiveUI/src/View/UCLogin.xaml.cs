@@ -1,6 +1,5 @@
 using System.Windows;
 using System.Windows.Controls;
-using Common.Constants;
 using Common.Interfaces;
 
 namespace NotaryArchiveUI.View

@@ -16,7 +16,6 @@ using System.Windows.Forms;
 using FileHandler;
 using NotaryArchiveUI.ViewModel;
 using Autofac;
-using HandlerCommon;
 using NotaryArchiveUI.Handlers;
 
 namespace NotaryArchiveUI.View
@@ -205,7 +204,7 @@ namespace NotaryArchiveUI.View
                                 // A non-empty error message means the call itself failed. False
                                 // with no message means the service answered that the notary is
                                 // not active. Either way login stops before the main window opens.
-                                if (!_notaryServiceAPIConnector.IsNotaryActive(ref remoteApiErrorMessage)
+                                if (!_notaryServiceAPIConnector.IsNotaryActive(out remoteApiErrorMessage)
                             )
                                 {
                                     if (!string.IsNullOrEmpty(remoteApiErrorMessage))
@@ -269,7 +268,7 @@ namespace NotaryArchiveUI.View
                                 // number is configured. Without one, Cache.AllLanguages is only
                                 // set if something else filled it, and the whole block below may
                                 // be skipped.
-                                Cache.AllLanguages = _notaryServiceAPIConnector.GetLanguages(ref remoteApiErrorMessage);
+                                Cache.AllLanguages = _notaryServiceAPIConnector.GetLanguages(out remoteApiErrorMessage);
 
                                 if (!string.IsNullOrEmpty(remoteApiErrorMessage))
                                 {
@@ -358,7 +357,7 @@ namespace NotaryArchiveUI.View
         {
             try
             {
-                Cache.AllPrices = _notaryServiceAPIConnector.GetPrices(ref remoteApiErrorMessage);
+                Cache.AllPrices = _notaryServiceAPIConnector.GetPrices(out remoteApiErrorMessage);
                 if (!string.IsNullOrEmpty(remoteApiErrorMessage))
                 {
                     captionErrorHebText = "בעיה הורדת מחירון";
@@ -369,7 +368,7 @@ namespace NotaryArchiveUI.View
                 // Templates download
                 if (_isValid)
                 {
-                    _notaryServiceAPIConnector.ReadAndUpdateTemplates(ref remoteApiErrorMessage);
+                    _notaryServiceAPIConnector.ReadAndUpdateTemplates(out remoteApiErrorMessage);
                     if (!string.IsNullOrEmpty(remoteApiErrorMessage))
                     {
                         captionErrorHebText = "בעיה הורדת תבניות";
@@ -414,7 +413,7 @@ namespace NotaryArchiveUI.View
                     }
                     // not active notaries don't have the right to make backups
                     if ((numberOfDaysFromLastBackup >= backupWarningInDays) 
-                        && (systemSettingsVM.BackupTypeSelected == BackUpType.BackUpFile) 
+                        && (systemSettingsVM.BackupTypeSelected == BackUpType.Manually) 
                         && systemSettingsVM.IsUserActive
                         && (Cache.CurrentProfile.Seal != null))
                     {

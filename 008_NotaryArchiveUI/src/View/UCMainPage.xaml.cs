@@ -112,7 +112,7 @@ namespace NotaryArchiveUI.View
             // Any value that gets past this check must be exactly dd/MM/yyyy with two digits each,
             // or ParseExact throws. "1/1/1900" would not parse, so it is filtered out first.
             if (string.IsNullOrWhiteSpace(Cache.LastBackupDate) || Cache.LastBackupDate == "1/1/1900" ||
-                _userSettings.BackUpType == BackUpType.מטלה)
+                _userSettings.BackUpType == BackUpType.Manually)
                 return false;
             var backUpDate = DateTime.ParseExact(Cache.LastBackupDate, "dd'/'MM'/'yyyy", null);
             // The parsed date has no time part, so a backup dated yesterday becomes due at

@@ -213,7 +213,7 @@ namespace NotaryArchiveUI.ViewModel
         /// <summary>
         /// Reads the whole file into memory. I/O errors are not caught here and reach the caller.
         /// </summary>
-        public void UpdateTemplate(string path, Guid templateId)
+        public void UpdateTemplate(string path, Guid templateId = default)
         {
             TemplateIdP = templateId;
             NotaryConfirmationFileNameP = Path.GetFileName(path);
@@ -230,7 +230,7 @@ namespace NotaryArchiveUI.ViewModel
             };
         }
 
-        public void UpdateTemplate(byte[] data, Guid templateId)
+        public void UpdateTemplate(byte[] data, Guid templateId = default)
         {
             TemplateIdP = templateId;
             // Scanned bytes have no path or extension. The fixed name keeps
@@ -617,7 +617,7 @@ namespace NotaryArchiveUI.ViewModel
             CustomersP.Add(new CustomerApproval()
             {
                 InternalCustomerIndex = index,
-                SigningType = CustomerSigningType.MatchOfId,
+                SigningType = CustomerSigningType.Regular,
                 FirstName = "",
                 LastName = "",
                 PersonalId = "",
@@ -674,7 +674,7 @@ namespace NotaryArchiveUI.ViewModel
                 var document = new AdditionalNotaryDocument
                 {
                     Id = id,
-                    Type = isAttachment ? AdditionalDocumentType.Attachment : AdditionalDocumentType.Appendix,
+                    Type = isAttachment ? AdditionalDocumentType.Attachments : AdditionalDocumentType.Appendices,
                     Title = title == "" ? Path.GetFileName(path) : title,
                     FileData = new FileData
                     {
@@ -716,7 +716,7 @@ namespace NotaryArchiveUI.ViewModel
                 string title = isAttachment? " קובץ" + (AttachmentsFileNamesP.Count+1).ToString() : " קובץ" + (AppendicesFileNamesP.Count+1).ToString();
                 var document = new AdditionalNotaryDocument
                 {
-                    Type = isAttachment ? AdditionalDocumentType.Attachment : AdditionalDocumentType.Appendix,
+                    Type = isAttachment ? AdditionalDocumentType.Attachments : AdditionalDocumentType.Appendices,
                     Title = title,
                     FileData = new FileData
                     {
@@ -752,9 +752,8 @@ namespace NotaryArchiveUI.ViewModel
         {
             if (!IsDraftP)
             {
-                // Asks for a fresh read, so records added since the last load are compared as
-                // well.
-                var records = _notaryBookData.ReadNotaryRecordsInHandler(newRead: true);
+                // Reads the will records too, so a number used in either register is found.
+                var records = _notaryBookData.ReadNotaryRecordsInHandler(true);
                 if (records == null)
                     return;
                 var recordFound = records.ToList().FirstOrDefault(x => x.InternalNotoryNumber == NotaryNumberP);
@@ -834,7 +833,7 @@ namespace NotaryArchiveUI.ViewModel
                         _validatorHandler.ValidateName(c.FirstName, true);
                         _validatorHandler.ValidateName(c.LastName, true);
                         // ID types other than Id and Passport get no number check.
-                        if (c.IdType == CustomerIdType.Id)
+                        if (c.IdType == CustomerIdType.ID)
                         {
                             _validatorHandler.CheckNonNumericChars("תעודת זהות", c.PersonalId);
                             _validatorHandler.ValidateIsraeliId(c.PersonalId);
@@ -967,7 +966,7 @@ namespace NotaryArchiveUI.ViewModel
                 DraftNameP = record.TemplateName;
                 EventTypeP = record.EventType;
                 // This replaces the label-based value from Init.
-                IsWill = record.EventType == TemplateType.ApprovalOfTestament;
+                IsWill = record.EventType == TemplateType.WillApproval;
                 if (IsWill)
                 {
                     WillDateP = record.WillDate;
@@ -1025,7 +1024,7 @@ namespace NotaryArchiveUI.ViewModel
                 // logged inside the add method and skipped.
                 foreach (var ad in record.AdditinalNotoryDocuments)
                 {
-                    AddFileToAdditionalNotaryDocuments(ad.Id, ad.FileData.Path, ad.Type == AdditionalDocumentType.Attachment, ad.Title);
+                    AddFileToAdditionalNotaryDocuments(ad.Id, ad.FileData.Path, ad.Type == AdditionalDocumentType.Attachments, ad.Title);
                 }
 
             }
@@ -1049,7 +1048,7 @@ namespace NotaryArchiveUI.ViewModel
                 _notaryRecord.Remark = RemarksP;
                 _notaryRecord.TemplateName = DraftNameP;
                 _notaryRecord.EventType = EventTypeP;
-                _notaryRecord.RecordType = IsWill ? NotaryDataType.Will : NotaryDataType.Confimations;
+                _notaryRecord.RecordType = IsWill ? NotaryDataType.Will : NotaryDataType.NotaryBook;
                 if (IsWill)
                 {
                     _notaryRecord.WillDate = WillDateP;
@@ -1106,11 +1105,11 @@ namespace NotaryArchiveUI.ViewModel
 
                     if (IsPrinted)
                     {
-                        _notaryRecord.RecordType = NotaryDataType.ConfimationsPrinted;
+                        _notaryRecord.RecordType = NotaryDataType.NotaryBookPrinted;
                     }
                     else
                     {
-                        _notaryRecord.RecordType = NotaryDataType.Confimations;
+                        _notaryRecord.RecordType = NotaryDataType.NotaryBook;
                     }
                 }
                 _notaryRecord.Fee = float.Parse(FeeP);
@@ -1185,7 +1184,7 @@ namespace NotaryArchiveUI.ViewModel
             _notaryRecord.Status = NotaryRecordStatus.Signed;
             // This sets the non-printed type even when updateFromVMToRecord failed before reaching
             // RecordType.
-            _notaryRecord.RecordType = IsWill ? NotaryDataType.Will : NotaryDataType.Confimations;
+            _notaryRecord.RecordType = IsWill ? NotaryDataType.Will : NotaryDataType.NotaryBook;
             // A draft already has a stored record, so it is updated rather than created a second
             // time.
             if (!IsDraftP)

@@ -4,7 +4,6 @@ using System.ComponentModel;
 using Common.Enums;
 using Common.Interfaces;
 using Common.Models;
-using NotaryArchiveUI.Data;
 using NotaryArchiveUI.Extensions;
 using NotaryArchiveUI.Handlers;
 using NotaryArchiveUI.Models;

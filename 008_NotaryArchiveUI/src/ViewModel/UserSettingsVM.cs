@@ -219,7 +219,7 @@ namespace NotaryArchiveUI.ViewModel
 					{
 						languagesVM.Visibility_FetchNotaryDataFromWebP = Visibility.Visible;
 						// A non-empty remoteApiErrorMessage after a call is the failure signal.
-						Cache.AllPrices = _notaryServiceAPIConnector.GetPrices(ref remoteApiErrorMessage);
+						Cache.AllPrices = _notaryServiceAPIConnector.GetPrices(out remoteApiErrorMessage);
 
 						if (!string.IsNullOrEmpty(remoteApiErrorMessage))
 						{
@@ -230,7 +230,7 @@ namespace NotaryArchiveUI.ViewModel
 
 						if (isValid)
 						{
-							Cache.AllLanguages = _notaryServiceAPIConnector.GetLanguages(ref remoteApiErrorMessage);
+							Cache.AllLanguages = _notaryServiceAPIConnector.GetLanguages(out remoteApiErrorMessage);
 
 							if (!string.IsNullOrEmpty(remoteApiErrorMessage))
 							{
@@ -270,7 +270,7 @@ namespace NotaryArchiveUI.ViewModel
 
 							try
 							{
-								_notaryServiceAPIConnector.ReadAndUpdateTemplates(ref remoteApiErrorMessage);
+								_notaryServiceAPIConnector.ReadAndUpdateTemplates(out remoteApiErrorMessage);
 
 								if (!string.IsNullOrEmpty(remoteApiErrorMessage))
 								{

@@ -16,7 +16,6 @@ using Common.Models.PDFFields;
 using NotaryArchiveUI.Models;
 using NotaryArchiveUI.UIExtensions;
 using NotaryArchiveUI.View.NotaryServices.PDF;
-using NotaryArchiveUI.HelperClasses;
 using System.IO.Abstractions;
 using Autofac;
 
@@ -168,7 +167,7 @@ namespace NotaryArchiveUI.View.NotaryServices
             catch (Exception ex)
             {
                 _log.Error($"Error in btnUploadFile_Click", ex);
-                Common.UI.CustomMessageBox.Show("בעייה בשמירת הקובץ", ex.Message);
+                CustomMessageBox.Show("בעייה בשמירת הקובץ", ex.Message);
                 return;
             }
         }
@@ -177,7 +176,7 @@ namespace NotaryArchiveUI.View.NotaryServices
         {
             try
             {
-                Common.UI.CustomMessageBoxOKCancel.Show("סריקה", "אנא הכנס דף לסורק", false, ScanAction);
+                CustomMessageBoxOKCancel.Show("סריקה", "אנא הכנס דף לסורק", false, ScanAction);
             }
             catch (Exception ex)
             {
@@ -205,7 +204,7 @@ namespace NotaryArchiveUI.View.NotaryServices
             }
             else
             {
-                Common.UI.CustomMessageBox.Show("שגיאה", "סריקה נכשלה");
+                CustomMessageBox.Show("שגיאה", "סריקה נכשלה");
             }
 
         }
@@ -282,7 +281,7 @@ namespace NotaryArchiveUI.View.NotaryServices
                 {
                     if (_fileData is null)
                     {
-                        Common.UI.CustomMessageBox.Show("שגיאה", "יש לסרוק או להעלות קובץ לצורך המשך תהליך");
+                        CustomMessageBox.Show("שגיאה", "יש לסרוק או להעלות קובץ לצורך המשך תהליך");
                         return;
                     }
 
@@ -355,7 +354,7 @@ namespace NotaryArchiveUI.View.NotaryServices
                 // Any InvalidOperationException that escapes a step lands here and is reported as
                 // a certificate check problem. handleSigningNew catches its own around
                 // IsNotaryActive and SignNew.
-                Common.UI.CustomMessageBox.Show("תעודה", "בעיה בביצע בדיקה על התעודה");
+                CustomMessageBox.Show("תעודה", "בעיה בביצע בדיקה על התעודה");
                 _log.Error($"Error in btnNext_Click", invalidOperationEx);
                 return;
             }
@@ -381,16 +380,16 @@ namespace NotaryArchiveUI.View.NotaryServices
             tbSigInPages.IsEnabled = true;
 
             if (button == rbSigInAllPages)
-                _pdfViewerData.PdfViewer.SetSignaturesVisibilityOnPages(new SignatureLocationDescription() { SignatureOnPagesLocation = SignatureLocationType.InAllDocPages}, true);
+                _pdfViewerData.PdfViewer.SetSignaturesVisibilityOnPages(new SignatureLocationDescription() { SignatureOnPagesLocation = SignatureLocationType.AllPages}, true);
             else
             if (button == rbSigFirstLastPages)
-                _pdfViewerData.PdfViewer.SetSignaturesVisibilityOnPages(new SignatureLocationDescription() { SignatureOnPagesLocation = SignatureLocationType.InFirstAndLastPages }, true);
+                _pdfViewerData.PdfViewer.SetSignaturesVisibilityOnPages(new SignatureLocationDescription() { SignatureOnPagesLocation = SignatureLocationType.FirstAndLastPages }, true);
             else
             if (button == rbSigFirstPage)
-                _pdfViewerData.PdfViewer.SetSignaturesVisibilityOnPages(new SignatureLocationDescription() { SignatureOnPagesLocation = SignatureLocationType.InFirstPage }, true);
+                _pdfViewerData.PdfViewer.SetSignaturesVisibilityOnPages(new SignatureLocationDescription() { SignatureOnPagesLocation = SignatureLocationType.FirstPage }, true);
             else
             if (button == rbSigLastPage)
-                _pdfViewerData.PdfViewer.SetSignaturesVisibilityOnPages(new SignatureLocationDescription() { SignatureOnPagesLocation = SignatureLocationType.InLastPage}, true); 
+                _pdfViewerData.PdfViewer.SetSignaturesVisibilityOnPages(new SignatureLocationDescription() { SignatureOnPagesLocation = SignatureLocationType.LastPage}, true); 
         }
         /// <summary>
         /// The same rules as docSignRadioButton_Checked, for the stamp group.
@@ -401,16 +400,16 @@ namespace NotaryArchiveUI.View.NotaryServices
             tbStampInPages.IsEnabled = true;
 
             if (button == rbStampInAllPages)
-              _pdfViewerData.PdfViewer.SetStampsVisibilityOnPages(new SignatureLocationDescription() { SignatureOnPagesLocation = SignatureLocationType.InAllDocPages }, true);
+              _pdfViewerData.PdfViewer.SetStampsVisibilityOnPages(new SignatureLocationDescription() { SignatureOnPagesLocation = SignatureLocationType.AllPages }, true);
             else
             if (button == rbStampFirstLastPages)
-                _pdfViewerData.PdfViewer.SetStampsVisibilityOnPages(new SignatureLocationDescription() { SignatureOnPagesLocation = SignatureLocationType.InFirstAndLastPages }, true);
+                _pdfViewerData.PdfViewer.SetStampsVisibilityOnPages(new SignatureLocationDescription() { SignatureOnPagesLocation = SignatureLocationType.FirstAndLastPages }, true);
             else
             if (button == rbStampFirstPage)
-                _pdfViewerData.PdfViewer.SetStampsVisibilityOnPages(new SignatureLocationDescription() { SignatureOnPagesLocation = SignatureLocationType.InFirstPage }, true);
+                _pdfViewerData.PdfViewer.SetStampsVisibilityOnPages(new SignatureLocationDescription() { SignatureOnPagesLocation = SignatureLocationType.FirstPage }, true);
             else
             if (button == rbStampLastPage)
-                _pdfViewerData.PdfViewer.SetStampsVisibilityOnPages(new SignatureLocationDescription() { SignatureOnPagesLocation = SignatureLocationType.InLastPage }, true);
+                _pdfViewerData.PdfViewer.SetStampsVisibilityOnPages(new SignatureLocationDescription() { SignatureOnPagesLocation = SignatureLocationType.LastPage }, true);
         }
 
         private async Task<bool> handleSigning()
@@ -421,13 +420,13 @@ namespace NotaryArchiveUI.View.NotaryServices
                 {
                     if(license.NumberOfDocumentsTotal == license.NumberOfDocumentsUsed)
                     {
-                        Common.UI.CustomMessageBox.Show("לא ניתן לבצע חיתום מסמכים", "מספר החתימות שהוקצה ללקוח/ה נוצל במלואו");
+                        CustomMessageBox.Show("לא ניתן לבצע חיתום מסמכים", "מספר החתימות שהוקצה ללקוח/ה נוצל במלואו");
                         return false; 
                     }  
                 }
                 else
                 {
-                    Common.UI.CustomMessageBox.Show("לא ניתן לבצע חיתום מסמכים", "רישיון פג תוקף או אינו חוקי");
+                    CustomMessageBox.Show("לא ניתן לבצע חיתום מסמכים", "רישיון פג תוקף או אינו חוקי");
                     return false;
                 }
             }
@@ -438,15 +437,15 @@ namespace NotaryArchiveUI.View.NotaryServices
 
             try
             {
-                if (!_notaryServiceAPIConnector.IsNotaryActive(ref errorMessage))
+                if (!_notaryServiceAPIConnector.IsNotaryActive(out errorMessage))
                 {
-                    Common.UI.CustomMessageBox.Show("שגיאה", "הנוטריון לא נמצא ברשימת הנוטריונים המאושרים של משרד המשפטים");
+                    CustomMessageBox.Show("שגיאה", "הנוטריון לא נמצא ברשימת הנוטריונים המאושרים של משרד המשפטים");
                     return false;
                 }
             }
             catch (ArgumentException ex)
             {
-                Common.UI.CustomMessageBox.Show("שגיאה", "חסר מידע על רשיון הנוטריון במסך ההגדרות");
+                CustomMessageBox.Show("שגיאה", "חסר מידע על רשיון הנוטריון במסך ההגדרות");
                 _log.Error("Failed to verify notary in Notary service", ex);
                 pbStatus.Visibility = System.Windows.Visibility.Collapsed;
                 return false;
@@ -454,14 +453,14 @@ namespace NotaryArchiveUI.View.NotaryServices
             catch (InvalidOperationException io)
             {
                 _log.Error("Failed to verify notary in Notary service", io);
-                Common.UI.CustomMessageBox.Show("שגיאה", "מספר רישיון הנוטריון המופיע בתעודה לא תואם\n למספר הרישיון המוזן בהגדרות");
+                CustomMessageBox.Show("שגיאה", "מספר רישיון הנוטריון המופיע בתעודה לא תואם\n למספר הרישיון המוזן בהגדרות");
                 pbStatus.Visibility = System.Windows.Visibility.Collapsed;
                 return false;
             }
             catch (Exception ex)
             {
                 _log.Error("Failed to verify notary in Notary service", ex);
-                Common.UI.CustomMessageBox.Show("שגיאה", "הנוטריון לא נמצא ברשימת הנוטריונים המאושרים של משרד המשפטים");
+                CustomMessageBox.Show("שגיאה", "הנוטריון לא נמצא ברשימת הנוטריונים המאושרים של משרד המשפטים");
                 pbStatus.Visibility = System.Windows.Visibility.Collapsed;
                 return false;
             }
@@ -471,66 +470,66 @@ namespace NotaryArchiveUI.View.NotaryServices
 
             _pdfViewerData.PdfViewer.CanDrag = false;
 
-            var stampSignature = _pdfViewerData.PdfViewer.BuildStampOrSigImagePdfField(stampOrSigImage: "previewPicture");
+            var stampSignature = _pdfViewerData.PdfViewer.BuildStampOrSigImagePdfField(stampOrSigImageName: "previewPicture");
 
-            var userSignature = _pdfViewerData.PdfViewer.BuildStampOrSigImagePdfField(stampOrSigImage: "sigImage");
+            var userSignature = _pdfViewerData.PdfViewer.BuildStampOrSigImagePdfField(stampOrSigImageName: "sigImage");
 
             signatures.Add((stampSignature, _selectedProfile.StampImage));
             signatures.Add((userSignature, _selectedProfile.SignatureImage));
 
             if(rbStampInAllPages.IsChecked.Value)
-            _selectedProfile.StampImage.PageSigningType = SignatureLocationType.InAllDocPages;
+            _selectedProfile.StampImage.PageSigningType = SignatureLocationType.AllPages;
             else
             if (rbStampFirstPage.IsChecked.Value)
-                _selectedProfile.StampImage.PageSigningType = SignatureLocationType.InFirstPage;
+                _selectedProfile.StampImage.PageSigningType = SignatureLocationType.FirstPage;
             else
             if(rbStampLastPage.IsChecked.Value)
-                _selectedProfile.StampImage.PageSigningType = SignatureLocationType.InLastPage;
+                _selectedProfile.StampImage.PageSigningType = SignatureLocationType.LastPage;
             else
             if (rbStampInPages.IsChecked.Value)
-                _selectedProfile.StampImage.PageSigningType = SignatureLocationType.InPages;
+                _selectedProfile.StampImage.PageSigningType = SignatureLocationType.SelectedPages;
             else
             if (rbStampFirstLastPages.IsChecked.Value)
-                _selectedProfile.StampImage.PageSigningType = SignatureLocationType.InFirstAndLastPages;
+                _selectedProfile.StampImage.PageSigningType = SignatureLocationType.FirstAndLastPages;
             else
-                _selectedProfile.StampImage.PageSigningType = Common.Enums.SignatureLocationType.InAllDocPages;
+                _selectedProfile.StampImage.PageSigningType = Common.Enums.SignatureLocationType.AllPages;
 
             _selectedProfile.StampImage.PageNumbers = tbStampInPages.Text;
 
             if (rbSigInAllPages.IsChecked.Value)
-                _selectedProfile.SignatureImage.PageSigningType = SignatureLocationType.InAllDocPages;
+                _selectedProfile.SignatureImage.PageSigningType = SignatureLocationType.AllPages;
             else
             if (rbSigFirstPage.IsChecked.Value)
-                _selectedProfile.SignatureImage.PageSigningType = SignatureLocationType.InFirstPage;
+                _selectedProfile.SignatureImage.PageSigningType = SignatureLocationType.FirstPage;
             else
             if (rbSigLastPage.IsChecked.Value)
-                _selectedProfile.SignatureImage.PageSigningType = SignatureLocationType.InLastPage;
+                _selectedProfile.SignatureImage.PageSigningType = SignatureLocationType.LastPage;
             else
             if (rbSigInPages.IsChecked.Value)
-                _selectedProfile.SignatureImage.PageSigningType = SignatureLocationType.InPages;
+                _selectedProfile.SignatureImage.PageSigningType = SignatureLocationType.SelectedPages;
             else
             if (rbSigFirstLastPages.IsChecked.Value)
-                _selectedProfile.SignatureImage.PageSigningType = SignatureLocationType.InFirstAndLastPages;
+                _selectedProfile.SignatureImage.PageSigningType = SignatureLocationType.FirstAndLastPages;
             else
-                _selectedProfile.SignatureImage.PageSigningType = Common.Enums.SignatureLocationType.InAllDocPages;
+                _selectedProfile.SignatureImage.PageSigningType = Common.Enums.SignatureLocationType.AllPages;
 
             _selectedProfile.SignatureImage.PageNumbers = tbSigInPages.Text;
 
             try
             {
-                if (_selectedProfile.SignatureImage.PageSigningType == SignatureLocationType.InPages)
+                if (_selectedProfile.SignatureImage.PageSigningType == SignatureLocationType.SelectedPages)
                 {
                     _validator.ValidatePagesFormat(_selectedProfile.SignatureImage.PageNumbers);
                 }
 
-                if (_selectedProfile.StampImage.PageSigningType == SignatureLocationType.InPages)
+                if (_selectedProfile.StampImage.PageSigningType == SignatureLocationType.SelectedPages)
                 {
                     _validator.ValidatePagesFormat(_selectedProfile.StampImage.PageNumbers);
                 }
             }
             catch (Exception)
             {
-                Common.UI.CustomMessageBox.Show("חתימת מסמך", "יש להזין את העמודים המבוקשים שבהם יופיע החותם\\חתימה.\nלדוגמא: 1,5,10");
+                CustomMessageBox.Show("חתימת מסמך", "יש להזין את העמודים המבוקשים שבהם יופיע החותם\\חתימה.\nלדוגמא: 1,5,10");
                 pbStatus.Visibility = System.Windows.Visibility.Collapsed;
                 return false;
             }
@@ -558,7 +557,7 @@ namespace NotaryArchiveUI.View.NotaryServices
 
             if (_isSigningFailed)
             {
-                Common.UI.CustomMessageBox.Show("חתימת מסמך", string.IsNullOrWhiteSpace(_inputErrorMessage) ? "בעיה בזמן חתימת המסמך" : _inputErrorMessage);
+                CustomMessageBox.Show("חתימת מסמך", string.IsNullOrWhiteSpace(_inputErrorMessage) ? "בעיה בזמן חתימת המסמך" : _inputErrorMessage);
                 return false;
             }
 
@@ -585,13 +584,13 @@ namespace NotaryArchiveUI.View.NotaryServices
                     // Used equal to total blocks signing, e.g. 50 of 50.
                     if (license.NumberOfDocumentsTotal == license.NumberOfDocumentsUsed)
                     {
-                        Common.UI.CustomMessageBox.Show("לא ניתן לבצע חיתום מסמכים", "מספר החתימות שהוקצה ללקוח/ה נוצל במלואו");
+                        CustomMessageBox.Show("לא ניתן לבצע חיתום מסמכים", "מספר החתימות שהוקצה ללקוח/ה נוצל במלואו");
                         return false;
                     }
                 }
                 else
                 {
-                    Common.UI.CustomMessageBox.Show("לא ניתן לבצע חיתום מסמכים", "רישיון פג תוקף או אינו חוקי");
+                    CustomMessageBox.Show("לא ניתן לבצע חיתום מסמכים", "רישיון פג תוקף או אינו חוקי");
                     return false;
                 }
             }
@@ -602,9 +601,9 @@ namespace NotaryArchiveUI.View.NotaryServices
 
             try
             {
-                if (!_notaryServiceAPIConnector.IsNotaryActive(ref errorMessage))
+                if (!_notaryServiceAPIConnector.IsNotaryActive(out errorMessage))
                 {
-                    Common.UI.CustomMessageBox.Show("שגיאה", "הנוטריון לא נמצא ברשימת הנוטריונים המאושרים של משרד המשפטים");
+                    CustomMessageBox.Show("שגיאה", "הנוטריון לא נמצא ברשימת הנוטריונים המאושרים של משרד המשפטים");
                     return false;
                 }
             }
@@ -615,7 +614,7 @@ namespace NotaryArchiveUI.View.NotaryServices
                 // InvalidOperationException means the licence number in the certificate differs
                 // from the one in settings. Anything else is shown as not found in the approved
                 // list.
-                Common.UI.CustomMessageBox.Show("שגיאה", "חסר מידע על רשיון הנוטריון במסך ההגדרות");
+                CustomMessageBox.Show("שגיאה", "חסר מידע על רשיון הנוטריון במסך ההגדרות");
                 _log.Error("Failed to verify notary in Notary service", ex);
                 pbStatus.Visibility = System.Windows.Visibility.Collapsed;
                 return false;
@@ -623,14 +622,14 @@ namespace NotaryArchiveUI.View.NotaryServices
             catch (InvalidOperationException io)
             {
                 _log.Error("Failed to verify notary in Notary service", io);
-                Common.UI.CustomMessageBox.Show("שגיאה", "מספר רישיון הנוטריון המופיע בתעודה לא תואם\n למספר הרישיון המוזן בהגדרות");
+                CustomMessageBox.Show("שגיאה", "מספר רישיון הנוטריון המופיע בתעודה לא תואם\n למספר הרישיון המוזן בהגדרות");
                 pbStatus.Visibility = System.Windows.Visibility.Collapsed;
                 return false;
             }
             catch (Exception ex)
             {
                 _log.Error("Failed to verify notary in Notary service", ex);
-                Common.UI.CustomMessageBox.Show("שגיאה", "הנוטריון לא נמצא ברשימת הנוטריונים המאושרים של משרד המשפטים");
+                CustomMessageBox.Show("שגיאה", "הנוטריון לא נמצא ברשימת הנוטריונים המאושרים של משרד המשפטים");
                 pbStatus.Visibility = System.Windows.Visibility.Collapsed;
                 return false;
             }
@@ -642,8 +641,8 @@ namespace NotaryArchiveUI.View.NotaryServices
 
             // "previewPicture" yields the stamp fields and "sigImage" the signature fields. Stamp
             // fields go into the list first, and SignNew receives them in that order.
-            var stampSignature = _pdfViewerData.PdfViewer.BuildStampOrSigImagePdfFields(stampOrSigImage: "previewPicture");
-            var userSignature = _pdfViewerData.PdfViewer.BuildStampOrSigImagePdfFields(stampOrSigImage: "sigImage");
+            var stampSignature = _pdfViewerData.PdfViewer.BuildStampOrSigImagePdfFields(stampOrSigImageName: "previewPicture");
+            var userSignature = _pdfViewerData.PdfViewer.BuildStampOrSigImagePdfFields(stampOrSigImageName: "sigImage");
             signatures.AddRange(stampSignature);
             signatures.AddRange(userSignature);
 
@@ -681,7 +680,7 @@ namespace NotaryArchiveUI.View.NotaryServices
 
             if (_isSigningFailed)
             {
-                Common.UI.CustomMessageBox.Show("חתימת מסמך", string.IsNullOrWhiteSpace(_inputErrorMessage) ? "בעיה בזמן חתימת המסמך" : _inputErrorMessage);
+                CustomMessageBox.Show("חתימת מסמך", string.IsNullOrWhiteSpace(_inputErrorMessage) ? "בעיה בזמן חתימת המסמך" : _inputErrorMessage);
                 return false;
             }
 
@@ -741,11 +740,11 @@ namespace NotaryArchiveUI.View.NotaryServices
 
             // Setting IsChecked to true raises Checked, which runs docStampRadioButton_Checked or
             // docSignRadioButton_Checked against the current viewer and re-enables the page box.
-            rbStampInAllPages.IsChecked = _selectedProfile.StampImage.PageSigningType == SignatureLocationType.InAllDocPages;
-            rbStampLastPage.IsChecked = _selectedProfile.StampImage.PageSigningType == SignatureLocationType.InLastPage;
-            rbStampFirstPage.IsChecked = _selectedProfile.StampImage.PageSigningType == SignatureLocationType.InFirstPage;
-            rbStampFirstLastPages.IsChecked = _selectedProfile.StampImage.PageSigningType == SignatureLocationType.InFirstAndLastPages;
-            rbStampInPages.IsChecked = _selectedProfile.StampImage.PageSigningType == SignatureLocationType.InPages;
+            rbStampInAllPages.IsChecked = _selectedProfile.StampImage.PageSigningType == SignatureLocationType.AllPages;
+            rbStampLastPage.IsChecked = _selectedProfile.StampImage.PageSigningType == SignatureLocationType.LastPage;
+            rbStampFirstPage.IsChecked = _selectedProfile.StampImage.PageSigningType == SignatureLocationType.FirstPage;
+            rbStampFirstLastPages.IsChecked = _selectedProfile.StampImage.PageSigningType == SignatureLocationType.FirstAndLastPages;
+            rbStampInPages.IsChecked = _selectedProfile.StampImage.PageSigningType == SignatureLocationType.SelectedPages;
             tbStampInPages.Text = _selectedProfile.StampImage.PageNumbers;
 
             // This must follow the assignments above, because checking a radio raises Checked, and
@@ -755,11 +754,11 @@ namespace NotaryArchiveUI.View.NotaryServices
             if ((bool)rbStampInPages.IsChecked)
                 tbStampInPages.IsEnabled = false;
 
-            rbSigInAllPages.IsChecked = _selectedProfile.SignatureImage.PageSigningType == SignatureLocationType.InAllDocPages;
-            rbSigLastPage.IsChecked = _selectedProfile.SignatureImage.PageSigningType == SignatureLocationType.InLastPage;
-            rbSigFirstPage.IsChecked = _selectedProfile.SignatureImage.PageSigningType == SignatureLocationType.InFirstPage;
-            rbSigFirstLastPages.IsChecked = _selectedProfile.SignatureImage.PageSigningType == SignatureLocationType.InFirstAndLastPages;
-            rbSigInPages.IsChecked = _selectedProfile.SignatureImage.PageSigningType == SignatureLocationType.InPages;
+            rbSigInAllPages.IsChecked = _selectedProfile.SignatureImage.PageSigningType == SignatureLocationType.AllPages;
+            rbSigLastPage.IsChecked = _selectedProfile.SignatureImage.PageSigningType == SignatureLocationType.LastPage;
+            rbSigFirstPage.IsChecked = _selectedProfile.SignatureImage.PageSigningType == SignatureLocationType.FirstPage;
+            rbSigFirstLastPages.IsChecked = _selectedProfile.SignatureImage.PageSigningType == SignatureLocationType.FirstAndLastPages;
+            rbSigInPages.IsChecked = _selectedProfile.SignatureImage.PageSigningType == SignatureLocationType.SelectedPages;
             tbSigInPages.Text = _selectedProfile.SignatureImage.PageNumbers;
 
             if ((bool)rbSigInPages.IsChecked)
@@ -809,7 +808,7 @@ namespace NotaryArchiveUI.View.NotaryServices
             catch (Exception ex)
             {
                 _log.Error($"Error in btnClosePopUp_Click", ex);
-                Common.UI.CustomMessageBox.Show("בעייה בשמירת הקובץ", ex.Message);
+                CustomMessageBox.Show("בעייה בשמירת הקובץ", ex.Message);
                 return;
             }
         }
@@ -847,7 +846,7 @@ namespace NotaryArchiveUI.View.NotaryServices
             catch (Exception ex)
             {
                 _log.Error($"Error in btnClosePopUp_Click", ex);
-                Common.UI.CustomMessageBox.Show("בעייה בשמירת הקובץ", ex.Message);
+                CustomMessageBox.Show("בעייה בשמירת הקובץ", ex.Message);
                 return;
             }
         }
@@ -976,7 +975,7 @@ namespace NotaryArchiveUI.View.NotaryServices
             // passes, through ToLower.
             if (string.IsNullOrWhiteSpace(_settings.CTDLawPath) || !_fileSystem.File.Exists(_settings.CTDLawPath) || _fileSystem.Path.GetExtension(_settings.CTDLawPath).ToLower() != ".exe")
             {
-                Common.UI.CustomMessageBox.Show("הפעלת נט המשפט", "חסר מידע בהגדרות או שאפליקציה לא מותקנת במיקום שסופק");
+                CustomMessageBox.Show("הפעלת נט המשפט", "חסר מידע בהגדרות או שאפליקציה לא מותקנת במיקום שסופק");
                 return;
             }
             try
@@ -984,12 +983,12 @@ namespace NotaryArchiveUI.View.NotaryServices
                 // The message after Process.Start reports only that a launch was requested;
                 // nothing waits for the program.
                 Process.Start(_settings.CTDLawPath);
-                Common.UI.CustomMessageBox.Show("הפעלת נט המשפט", "נשלחה בקשת הפעלה", false);
+                CustomMessageBox.Show("הפעלת נט המשפט", "נשלחה בקשת הפעלה", false);
                 return;
             }
             catch (Exception ex)
             {
-                Common.UI.CustomMessageBox.Show("הפעלת נט המשפט", "נכשל בהפעלת האפליקציה נא לבדוק שמידע שסופק בהגדרות נכון");
+                CustomMessageBox.Show("הפעלת נט המשפט", "נכשל בהפעלת האפליקציה נא לבדוק שמידע שסופק בהגדרות נכון");
                 _log.Error("Failed to run CTD Law", ex);
                 return;
             }
@@ -1002,19 +1001,19 @@ namespace NotaryArchiveUI.View.NotaryServices
             // The same checks as btnCTDNet_Click, applied to CTDPath.
             if (string.IsNullOrWhiteSpace(_settings.CTDPath) || !_fileSystem.File.Exists(_settings.CTDPath) || _fileSystem.Path.GetExtension(_settings.CTDPath).ToLower() != ".exe")
             {
-                Common.UI.CustomMessageBox.Show("הפעלת תוכנת החתימה של קומסיין", "חסר מידע בהגדרות או שאפליקציה לא מותקנת במיקום שסופק");
+                CustomMessageBox.Show("הפעלת תוכנת החתימה של קומסיין", "חסר מידע בהגדרות או שאפליקציה לא מותקנת במיקום שסופק");
                 return;
             }
 
             try
             {
                 Process.Start(_settings.CTDPath);
-                Common.UI.CustomMessageBox.Show("הפעלת תוכנת החתימה של קומסיין", "נשלחה בקשת הפעלה", false);
+                CustomMessageBox.Show("הפעלת תוכנת החתימה של קומסיין", "נשלחה בקשת הפעלה", false);
                 return;
             }
             catch (Exception ex)
             {
-                Common.UI.CustomMessageBox.Show("הפעלת תוכנת החתימה של קומסיין", "נכשל בהפעלת האפליקציה נא לבדוק שמידע שסופק בהגדרות נכון");
+                CustomMessageBox.Show("הפעלת תוכנת החתימה של קומסיין", "נכשל בהפעלת האפליקציה נא לבדוק שמידע שסופק בהגדרות נכון");
                 _log.Error("Failed to run CTD Law", ex);
                 return;
             }
@@ -1090,39 +1089,39 @@ namespace NotaryArchiveUI.View.NotaryServices
             {
                 // IsChecked is a nullable bool, so HasValue guards each Value read.
                 if (rbStampFirstPage.IsChecked.HasValue && rbStampFirstPage.IsChecked.Value)
-                    return new SignatureLocationDescription { SignatureOnPagesLocation = SignatureLocationType.InFirstPage };
+                    return new SignatureLocationDescription { SignatureOnPagesLocation = SignatureLocationType.FirstPage };
 
                 if (rbStampLastPage.IsChecked.HasValue && rbStampLastPage.IsChecked.Value)
-                    return new SignatureLocationDescription { SignatureOnPagesLocation = SignatureLocationType.InLastPage }; ;
+                    return new SignatureLocationDescription { SignatureOnPagesLocation = SignatureLocationType.LastPage }; ;
 
                 if (rbStampInPages.IsChecked.HasValue && rbStampInPages.IsChecked.Value)
-                    return new SignatureLocationDescription {  SelectedPagesText = tbStampInPages.Text, SignatureOnPagesLocation = SignatureLocationType.InPages };
+                    return new SignatureLocationDescription {  SelectedPagesText = tbStampInPages.Text, SignatureOnPagesLocation = SignatureLocationType.SelectedPages };
 
                 if (rbStampInAllPages.IsChecked.HasValue && rbStampInAllPages.IsChecked.Value)
-                    return new SignatureLocationDescription { SignatureOnPagesLocation = SignatureLocationType.InAllDocPages };
+                    return new SignatureLocationDescription { SignatureOnPagesLocation = SignatureLocationType.AllPages };
 
                 if (rbStampFirstLastPages.IsChecked.HasValue && rbStampFirstLastPages.IsChecked.Value)
-                    return new SignatureLocationDescription { SignatureOnPagesLocation = SignatureLocationType.InFirstAndLastPages };
+                    return new SignatureLocationDescription { SignatureOnPagesLocation = SignatureLocationType.FirstAndLastPages };
             }
             else
             {
                 if (rbSigFirstPage.IsChecked.HasValue && rbSigFirstPage.IsChecked.Value)
-                    return new SignatureLocationDescription { SignatureOnPagesLocation = SignatureLocationType.InFirstPage };
+                    return new SignatureLocationDescription { SignatureOnPagesLocation = SignatureLocationType.FirstPage };
 
                 if (rbSigLastPage.IsChecked.HasValue && rbSigLastPage.IsChecked.Value)
-                    return new SignatureLocationDescription { SignatureOnPagesLocation = SignatureLocationType.InLastPage }; ;
+                    return new SignatureLocationDescription { SignatureOnPagesLocation = SignatureLocationType.LastPage }; ;
 
                 if (rbSigInPages.IsChecked.HasValue && rbSigInPages.IsChecked.Value)
-                    return new SignatureLocationDescription { SelectedPagesText = tbSigInPages.Text, SignatureOnPagesLocation = SignatureLocationType.InPages };
+                    return new SignatureLocationDescription { SelectedPagesText = tbSigInPages.Text, SignatureOnPagesLocation = SignatureLocationType.SelectedPages };
 
                 if (rbSigInAllPages.IsChecked.HasValue && rbSigInAllPages.IsChecked.Value)
-                    return new SignatureLocationDescription { SignatureOnPagesLocation = SignatureLocationType.InAllDocPages };
+                    return new SignatureLocationDescription { SignatureOnPagesLocation = SignatureLocationType.AllPages };
 
                 if (rbSigFirstLastPages.IsChecked.HasValue && rbSigFirstLastPages.IsChecked.Value)
-                    return new SignatureLocationDescription { SignatureOnPagesLocation = SignatureLocationType.InFirstAndLastPages };
+                    return new SignatureLocationDescription { SignatureOnPagesLocation = SignatureLocationType.FirstAndLastPages };
             }
 
-            return new SignatureLocationDescription { SignatureOnPagesLocation = SignatureLocationType.InAllDocPages };
+            return new SignatureLocationDescription { SignatureOnPagesLocation = SignatureLocationType.AllPages };
         }
 
         /// <summary>
@@ -1148,13 +1147,13 @@ namespace NotaryArchiveUI.View.NotaryServices
 
             if (string.IsNullOrWhiteSpace(tbSigInPages.Text) || !(BL.Helpers.ValidatePagesText(tbSigInPages.Text.Trim(' '), _pdfViewerData.TotalPages, ref pagesList)))
             {
-                Common.UI.CustomMessageBox.Show("הודעה", "יש להזין את מספרי הדפים עליהם ברצונך להדביק את החותם", false);
+                CustomMessageBox.Show("הודעה", "יש להזין את מספרי הדפים עליהם ברצונך להדביק את החותם", false);
                 radio.IsChecked = false;
                 tbSigInPages.IsEnabled = true;
                 return;
             }
 
-            _pdfViewerData.PdfViewer.SetSignaturesVisibilityOnPages(new SignatureLocationDescription { SignatureOnPagesLocation = SignatureLocationType.InPages, SelectedPagesText = tbSigInPages.Text.Trim(' ') }, true);
+            _pdfViewerData.PdfViewer.SetSignaturesVisibilityOnPages(new SignatureLocationDescription { SignatureOnPagesLocation = SignatureLocationType.SelectedPages, SelectedPagesText = tbSigInPages.Text.Trim(' ') }, true);
             // Setting IsChecked to true raises Checked, and its handler re-enables the page box,
             // so locking the box must come after.
             radio.IsChecked = true;
@@ -1173,13 +1172,13 @@ namespace NotaryArchiveUI.View.NotaryServices
 
             if (string.IsNullOrWhiteSpace(tbStampInPages.Text) || !(BL.Helpers.ValidatePagesText(tbStampInPages.Text.Trim(' '), _pdfViewerData.TotalPages, ref pagesList)))
             {
-                Common.UI.CustomMessageBox.Show("הודעה", "יש להזין את מספרי הדפים עליהם ברצונך להדביק את החותמת", false);
+                CustomMessageBox.Show("הודעה", "יש להזין את מספרי הדפים עליהם ברצונך להדביק את החותמת", false);
                 radio.IsChecked = false;
                 tbStampInPages.IsEnabled = true;
                 return;
             }
 
-            _pdfViewerData.PdfViewer.SetStampsVisibilityOnPages(new SignatureLocationDescription { SignatureOnPagesLocation = SignatureLocationType.InPages, SelectedPagesText = tbStampInPages.Text.Trim(' ') }, true);
+            _pdfViewerData.PdfViewer.SetStampsVisibilityOnPages(new SignatureLocationDescription { SignatureOnPagesLocation = SignatureLocationType.SelectedPages, SelectedPagesText = tbStampInPages.Text.Trim(' ') }, true);
             radio.IsChecked = true;
             tbStampInPages.IsEnabled = false;
         }

@@ -68,8 +68,8 @@ namespace NotaryArchiveUI.View.NotaryServices
             if (rebind)
             {
                 _entries = getNotaryEntries(notarySearchModel);
-                if (notarySearchModel.NotaryDataType.HasFlag(NotaryDataType.Notary) ||
-                    notarySearchModel.NotaryDataType.HasFlag(NotaryDataType.Handled))
+                if (notarySearchModel.NotaryDataType.HasFlag(NotaryDataType.NotaryBook) ||
+                    notarySearchModel.NotaryDataType.HasFlag(NotaryDataType.NotaryBookPrinted))
                 {
                     // Suppression is requested only when the call comes from the main window and
                     // the selected index is above 0. Index 0 or no selection leaves the flag
@@ -99,13 +99,13 @@ namespace NotaryArchiveUI.View.NotaryServices
 
             // This uses the same flag test as the rebind branch. Notary or Handled picks the
             // notary grid and anything else picks the will grid, so the tests must stay in step.
-            var gridIndex = notarySearchModel.NotaryDataType.HasFlag(NotaryDataType.Notary) ||
-                            notarySearchModel.NotaryDataType.HasFlag(NotaryDataType.Handled)
+            var gridIndex = notarySearchModel.NotaryDataType.HasFlag(NotaryDataType.NotaryBook) ||
+                            notarySearchModel.NotaryDataType.HasFlag(NotaryDataType.NotaryBookPrinted)
                 ? dgNotaryBook.SelectedIndex
                 : dgWillNotebook.SelectedIndex;
                
-            var dataGrid = notarySearchModel.NotaryDataType.HasFlag(NotaryDataType.Notary) ||
-                         notarySearchModel.NotaryDataType.HasFlag(NotaryDataType.Handled)
+            var dataGrid = notarySearchModel.NotaryDataType.HasFlag(NotaryDataType.NotaryBook) ||
+                         notarySearchModel.NotaryDataType.HasFlag(NotaryDataType.NotaryBookPrinted)
                 ? dgNotaryBook
                 : dgWillNotebook;
 
@@ -124,8 +124,8 @@ namespace NotaryArchiveUI.View.NotaryServices
             {
                 // Only Approved and Handled records are listed. Records with any other status
                 // never reach either grid.
-                return source.Where(x => (x.Status == NotaryRecordStatus.Approved) ||
-                                         (x.Status == NotaryRecordStatus.Handled))
+                return source.Where(x => (x.Status == NotaryRecordStatus.Signed) ||
+                                         (x.Status == NotaryRecordStatus.Cancelled))
                     .ToList()
                     .ToObservableCollection();
             }
@@ -233,7 +233,7 @@ namespace NotaryArchiveUI.View.NotaryServices
 
             // The first visit creates a default model covering both the Notary and Handled flags.
             // Later visits reuse the cached search.
-            Cache.NotarySearchModel ??= new NotarySearchModel(NotaryDataType.Notary | NotaryDataType.Handled);
+            Cache.NotarySearchModel ??= new NotarySearchModel(NotaryDataType.NotaryBook | NotaryDataType.NotaryBookPrinted);
             _disableGridSelectedChanged = true;
             try
             {
@@ -248,7 +248,7 @@ namespace NotaryArchiveUI.View.NotaryServices
         private void btnTabWillNotebook_OnClick(object sender, RoutedEventArgs e)
         {
             _log.Debug("User clicked on Will events tab");
-            Cache.WillSearchModel ??= new NotarySearchModel(NotaryDataType.Digital | NotaryDataType.DigitalHandled);
+            Cache.WillSearchModel ??= new NotarySearchModel(NotaryDataType.Will | NotaryDataType.WillPrinted);
 
             // Selection-change suppression is skipped on the first press of the will tab and
             // applied on every later press.
@@ -463,7 +463,7 @@ namespace NotaryArchiveUI.View.NotaryServices
                     // A default model is built when none is cached. Without a rebind, only its
                     // type flags matter, to pick the grid whose selection is restored.
                     var model = Cache.NotarySearchModel == null
-                        ? new NotarySearchModel(NotaryDataType.Notary | NotaryDataType.Handled)
+                        ? new NotarySearchModel(NotaryDataType.NotaryBook | NotaryDataType.NotaryBookPrinted)
                         : Cache.NotarySearchModel;
                     updateUIGrid(model, false, false);
                 }
@@ -478,7 +478,7 @@ namespace NotaryArchiveUI.View.NotaryServices
                 else
                 {
                     var model = Cache.WillSearchModel == null
-                        ? new NotarySearchModel(NotaryDataType.Digital | NotaryDataType.DigitalHandled)
+                        ? new NotarySearchModel(NotaryDataType.Will | NotaryDataType.WillPrinted)
                         : Cache.WillSearchModel;
                     updateUIGrid(model, false, false);
                 }
@@ -504,13 +504,13 @@ namespace NotaryArchiveUI.View.NotaryServices
     {
         public Object Convert(Object value, System.Type targetType, Object parameter, System.Globalization.CultureInfo culture)
         {
-            // Unboxing throws for null or for any type other than RecordType.
-            var recordType = (RecordType)value;
+            // Unboxing throws for null or for any type other than NotaryDataType.
+            var recordType = (NotaryDataType)value;
 
-            // Only Printed and HandlePrinted map to the printed label. Every other RecordType
+            // Only NotaryBookPrinted and WillPrinted map to the printed label. Every other NotaryDataType
             // value is shown as digital.
-            return recordType == RecordType.Printed ||
-                   recordType == RecordType.HandlePrinted
+            return recordType == NotaryDataType.NotaryBookPrinted ||
+                   recordType == NotaryDataType.WillPrinted
                 ? "מודפס"
                 : "דיגיטלי";
         }

@@ -50,7 +50,7 @@ namespace NotaryArchiveUI.View.NotaryServices
                 // the next. It is created lazily on first use.
                 if (Common.Models.Cache.NotarySearchModel == null)
                 {
-                    Common.Models.Cache.NotarySearchModel = new Common.Models.NotarySearchModel(NotaryDataType.notaryEncodeHebrew);
+                    Common.Models.Cache.NotarySearchModel = new Common.Models.NotarySearchModel(NotaryDataType.NotaryBook | NotaryDataType.NotaryBookPrinted);
                 }
 
                 _activeSearchModel = Common.Models.Cache.NotarySearchModel;
@@ -59,15 +59,15 @@ namespace NotaryArchiveUI.View.NotaryServices
             {
                 if (Common.Models.Cache.WillSearchModel == null)
                 {
-                    Common.Models.Cache.WillSearchModel = new Common.Models.NotarySearchModel(NotaryDataType.willEncodeHebrew);
+                    Common.Models.Cache.WillSearchModel = new Common.Models.NotarySearchModel(NotaryDataType.Will | NotaryDataType.WillPrinted);
                 }
 
                 _activeSearchModel = Common.Models.Cache.WillSearchModel;
             }
 
             // Will searches do not filter by template type.
-            if (_activeSearchModel.NotaryDataType.HasFlag(NotaryDataType.willDecodeHebrew) ||
-                _activeSearchModel.NotaryDataType.HasFlag(NotaryDataType.willDecodeEnglish))
+            if (_activeSearchModel.NotaryDataType.HasFlag(NotaryDataType.Will) ||
+                _activeSearchModel.NotaryDataType.HasFlag(NotaryDataType.WillPrinted))
 
             {
                 cbPatternType.IsEnabled = false;
@@ -89,16 +89,16 @@ namespace NotaryArchiveUI.View.NotaryServices
         {
             // Both decode flags of one register mean all languages. A Hebrew flag alone selects 1,
             // and any other combination falls through to 2.
-            if ((notaryDataType.HasFlag(NotaryDataType.notaryDecodeHebrew) && notaryDataType.HasFlag(NotaryDataType.notaryDecodeEnglish)) 
+            if ((notaryDataType.HasFlag(NotaryDataType.NotaryBook) && notaryDataType.HasFlag(NotaryDataType.NotaryBookPrinted)) 
                 ||
-                (notaryDataType.HasFlag(NotaryDataType.willDecodeHebrew) && notaryDataType.HasFlag(NotaryDataType.willDecodeEnglish))
+                (notaryDataType.HasFlag(NotaryDataType.Will) && notaryDataType.HasFlag(NotaryDataType.WillPrinted))
                 )
             {
                 cbEventType.SelectedIndex = 0;
                 return;
             }
 
-            if (notaryDataType.HasFlag(NotaryDataType.notaryDecodeHebrew) || notaryDataType.HasFlag(NotaryDataType.willDecodeHebrew))
+            if (notaryDataType.HasFlag(NotaryDataType.NotaryBook) || notaryDataType.HasFlag(NotaryDataType.Will))
             {
                 cbEventType.SelectedIndex = 1;
                 return;
@@ -165,25 +165,25 @@ namespace NotaryArchiveUI.View.NotaryServices
 
         private void setDataFromElementToSearchModel()
         {
-            if (_activeSearchModel.NotaryDataType.HasFlag(NotaryDataType.notaryDecodeHebrew) ||
-                _activeSearchModel.NotaryDataType.HasFlag(NotaryDataType.notaryDecodeEnglish))
+            if (_activeSearchModel.NotaryDataType.HasFlag(NotaryDataType.NotaryBook) ||
+                _activeSearchModel.NotaryDataType.HasFlag(NotaryDataType.NotaryBookPrinted))
             {
                 // Selecting a language builds a new model rather than updating the cached one.
                 // Position 0 maps to the encode type, 1 to Hebrew decode and 2 to English decode.
                 if (cbEventType.SelectedIndex == 0)
                 {
                     Common.Models.Cache.NotarySearchModel =
-                        new Common.Models.NotarySearchModel(NotaryDataType.notaryEncodeHebrew);
+                        new Common.Models.NotarySearchModel(NotaryDataType.NotaryBook | NotaryDataType.NotaryBookPrinted);
                 }
                 else if (cbEventType.SelectedIndex == 1)
                 {
                     Common.Models.Cache.NotarySearchModel =
-                        new Common.Models.NotarySearchModel(NotaryDataType.notaryDecodeHebrew);
+                        new Common.Models.NotarySearchModel(NotaryDataType.NotaryBook);
                 }
                 else
                 {
                     Common.Models.Cache.NotarySearchModel =
-                        new Common.Models.NotarySearchModel(NotaryDataType.notaryDecodeEnglish);
+                        new Common.Models.NotarySearchModel(NotaryDataType.NotaryBookPrinted);
                 }
 
                 // The selected position must be a key of _itemsMapper. If nothing is selected,
@@ -198,17 +198,17 @@ namespace NotaryArchiveUI.View.NotaryServices
                 if (cbEventType.SelectedIndex == 0)
                 {
                     Common.Models.Cache.WillSearchModel =
-                        new Common.Models.NotarySearchModel(NotaryDataType.willEncodeHebrew);
+                        new Common.Models.NotarySearchModel(NotaryDataType.Will | NotaryDataType.WillPrinted);
                 }
                 else if (cbEventType.SelectedIndex == 1)
                 {
                     Common.Models.Cache.WillSearchModel =
-                        new Common.Models.NotarySearchModel(NotaryDataType.willDecodeHebrew);
+                        new Common.Models.NotarySearchModel(NotaryDataType.Will);
                 }
                 else
                 {
                     Common.Models.Cache.WillSearchModel =
-                        new Common.Models.NotarySearchModel(NotaryDataType.willDecodeEnglish);
+                        new Common.Models.NotarySearchModel(NotaryDataType.WillPrinted);
                 }
 
                 Common.Models.Cache.WillSearchModel.TemplateType = _itemsMapper[cbPatternType.SelectedIndex];
@@ -237,17 +237,17 @@ namespace NotaryArchiveUI.View.NotaryServices
             // The cached model is replaced at once, so the cleared criteria persist even if the
             // user then presses Cancel.
             IsCancelled = false;
-            if (_activeSearchModel.NotaryDataType.HasFlag(NotaryDataType.notaryDecodeHebrew) ||
-                _activeSearchModel.NotaryDataType.HasFlag(NotaryDataType.notaryDecodeEnglish))
+            if (_activeSearchModel.NotaryDataType.HasFlag(NotaryDataType.NotaryBook) ||
+                _activeSearchModel.NotaryDataType.HasFlag(NotaryDataType.NotaryBookPrinted))
             {
                 Common.Models.Cache.NotarySearchModel =
-                    new Common.Models.NotarySearchModel(NotaryDataType.notaryEncodeHebrew);
+                    new Common.Models.NotarySearchModel(NotaryDataType.NotaryBook | NotaryDataType.NotaryBookPrinted);
                 _activeSearchModel = Common.Models.Cache.NotarySearchModel;
             }
             else
             {
                 Common.Models.Cache.WillSearchModel =
-                    new Common.Models.NotarySearchModel(NotaryDataType.willEncodeHebrew);
+                    new Common.Models.NotarySearchModel(NotaryDataType.Will | NotaryDataType.WillPrinted);
                 _activeSearchModel = Common.Models.Cache.WillSearchModel;
             }
 

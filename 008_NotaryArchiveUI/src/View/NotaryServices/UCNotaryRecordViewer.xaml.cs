@@ -11,7 +11,6 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
-using Pdf.Interfaces;
 
 namespace NotaryArchiveUI.View.NotaryServices
 {
@@ -64,9 +63,9 @@ namespace NotaryArchiveUI.View.NotaryServices
             tbEventTitle.Text = _notaryRecord.EventType.GetDescription() ?? "";
             // The cancel button is offered only while the record is issued and pending withdrawal;
             // Hidden keeps its layout space.
-            btnCancelRecord.Visibility = _notaryRecord.Status == NotaryRecordStatus.IssuedPendingWithdrawal ? Visibility.Visible : Visibility.Hidden;
+            btnCancelRecord.Visibility = _notaryRecord.Status == NotaryRecordStatus.Signed ? Visibility.Visible : Visibility.Hidden;
 
-            if (_notaryRecord.RecordType == NotaryDataType.AccountingRecord)
+            if (_notaryRecord.RecordType == NotaryDataType.NotaryBook)
             {
                 // Accounting records show the fee; every other record type is laid out as a will,
                 // with its will number.
@@ -88,7 +87,7 @@ namespace NotaryArchiveUI.View.NotaryServices
             // is used, and its bytes are read right away.
             if (_notaryRecord.FileData == null)
             {
-                var path = _filesPathMapper.GetNotaryDirecrotyPath(_notaryRecord.Id, FileMapperType.Issued);
+                var path = _filesPathMapper.GetNotaryDirecrotyPath(_notaryRecord.Id, FileMapperType.Base);
                 var filesInDirectory = _fileSystem.Directory.GetFiles(path);
                 if (filesInDirectory.Any())
                 {
@@ -147,7 +146,7 @@ namespace NotaryArchiveUI.View.NotaryServices
             // second.
             foreach (var doc in _notaryRecord.AdditinalNotoryDocuments)
             {
-                if (doc.Type == AdditionalDocumentType.ConfirmationAttachments)
+                if (doc.Type == AdditionalDocumentType.Attachments)
                 {
                     _attachmentItemsView.Add(new AttachmentItemsViewModel { Title = doc.Title, FileData = doc.FileData });
                 }

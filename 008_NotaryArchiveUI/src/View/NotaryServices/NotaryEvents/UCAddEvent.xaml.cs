@@ -6,7 +6,6 @@ using System.Windows.Controls;
 using System.Windows.Media.Imaging;
 using BL;
 using Common.Enums;
-using Common.EventUiAutomationPeer;
 using Common.Interfaces;
 using Common.Models;
 using Common.Models.PDFFields;
@@ -416,23 +415,23 @@ namespace NotaryArchiveUI.View.NotaryServices.NotaryEvents
             // page list, and it locks the box to match.
             switch (Cache.CurrentProfile.StampImage.PageSigningType)
             {
-                case SignatureLocationType.allPages:
+                case SignatureLocationType.AllPages:
                     rbStampInAllPages.IsChecked = true;
                     tbStampInPages.Text = "";
                     break;
-                case SignatureLocationType.firstLastPage:
+                case SignatureLocationType.FirstAndLastPages:
                     rbStampFirstLastPages.IsChecked = true;
                     tbStampInPages.Text = "";
                     break;
-                case SignatureLocationType.firstPage:
+                case SignatureLocationType.FirstPage:
                     rbStampFirstPage.IsChecked = true;
                     tbStampInPages.Text = "";
                     break;
-                case SignatureLocationType.lastPage:
+                case SignatureLocationType.LastPage:
                     rbStampLastPage.IsChecked = true;
                     tbStampInPages.Text = "";
                     break;
-                case SignatureLocationType.otherPages:
+                case SignatureLocationType.SelectedPages:
                     rbStampInPages.IsChecked = true;
                     tbStampInPages.Text = Cache.CurrentProfile.StampImage.PageNumbers;
                     // Kept after IsChecked for the same reason: the Checked handler re-enables
@@ -443,23 +442,23 @@ namespace NotaryArchiveUI.View.NotaryServices.NotaryEvents
 
             switch (Cache.CurrentProfile.SignatureImage.PageSigningType)
             {
-                case SignatureLocationType.allPages:
+                case SignatureLocationType.AllPages:
                     rbSigInAllPages.IsChecked = true;
                     tbSigInPages.Text = "";
                     break;
-                case SignatureLocationType.firstLastPage:
+                case SignatureLocationType.FirstAndLastPages:
                     rbSigFirstLastPages.IsChecked = true;
                     tbSigInPages.Text = "";
                     break;
-                case SignatureLocationType.firstPage:
+                case SignatureLocationType.FirstPage:
                     rbSigFirstPage.IsChecked = true;
                     tbSigInPages.Text = "";
                     break;
-                case SignatureLocationType.lastPage:
+                case SignatureLocationType.LastPage:
                     rbSigLastPage.IsChecked = true;
                     tbSigInPages.Text = "";
                     break;
-                case SignatureLocationType.otherPages:
+                case SignatureLocationType.SelectedPages:
                     rbSigInPages.IsChecked = true;
                     tbSigInPages.Text = Cache.CurrentProfile.SignatureImage.PageNumbers;
                     // Kept after IsChecked for the same reason: docSignRadioButton_Checked
@@ -475,16 +474,16 @@ namespace NotaryArchiveUI.View.NotaryServices.NotaryEvents
             // it falls back to all pages with an empty list. The otherPages text is returned
             // untrimmed.
             if (rbStampFirstPage.IsChecked == true)
-                return (SignatureLocationType.firstPage, "");
+                return (SignatureLocationType.FirstPage, "");
             if (rbStampLastPage.IsChecked == true)
-                return (SignatureLocationType.lastPage, "");
+                return (SignatureLocationType.LastPage, "");
             if (rbStampInPages.IsChecked == true)
-                return (SignatureLocationType.otherPages, tbStampInPages.Text);
+                return (SignatureLocationType.SelectedPages, tbStampInPages.Text);
             if (rbStampInAllPages.IsChecked == true)
-                return (SignatureLocationType.allPages, "");
+                return (SignatureLocationType.AllPages, "");
             if (rbStampFirstLastPages.IsChecked == true)
-                return (SignatureLocationType.firstLastPage, "");
-            return (SignatureLocationType.allPages, "");
+                return (SignatureLocationType.FirstAndLastPages, "");
+            return (SignatureLocationType.AllPages, "");
         }
 
         private void hideStampPagination()
@@ -562,22 +561,22 @@ namespace NotaryArchiveUI.View.NotaryServices.NotaryEvents
             if (radioButton == rbStampInAllPages)
                 _pdfViewerData.PdfViewer.SetStampsVisibilityOnPages(new SignatureLocationDescription
                 {
-                    SignatureOnPagesLocation = SignatureLocationType.allPages
+                    SignatureOnPagesLocation = SignatureLocationType.AllPages
                 }, true);
             else if (radioButton == rbStampFirstLastPages)
                 _pdfViewerData.PdfViewer.SetStampsVisibilityOnPages(new SignatureLocationDescription
                 {
-                    SignatureOnPagesLocation = SignatureLocationType.firstLastPage
+                    SignatureOnPagesLocation = SignatureLocationType.FirstAndLastPages
                 }, true);
             else if (radioButton == rbStampFirstPage)
                 _pdfViewerData.PdfViewer.SetStampsVisibilityOnPages(new SignatureLocationDescription
                 {
-                    SignatureOnPagesLocation = SignatureLocationType.firstPage
+                    SignatureOnPagesLocation = SignatureLocationType.FirstPage
                 }, true);
             else if (radioButton == rbStampLastPage)
                 _pdfViewerData.PdfViewer.SetStampsVisibilityOnPages(new SignatureLocationDescription
                 {
-                    SignatureOnPagesLocation = SignatureLocationType.lastPage
+                    SignatureOnPagesLocation = SignatureLocationType.LastPage
                 }, true);
         }
 
@@ -592,22 +591,22 @@ namespace NotaryArchiveUI.View.NotaryServices.NotaryEvents
             if (radioButton == rbSigInAllPages)
                 _pdfViewerData.PdfViewer.SetSignaturesVisibilityOnPages(new SignatureLocationDescription
                 {
-                    SignatureOnPagesLocation = SignatureLocationType.allPages
+                    SignatureOnPagesLocation = SignatureLocationType.AllPages
                 }, true);
             else if (radioButton == rbSigFirstLastPages)
                 _pdfViewerData.PdfViewer.SetSignaturesVisibilityOnPages(new SignatureLocationDescription
                 {
-                    SignatureOnPagesLocation = SignatureLocationType.firstLastPage
+                    SignatureOnPagesLocation = SignatureLocationType.FirstAndLastPages
                 }, true);
             else if (radioButton == rbSigFirstPage)
                 _pdfViewerData.PdfViewer.SetSignaturesVisibilityOnPages(new SignatureLocationDescription
                 {
-                    SignatureOnPagesLocation = SignatureLocationType.firstPage
+                    SignatureOnPagesLocation = SignatureLocationType.FirstPage
                 }, true);
             else if (radioButton == rbSigLastPage)
                 _pdfViewerData.PdfViewer.SetSignaturesVisibilityOnPages(new SignatureLocationDescription
                 {
-                    SignatureOnPagesLocation = SignatureLocationType.lastPage
+                    SignatureOnPagesLocation = SignatureLocationType.LastPage
                 }, true);
         }
 
@@ -622,7 +621,7 @@ namespace NotaryArchiveUI.View.NotaryServices.NotaryEvents
                 // the box editable. Only spaces are trimmed, so tabs or newlines reach
                 // ValidatePagesText as typed.
                 if (string.IsNullOrWhiteSpace(tbStampInPages.Text) ||
-                    !Helpers.ValidatePagesText(tbStampInPages.Text.Trim(' '), _pdfViewerData.TotalPages, out pagesNumArr))
+                    !BL.Helpers.ValidatePagesText(tbStampInPages.Text.Trim(' '), _pdfViewerData.TotalPages, ref pagesNumArr))
                 {
                     CustomMessageBox.Show("הודעה", "יש להזין את מספרי הדפים עליהם ברצונך להדביק את החותמת", false, null);
                     rb.IsChecked = false;
@@ -631,7 +630,7 @@ namespace NotaryArchiveUI.View.NotaryServices.NotaryEvents
                 }
                 _pdfViewerData.PdfViewer.SetStampsVisibilityOnPages(new SignatureLocationDescription
                 {
-                    SignatureOnPagesLocation = SignatureLocationType.otherPages,
+                    SignatureOnPagesLocation = SignatureLocationType.SelectedPages,
                     SelectedPagesText = tbStampInPages.Text.Trim(' ')
                 }, true);
                 rb.IsChecked = true;
@@ -648,7 +647,7 @@ namespace NotaryArchiveUI.View.NotaryServices.NotaryEvents
                 // Same flow as the stamp handler, applied to the signature pages.
                 List<int> pagesNumArr = new List<int>();
                 if (string.IsNullOrWhiteSpace(tbSigInPages.Text) ||
-                    !Helpers.ValidatePagesText(tbSigInPages.Text.Trim(' '), _pdfViewerData.TotalPages, out pagesNumArr))
+                    !BL.Helpers.ValidatePagesText(tbSigInPages.Text.Trim(' '), _pdfViewerData.TotalPages, ref pagesNumArr))
                 {
                     CustomMessageBox.Show("הודעה", "יש להזין את מספרי הדפים עליהם ברצונך להדביק את החותם", false, null);
                     rb.IsChecked = false;
@@ -657,7 +656,7 @@ namespace NotaryArchiveUI.View.NotaryServices.NotaryEvents
                 }
                 _pdfViewerData.PdfViewer.SetSignaturesVisibilityOnPages(new SignatureLocationDescription
                 {
-                    SignatureOnPagesLocation = SignatureLocationType.otherPages,
+                    SignatureOnPagesLocation = SignatureLocationType.SelectedPages,
                     SelectedPagesText = tbSigInPages.Text.Trim(' ')
                 }, true);
                 rb.IsChecked = true;

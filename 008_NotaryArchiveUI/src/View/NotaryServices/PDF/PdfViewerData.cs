@@ -1,6 +1,4 @@
 using Common.Models;
-using Pdf.Controls.SignatureField;
-using Pdf.Managers;
 
 namespace NotaryArchiveUI.View.NotaryServices.PDF
 {

@@ -43,6 +43,11 @@ namespace NotaryArchiveUI.View.NotaryServices.PDF
 
         private PDFFields _fields;
 
+        /// <summary>
+        /// False stops moving the stamp and signature images (set before their positions are read for signing).
+        /// </summary>
+        public bool CanDrag { get; set; } = true;
+
         private UserSettingsVM userSettings = Helper.GetUserControl<UserSettingsVM>();
         private AddEventVM addEventVM = Helper.GetUserControl<AddEventVM>();
 
@@ -170,7 +175,7 @@ namespace NotaryArchiveUI.View.NotaryServices.PDF
                         if ((includeUnderscore &&
                                      int.TryParse(currentRadioGroupFieldName.Substring(currentRadioGroupFieldName.IndexOf("id") + "id".Length), out int idRadio) ||
                                      int.TryParse(currentRadioGroupFieldName.Substring(currentRadioGroupFieldName.IndexOf("id_") + "id_".Length), out idRadio))
-                                    && addEventVM.CustomersP[idRadio - 1].IdType == CustomerIdType.Id)
+                                    && addEventVM.CustomersP[idRadio - 1].IdType == CustomerIdType.ID)
                         {
                             radioGroupField.SelectedRadioName = currentRadioGroupFieldName;
                             return;
@@ -738,7 +743,7 @@ namespace NotaryArchiveUI.View.NotaryServices.PDF
 
             switch (signLocation.SignatureOnPagesLocation)
             {
-                case SignatureLocationType.All:
+                case SignatureLocationType.AllPages:
                     for (var i = 1; i <= _pdfViewerData.TotalPages; i++)
                     {
                         var image = getStampOrSigImageElement(i, "sigImage");
@@ -748,7 +753,7 @@ namespace NotaryArchiveUI.View.NotaryServices.PDF
                         }
                     }
                     break;
-                case SignatureLocationType.FirstPageAndLast:
+                case SignatureLocationType.FirstAndLastPages:
                     var firstImage = getStampOrSigImageElement(1, "sigImage");
                     if (firstImage != null)
                     {
@@ -783,8 +788,8 @@ namespace NotaryArchiveUI.View.NotaryServices.PDF
                     var selectedPages = new List<int>();
                     // Pages are only shown when the text is non-blank and passes
                     // Helpers.ValidatePagesText against the page count.
-                    if (!string.IsNullOrWhiteSpace(signLocation.SelectedPagesText) && Helpers.ValidatePagesText(
-                            signLocation.SelectedPagesText.Trim(' '), _pdfViewerData.TotalPages, out selectedPages))
+                    if (!string.IsNullOrWhiteSpace(signLocation.SelectedPagesText) && BL.Helpers.ValidatePagesText(
+                            signLocation.SelectedPagesText.Trim(' '), _pdfViewerData.TotalPages, ref selectedPages))
                     {
                         for (var i = 1; i <= _pdfViewerData.TotalPages; i++)
                         {
@@ -811,7 +816,7 @@ namespace NotaryArchiveUI.View.NotaryServices.PDF
 
             switch (signLocation.SignatureOnPagesLocation)
             {
-                case SignatureLocationType.All:
+                case SignatureLocationType.AllPages:
                     for (var i = 1; i <= _pdfViewerData.TotalPages; i++)
                     {
                         var image = getStampOrSigImageElement(i, "previewPicture");
@@ -821,7 +826,7 @@ namespace NotaryArchiveUI.View.NotaryServices.PDF
                         }
                     }
                     break;
-                case SignatureLocationType.FirstPageAndLast:
+                case SignatureLocationType.FirstAndLastPages:
                     var firstImage = getStampOrSigImageElement(1, "previewPicture");
                     if (firstImage != null)
                     {
@@ -852,8 +857,8 @@ namespace NotaryArchiveUI.View.NotaryServices.PDF
                     break;
                 case SignatureLocationType.SelectedPages:
                     var selectedPages = new List<int>();
-                    if (!string.IsNullOrWhiteSpace(signLocation.SelectedPagesText) && Helpers.ValidatePagesText(
-                            signLocation.SelectedPagesText.Trim(' '), _pdfViewerData.TotalPages, out selectedPages))
+                    if (!string.IsNullOrWhiteSpace(signLocation.SelectedPagesText) && BL.Helpers.ValidatePagesText(
+                            signLocation.SelectedPagesText.Trim(' '), _pdfViewerData.TotalPages, ref selectedPages))
                     {
                         for (var i = 1; i <= _pdfViewerData.TotalPages; i++)
                         {
@@ -1196,7 +1201,7 @@ namespace NotaryArchiveUI.View.NotaryServices.PDF
         {
             try
             {
-                if (_isDragInProgress && _selectedElement != null)
+                if (_isDragInProgress && _selectedElement != null && CanDrag)
                 {
                     var tmpImg = findLogoElement(e);
                     if (tmpImg == null)

@@ -52,7 +52,7 @@ namespace NotaryArchiveUI.View.NotaryServices.PDFViewr
                 // its page images.
                 Cache.PdfDocument = fileData.Bytes;
                 viewer.BuildPdfDocumentImages();
-                viewer.LoadPdfFields(true, false, source: SearchTemplateSource.Image);
+                viewer.LoadPdfFields(true, false, tempSource: SearchTemplateSource.Image);
                 framePdfviewer.Visibility = Visibility.Visible;
                 framePdfviewer.Navigate(viewer);
             }

@@ -73,11 +73,11 @@ namespace NotaryArchiveUI.View.NotaryServices.Settings
             addProfileVM.PageSigningTypeP = (int)selectedProfile.StampImage.PageSigningType;
             addProfileVM.LeftP = selectedProfile.StampImage.Left;
             // insert the page signing options
-            addProfileVM.IsFirstPageSelectedP = selectedProfile.StampImage.PageSigningType == Common.Enums.SignatureLocationType.First;
-            addProfileVM.IsSelectedPagesP = selectedProfile.StampImage.PageSigningType == Common.Enums.SignatureLocationType.SpecificPages;
-            addProfileVM.IsLastPageSelectedP = selectedProfile.StampImage.PageSigningType == Common.Enums.SignatureLocationType.Last;
-            addProfileVM.IsFirstAndLastPageSelectedP = selectedProfile.StampImage.PageSigningType == Common.Enums.SignatureLocationType.FirstAndLast;
-            addProfileVM.IsAllPagesSelectedP =  selectedProfile.StampImage.PageSigningType == Common.Enums.SignatureLocationType.All;
+            addProfileVM.IsFirstPageSelectedP = selectedProfile.StampImage.PageSigningType == Common.Enums.SignatureLocationType.FirstPage;
+            addProfileVM.IsSelectedPagesP = selectedProfile.StampImage.PageSigningType == Common.Enums.SignatureLocationType.SelectedPages;
+            addProfileVM.IsLastPageSelectedP = selectedProfile.StampImage.PageSigningType == Common.Enums.SignatureLocationType.LastPage;
+            addProfileVM.IsFirstAndLastPageSelectedP = selectedProfile.StampImage.PageSigningType == Common.Enums.SignatureLocationType.FirstAndLastPages;
+            addProfileVM.IsAllPagesSelectedP =  selectedProfile.StampImage.PageSigningType == Common.Enums.SignatureLocationType.AllPages;
 
             _bl.Settings.ReadUserSettingsDB();
 

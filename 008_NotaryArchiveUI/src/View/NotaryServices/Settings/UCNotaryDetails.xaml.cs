@@ -4,8 +4,6 @@ using System.Windows.Controls;
 using Common.Interfaces;
 using Common.Models;
 using NotaryArchiveUI.Extensions;
-using NotaryArchiveUI.View.NotaryServices.Settings.SignaturesAndStamps;
-using NotaryArchiveUI.View.NotaryServices.UIElements.Maneger;
 using NotaryArchiveUI.ViewModel;
 using Logs;
 

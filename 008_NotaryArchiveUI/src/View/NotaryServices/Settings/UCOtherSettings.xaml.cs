@@ -1,9 +1,7 @@
 using System;
 using System.Windows;
 using System.Windows.Controls;
-using Common.File;
 using Common.Interfaces;
-using NotaryArchiveUI.Model;
 
 namespace NotaryArchiveUI.View.NotaryServices.Settings
 {

@@ -10,9 +10,7 @@ using Common.Enums;
 using Common.Interfaces;
 using Common.Models;
 using NotaryArchiveUI.UIExtensions;
-using NotaryArchiveUI.View.NotaryServices.Settings.SignaturesAndStamps;
 using NotaryArchiveUI.View.NotaryServices.Templates;
-using NotaryArchiveUI.View.NotaryServices.UIElements.Maneger;
 using NotaryArchiveUI.ViewModel;
 using Logs;
 

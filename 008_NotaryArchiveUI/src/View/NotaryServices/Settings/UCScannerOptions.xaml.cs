@@ -2,7 +2,7 @@ using Common.Interfaces;
 using System;
 using System.Windows;
 using System.Windows.Controls;
-using static Common.Enums;
+using Common.Enums;
 
 namespace NotaryArchiveUI.View.NotaryServices.Settings
 {
@@ -27,7 +27,7 @@ namespace NotaryArchiveUI.View.NotaryServices.Settings
                 settings = bl.Settings.ReadUserSettingsDB();
                 // Auto and Twain both show as TWAIN, so only a saved Wia setting selects the WIA
                 // button. After OK, an Auto setting is saved as Twain.
-                if (settings.ScannerType == ScanDriverType.Auto
+                if (settings.ScannerType == ScanDriverType.Twain
                     || settings.ScannerType == ScanDriverType.Twain)
                 {
                     rbTwain.IsChecked = true;
@@ -56,7 +56,7 @@ namespace NotaryArchiveUI.View.NotaryServices.Settings
                 }
                 else
                 {
-                    updateScannerSettings(ScanDriverType.Wia);
+                    updateScannerSettings(ScanDriverType.WIA);
                 }
 
                 CustomMessageBox.Show("סוג סורק", "סוג סורק נבחר בהצלחה", false, null);
@@ -90,7 +90,7 @@ namespace NotaryArchiveUI.View.NotaryServices.Settings
             // window handle.
             e.Handled = true;
             RadioButton radioButton = sender as RadioButton;
-            if (_scannerFactory.GetScannerByType(ScanDriverType.Wia).SelectScanner(new IntPtr()))
+            if (_scannerFactory.GetScannerByType(ScanDriverType.WIA).SelectScanner(new IntPtr()))
             {
                 radioButton.IsChecked = true;
             }

@@ -1,4 +1,3 @@
-using Common.Helpers;
 using Common.Interfaces;
 using Common.Models;
 using NotaryArchiveUI.ViewModel;
@@ -7,7 +6,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
-using static Common.Enums;
+using Common.Enums;
 
 namespace NotaryArchiveUI.View.NotaryServices.Settings
 {
@@ -200,21 +199,21 @@ namespace NotaryArchiveUI.View.NotaryServices.Settings
             NotarySealSecondaryLanguages secondaryLanguage = GetSelectedNotarySealSecondaryLanguages();
             NotarySealMandatoryLanguages mandatoryLanguage = GetSelectedManadatoryLanguage();
 
-            if (mandatoryLanguage == NotarySealMandatoryLanguages.Arabic_Hebrew)
+            if (mandatoryLanguage == NotarySealMandatoryLanguages.HebAndArab)
             {
-                if (secondaryLanguage == NotarySealSecondaryLanguages.French ||
-                    secondaryLanguage == NotarySealSecondaryLanguages.English ||
-                    secondaryLanguage == NotarySealSecondaryLanguages.Arabic)
+                if (secondaryLanguage == NotarySealSecondaryLanguages.Fra ||
+                    secondaryLanguage == NotarySealSecondaryLanguages.Eng ||
+                    secondaryLanguage == NotarySealSecondaryLanguages.Ger)
                 {
                     return true;
                 }
             }
-            else if (mandatoryLanguage == NotarySealMandatoryLanguages.English_French ||
-                mandatoryLanguage == NotarySealMandatoryLanguages.Hebrew)
+            else if (mandatoryLanguage == NotarySealMandatoryLanguages.Arab ||
+                mandatoryLanguage == NotarySealMandatoryLanguages.Heb)
             {
-                if (secondaryLanguage == NotarySealSecondaryLanguages.HebrewEnglishArabic ||
-                    secondaryLanguage == NotarySealSecondaryLanguages.HebrewEnglishFrench ||
-                    secondaryLanguage == NotarySealSecondaryLanguages.HebrewArabicFrench)
+                if (secondaryLanguage == NotarySealSecondaryLanguages.Eng ||
+                    secondaryLanguage == NotarySealSecondaryLanguages.EngAndFra ||
+                    secondaryLanguage == NotarySealSecondaryLanguages.Fra)
                 {
                     return true;
                 }
@@ -250,18 +249,18 @@ namespace NotaryArchiveUI.View.NotaryServices.Settings
 
             if (english)
             {
-                languages = NotarySealSecondaryLanguages.English;
-                if (french) languages = NotarySealSecondaryLanguages.HebrewEnglishFrench;
-                else if (arabic) languages = NotarySealSecondaryLanguages.HebrewEnglishArabic;
+                languages = NotarySealSecondaryLanguages.Eng;
+                if (french) languages = NotarySealSecondaryLanguages.EngAndFra;
+                else if (arabic) languages = NotarySealSecondaryLanguages.Eng;
             }
             else if (french)
             {
-                languages = NotarySealSecondaryLanguages.French;
-                if (arabic) languages = NotarySealSecondaryLanguages.HebrewArabicFrench;
+                languages = NotarySealSecondaryLanguages.Fra;
+                if (arabic) languages = NotarySealSecondaryLanguages.Fra;
             }
             else if (arabic)
             {
-                languages = NotarySealSecondaryLanguages.Arabic;
+                languages = NotarySealSecondaryLanguages.Ger;
             }
 
             if (english && french && arabic)
@@ -279,14 +278,14 @@ namespace NotaryArchiveUI.View.NotaryServices.Settings
         /// </summary>
         private NotarySealMandatoryLanguages GetSelectedManadatoryLanguage()
         {
-            NotarySealMandatoryLanguages language = NotarySealMandatoryLanguages.Hebrew;
+            NotarySealMandatoryLanguages language = NotarySealMandatoryLanguages.Heb;
 
             var checkedLanguages =  manfatoryLang.Children.OfType<Viewbox>().ToList().Where(x => (x.Child as RadioButton).IsChecked.HasValue && (x.Child as RadioButton).IsChecked.Value).FirstOrDefault().Child as RadioButton;
 
 
             if (checkedLanguages == rbHebAndArabLanguage)
             {
-                language = NotarySealMandatoryLanguages.Arabic_Hebrew;
+                language = NotarySealMandatoryLanguages.HebAndArab;
             }
             return language;
         }

@@ -123,7 +123,7 @@ namespace NotaryArchiveUI.View.NotaryServices.Settings
                 _ucPdfViewer = Helper.GetUserControl<UCPdfViewer>(); //because UCPdfViewer is singleton
                 // First throws when no template has this name. The catch below only logs it, and
                 // the viewer is then left unloaded.
-                var templatesCollection = _bl.Templates.ReadTemplates("אימות חתימה - 2 חותמים", SearchTemplateSource.FromName);
+                var templatesCollection = _bl.Templates.ReadTemplates("אימות חתימה - 2 חותמים", SearchTemplateSource.Both);
                 var templateContainFileData = _bl.Templates.ReadTemplate(templatesCollection.First());
                 Cache.PdfDocument = templateContainFileData.FileData.Bytes;
                 Cache.TemplateName = templateContainFileData.Name;

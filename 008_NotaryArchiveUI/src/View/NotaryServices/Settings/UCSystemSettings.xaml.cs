@@ -1,4 +1,3 @@
-using Common.Helpers;
 using Common.Interfaces;
 using Common.Models;
 using NotaryArchiveUI.ViewModel;

@@ -59,7 +59,7 @@ namespace NotaryArchiveUI.View.NotaryServices.Templates
                 {
                     Name = templateName,
                     FileData = _fileData,
-                    TemplateSource = AddedTemplateSource.Manual,
+                    TemplateSource = AddedTemplateSource.Manually,
                     UpdateDate = DateTime.Now,
                     Type = _template.Type,
                 };

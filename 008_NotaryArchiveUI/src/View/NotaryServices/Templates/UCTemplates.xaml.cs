@@ -66,7 +66,7 @@ namespace NotaryArchiveUI.View.NotaryServices.Templates
                 _bl = bl;
                 _log = log;
                 _fileSystem = fileSystem;
-                _currentSearchTemplateSource = SearchTemplateSource.Server;
+                _currentSearchTemplateSource = SearchTemplateSource.Remote;
                 this.PreviewKeyDown += new KeyEventHandler(handleEsc);
                 // Runs while _currentMode still holds its default value, before the assignment
                 // below. The mode-dependent filter in LoadTemplatesToTable sees that default.
@@ -106,7 +106,7 @@ namespace NotaryArchiveUI.View.NotaryServices.Templates
                 cbLanguage.Text = "שפה";
                 // Only SelectionFromAddEvent reloads the lists after this reset to Server. The
                 // other modes keep whatever cbEventType was last bound to.
-                _addEventVM.TempSourceP = _currentSearchTemplateSource = SearchTemplateSource.Server;
+                _addEventVM.TempSourceP = _currentSearchTemplateSource = SearchTemplateSource.Remote;
               
  
                 _addEventVM.TemplateViewModeP = mode;
@@ -209,7 +209,7 @@ namespace NotaryArchiveUI.View.NotaryServices.Templates
                             btnEditTemplate.Visibility =
                             btnDeleteTemplate.Visibility =
                             btnDownloadTemplate.Visibility = Visibility.Visible;
-                            if (_currentSearchTemplateSource == SearchTemplateSource.Server)
+                            if (_currentSearchTemplateSource == SearchTemplateSource.Remote)
                             {
                                 btnDeleteTemplate.Visibility = Visibility.Hidden;
                             }
@@ -233,7 +233,7 @@ namespace NotaryArchiveUI.View.NotaryServices.Templates
                                 btnEditTemplate.Visibility =
                                 btnDeleteTemplate.Visibility =
                                 btnDownloadTemplate.Visibility = Visibility.Visible;
-                            if (_currentSearchTemplateSource == SearchTemplateSource.Server)
+                            if (_currentSearchTemplateSource == SearchTemplateSource.Remote)
                             {
                                 btnDeleteTemplate.Visibility = Visibility.Hidden;
                             }
@@ -273,13 +273,13 @@ namespace NotaryArchiveUI.View.NotaryServices.Templates
                 // Any other event type sees everything except All and Foreign.
                 if (_currentMode == TemplateViewMode.SelectionFromAddEvent)
                 {
-                    if (_addEventVM.EventTypeP != TemplateType.Foreign)
+                    if (_addEventVM.EventTypeP != TemplateType.Other)
                     {
-                        _templates = _templates.Where(x => x.Type != TemplateType.All && x.Type != TemplateType.Foreign);
+                        _templates = _templates.Where(x => x.Type != TemplateType.All && x.Type != TemplateType.Other);
                     }
                     else
                     {
-                        _templates = _templates.Where(x => x.Type == TemplateType.Foreign);
+                        _templates = _templates.Where(x => x.Type == TemplateType.Other);
                     }
                 }
 
@@ -364,7 +364,7 @@ namespace NotaryArchiveUI.View.NotaryServices.Templates
                 btnDeleteTemplate.Visibility =
                 btnDownloadTemplate.Visibility = Visibility.Hidden;
                 btnEditTemplate.Tag = null;
-                _addEventVM.TempSourceP = _currentSearchTemplateSource = SearchTemplateSource.Local;
+                _addEventVM.TempSourceP = _currentSearchTemplateSource = SearchTemplateSource.Manually;
                 LoadTemplatesToTable();
                 cbEventType.Text = "סוג אישור נוטריוני";
                 cbLanguage.Text = "שם התבנית";
@@ -408,7 +408,7 @@ namespace NotaryArchiveUI.View.NotaryServices.Templates
                     btnDeleteTemplate.Visibility =
                     btnDownloadTemplate.Visibility = Visibility.Hidden;
                 btnEditTemplate.Tag = null;
-                _addEventVM.TempSourceP = _currentSearchTemplateSource = SearchTemplateSource.Server;
+                _addEventVM.TempSourceP = _currentSearchTemplateSource = SearchTemplateSource.Remote;
                 LoadTemplatesToTable();
                 cbEventType.Text = "סוג אישור נוטריוני";
                 cbLanguage.Text = "שפה";
@@ -470,7 +470,7 @@ namespace NotaryArchiveUI.View.NotaryServices.Templates
                     // Only shared templates opened from the edit view are passed as a file.
                     bool isFile =
                         _currentMode == TemplateViewMode.TemplatesEditView &&
-                        _currentSearchTemplateSource == SearchTemplateSource.Server;
+                        _currentSearchTemplateSource == SearchTemplateSource.Remote;
                     ucViewTemplate.LoadPdf(template, _currentMode, isFile, _currentSearchTemplateSource);
                     ucViewTemplate.SaveSearchTemplateSource(_currentSearchTemplateSource);
                     frameTemplateView.Navigate(ucViewTemplate);
@@ -503,7 +503,7 @@ namespace NotaryArchiveUI.View.NotaryServices.Templates
                     _currentTemplateTypeLists = resetTemplates(_currentTemplateTypeLists);
                     _currentTemplateTypeLists.First(x => x.Type == source.Type).Templates = _originalTemplateTypeLists.First(x => x.Type == source.Type).Templates;
                     // Personal templates are listed by name, shared ones by language.
-                    cbLanguage.Text = _currentSearchTemplateSource == SearchTemplateSource.Local ? "שם התבנית" : "שפה";
+                    cbLanguage.Text = _currentSearchTemplateSource == SearchTemplateSource.Manually ? "שם התבנית" : "שפה";
                     if (cbEventType.Items.Count == 0)
                     {
                         _currentTemplateTypeLists.Clear();
@@ -667,7 +667,7 @@ namespace NotaryArchiveUI.View.NotaryServices.Templates
                     // both agree.
                     InitViewByMode(_currentMode);
                     btnEditTemplate.Tag = null;
-                    _addEventVM.TempSourceP= _currentSearchTemplateSource = SearchTemplateSource.Server;
+                    _addEventVM.TempSourceP= _currentSearchTemplateSource = SearchTemplateSource.Remote;
                     LoadTemplatesToTable();
                     cbEventType.Text = "סוג אישור נוטריוני";
                     cbLanguage.Text = "שפה";

@@ -73,7 +73,7 @@ namespace NotaryArchiveUI.View.NotaryServices.Templates
         /// The control is reused between loads, so the buttons, subtitles and pad signature are
         /// reset before the mode-specific setup.
         /// </summary>
-        public void LoadPdf(Template template, TemplateViewMode mode, bool clearAllFields = false, SearchTemplateSource tempSource = SearchTemplateSource.Templates)
+        public void LoadPdf(Template template, TemplateViewMode mode, bool clearAllFields = false, SearchTemplateSource tempSource = SearchTemplateSource.Remote)
         {
             try
             {
@@ -130,7 +130,7 @@ namespace NotaryArchiveUI.View.NotaryServices.Templates
         /// Order: rebuild page images, clear old field controls, then load fields. In every mode
         /// this ends with frameProfiles visible and showing the viewer.
         /// </summary>
-        private void fromCacheToPdf(TemplateViewMode mode, SearchTemplateSource tempSource = SearchTemplateSource.Templates)
+        private void fromCacheToPdf(TemplateViewMode mode, SearchTemplateSource tempSource = SearchTemplateSource.Remote)
         {
             _pdfViewerData.PdfViewer.BuildPdfDocumentImages();
             _pdfViewerData.PdfViewer.CleanFieldsFromUI();
@@ -188,13 +188,13 @@ namespace NotaryArchiveUI.View.NotaryServices.Templates
                 frameTemplateName.Visibility = Visibility.Visible;
 
                 byte[] filledTemplateBytes = _pdfViewerData.PdfViewer.SavePdfFields();
-                if (_currentSearchTemplateSource == SearchTemplateSource.Templates)
+                if (_currentSearchTemplateSource == SearchTemplateSource.Remote)
                 {
                     // A new FileData is passed, so _template.FileData keeps the unfilled bytes.
                     FileData filedata = new() { Bytes = filledTemplateBytes, Extension = _template.FileData.Extension };
                     _ucSaveNewTemplateName.Init(_template, filedata);
                 }
-                else if (_currentSearchTemplateSource == SearchTemplateSource.MyTemplates)
+                else if (_currentSearchTemplateSource == SearchTemplateSource.Manually)
                 {
                     // My Templates are overwritten in place, not saved under a new name.
                     _template.FileData.Bytes = filledTemplateBytes;
@@ -286,7 +286,7 @@ namespace NotaryArchiveUI.View.NotaryServices.Templates
                 // the one in settings.
                 try
                 {
-                    if (!notaryServiceAPIConnector.IsNotaryActive(ref oldRegisterationNumber))
+                    if (!notaryServiceAPIConnector.IsNotaryActive(out oldRegisterationNumber))
                     {
                         CustomMessageBox.Show("שגיאה", "הנוטריון לא נמצא ברשימת הנוטריונים המאושרים של משרד המשפטים", true);
                         return false;

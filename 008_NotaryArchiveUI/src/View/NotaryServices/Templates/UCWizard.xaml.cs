@@ -85,7 +85,7 @@ namespace NotaryArchiveUI.View.NotaryServices.Templates
 				});
 
 				List<UIElement> _row = new List<UIElement>() { };
-				if(field.FieldType == DebenuFieldType.TextBox)
+				if(field.FieldType == DebenuFieldType.TextField)
 				{
 					var tb = new TextBox()
 					{
@@ -100,7 +100,7 @@ namespace NotaryArchiveUI.View.NotaryServices.Templates
 					_row.Add(tb);
 					uiFields.Add(_row);
 				}
-				else if (field.FieldType == DebenuFieldType.RadioButton)
+				else if (field.FieldType == DebenuFieldType.RadioGroupField)
 				{
 					// Buttons are created in Radios order, so button j maps back to Radios[j] on
 					// update.
@@ -121,7 +121,7 @@ namespace NotaryArchiveUI.View.NotaryServices.Templates
 					}
 					uiFields.Add(_row);
 				}
-				else if (field.FieldType == DebenuFieldType.CheckBox)
+				else if (field.FieldType == DebenuFieldType.CheckBoxField)
 				{
 					var cb = new CheckBox()
 					{
@@ -173,11 +173,11 @@ namespace NotaryArchiveUI.View.NotaryServices.Templates
 		{
 			for(var i = 0; i < wizardVM.WizFieldsP.Count(); i++)
 			{
-				if(wizardVM.WizFieldsP[i].FieldType == DebenuFieldType.TextBox)
+				if(wizardVM.WizFieldsP[i].FieldType == DebenuFieldType.TextField)
 				{
 					wizardVM.WizFieldsP[i].Value = (uiFields[i][0] as TextBox).Text;
 				}
-				else if (wizardVM.WizFieldsP[i].FieldType == DebenuFieldType.RadioButton)
+				else if (wizardVM.WizFieldsP[i].FieldType == DebenuFieldType.RadioGroupField)
 				{
 					// If no option is checked, the field keeps its previous value.
 					for (var j = 0; j < uiFields[i].Count(); j++)

@@ -2,7 +2,6 @@ using System.Windows;
 using System.Windows.Controls;
 using Common.Interfaces;
 using NotaryArchiveUI.ViewModel;
-using static Common.MessageCodes;
 
 namespace NotaryArchiveUI.View.NotaryServices.NotaryEvents.AddEvent
 {

@@ -9,8 +9,7 @@ using Common.Models;
 using Microsoft.Win32;
 using NotaryArchiveUI.View.NotaryServices.Templates;
 using NotaryArchiveUI.ViewModel;
-using static Common.Enums;
-using static Common.MessageCodes;
+using Common.Enums;
 
 namespace NotaryArchiveUI.View.NotaryServices.NotaryEvents.AddEvent
 {
@@ -140,7 +139,7 @@ namespace NotaryArchiveUI.View.NotaryServices.NotaryEvents.AddEvent
                                    Name   = addEventVM.AttachmentsP[lbAttachments.SelectedIndex].Title, 
                                    FileData = attachmentFileData
                                };
-            ucViemTemplate.LoadPdf(tempTemplate, TemplateViewMode.CustomerDocumentSignature, false, SearchTemplateSource.Local);
+            ucViemTemplate.LoadPdf(tempTemplate, TemplateViewMode.CustomerDocumentSignature, false, SearchTemplateSource.Manually);
             ucAddEvent.frameCalc.Navigate(ucViemTemplate);
             ucAddEvent.frameCalc.Visibility = Visibility.Visible;
             ucViemTemplate.framePdfViewer.Visibility = Visibility.Visible;

@@ -6,7 +6,6 @@ using Common.Interfaces;
 using Microsoft.Win32;
 using NotaryArchiveUI.View.NotaryServices.Templates;
 using NotaryArchiveUI.ViewModel;
-using static Common.MessageCodes;
 
 namespace NotaryArchiveUI.View.NotaryServices.NotaryEvents.AddEvent
 {

@@ -5,7 +5,6 @@ using Common.Interfaces;
 using Microsoft.Win32;
 using NotaryArchiveUI.View.NotaryServices.Templates;
 using NotaryArchiveUI.ViewModel;
-using static Common.MessageCodes;
 
 namespace NotaryArchiveUI.View.NotaryServices.NotaryEvents.AddEvent
 {
@@ -54,7 +53,7 @@ namespace NotaryArchiveUI.View.NotaryServices.NotaryEvents.AddEvent
             {
                 // Scanning is not started here. ScanAction runs it, passed as the prompt's action,
                 // so the user can first put the page on the scanner.
-                CustomMessageBoxOKCancel.Show("סריקה", "אנא הכנס דף לסורק", false, action: ScanAction);
+                CustomMessageBoxOKCancel.Show("סריקה", "אנא הכנס דף לסורק", false, okAction: ScanAction);
             }
             catch (Exception exception)
             {

@@ -111,7 +111,7 @@ namespace NotaryArchiveUI.View.NotaryServices.NotaryEvents.AddEvent
             };
 
             // Only specific-page mode has free text to check, for example "1,2,5".
-            if (res.Item1 == SignatureLocationType.SepecificPage)
+            if (res.Item1 == SignatureLocationType.SelectedPages)
             {
                 try
                 {
@@ -197,7 +197,7 @@ namespace NotaryArchiveUI.View.NotaryServices.NotaryEvents.AddEvent
                     // A new search model is set for whichever book (wills or notary book) receives
                     // the record.
                     if (addEventVM.IsWill)
-                        Cache.WillSearchModel = new NotarySearchModel(NotaryDataType.Wills);
+                        Cache.WillSearchModel = new NotarySearchModel(NotaryDataType.Will);
                     else
                         Cache.NotarySearchModel = new NotarySearchModel(NotaryDataType.NotaryBook);
 

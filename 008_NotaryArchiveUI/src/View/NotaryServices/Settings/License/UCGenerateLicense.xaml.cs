@@ -90,7 +90,7 @@ namespace NotaryArchiveUI.View.NotaryServices.Settings.License
 
                 // Active means a key was produced. Online activation is tried first; if it fails,
                 // the key is offered as a request file. Any other status is reported as a failure.
-                if (response.Result.LicenseStatus == ArchiveLicenseStatus.Active)
+                if (response.Result.LicenseStatus == ArchiveLicenseStatus.Activated)
                 {
                     // Kept in a field because SaveAction, run later as the dialog callback, writes
                     // this value.

@@ -144,7 +144,7 @@ namespace NotaryArchiveUI.View.NotaryServices.Settings.License
                 pbStatus.Visibility = Visibility.Visible;
                 // Starts as NotActive so an exception inside Task.Run, which is logged and not
                 // rethrown, is reported as a failed activation.
-                var response = ArchiveLicenseStatus.NotActive;
+                var response = ArchiveLicenseStatus.Failed;
                 var licenseActivationKey = string.Empty;
 
                 await Task.Run(() =>
@@ -164,14 +164,14 @@ namespace NotaryArchiveUI.View.NotaryServices.Settings.License
                 });
 
                 pbStatus.Visibility = Visibility.Collapsed;
-                if (response == ArchiveLicenseStatus.NotActive)
+                if (response == ArchiveLicenseStatus.Failed)
                 {
                     CustomMessageBox.Show("טעינת רישיון", "הפעלת הרישיון נכשלה", true);
                     HandleUIAccordingToLicense(true);
                     return;
                 }
 
-                if (response == ArchiveLicenseStatus.NotRenewable)
+                if (response == ArchiveLicenseStatus.LicenseActivatedBefore)
                 {
                     CustomMessageBox.Show("טעינת רישיון", "רשיון זה הופעל בעבר, לא ניתן להפעיל רשיון שהופעל.", true);
                     HandleUIAccordingToLicense(true);

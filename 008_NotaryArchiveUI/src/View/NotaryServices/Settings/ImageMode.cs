@@ -1,0 +1,8 @@
+namespace NotaryArchiveUI.View.NotaryServices.Settings
+{
+    public enum ImageMode
+    {
+        Stamp,
+        Signature
+    }
+}

@@ -1,0 +1,11 @@
+namespace NotaryArchiveUI.View.NotaryServices
+{
+    public enum SignStep
+    {
+        UploadFile,
+        ChooseSignMethod,
+        ChooseProfile,
+        SignaturesLocation,
+        PrintDocAfterSign
+    }
+}

@@ -1,0 +1,10 @@
+namespace NotaryArchiveUI.View.NotaryServices.Templates
+{
+    public enum TemplateViewMode
+    {
+        TemplatesEditView,
+        TemplateSelectionView,
+        SelectionFromAddEvent,
+        CustomerDocumentSignature
+    }
+}
