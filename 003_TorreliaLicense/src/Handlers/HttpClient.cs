@@ -72,12 +72,12 @@ namespace Torrelia.License.Handlers
             var url = string.Empty;
             switch (forActivation)
             {
-                case DmzGetCallType.Activation:
+                case DmzGetCallType.Activation_1:
+                case DmzGetCallType.Activation_2:
                     url = LmsDMZUrl + "/License/Get?ProductID=" + productId + "&LicenseID=" + licenseId + "&UserData=" + userMachineDataHashes + "&CustomerEmail=" + customerEmail;
                     break;
 
                 case DmzGetCallType.Validation:
-                case DmzGetCallType.Replacement:
                     url = LmsDMZUrl + "/License/Get?ProductID=" + productId + "&LicenseID=" + licenseId + "&UserData=" + userMachineDataHashes;
                     break;
             }

@@ -22,7 +22,7 @@ namespace Torrelia.License.Interfaces
         /// <summary>
         /// A null or empty key means all records.
         /// </summary>
-        IEnumerable<LicensePropertyDB> Read(string table, string key);
+        IEnumerable<LicensePropertyDB> Read(string table, string key = null);
 
         void Update(string table, LicensePropertyDB data);
 
@@ -34,7 +34,7 @@ namespace Torrelia.License.Interfaces
 
         void DeleteShareable(string tableName);
 
-        IEnumerable<LicensePropertyDB> ReadShareable(string table, string key);
+        IEnumerable<LicensePropertyDB> ReadShareable(string table, string key = null);
 
         void UpdateShareable(string table, LicensePropertyDB data);
 

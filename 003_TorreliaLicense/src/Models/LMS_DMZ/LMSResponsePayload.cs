@@ -106,7 +106,7 @@ namespace Torrelia.License.Models.LMS_DMZ
     public class FileDetails
     {
         public string FilePath { get; set; }
-        public Interfaces.License.SaveType SaveType { get; set; }
+        public SaveType SaveType { get; set; }
     }
 
     public class WebLicenseDetails

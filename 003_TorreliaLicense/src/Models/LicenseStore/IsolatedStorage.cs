@@ -1,4 +1,3 @@
-using Torrelia.License.Managers;
 using System;
 using System.IO;
 using System.IO.IsolatedStorage;

@@ -1,4 +1,3 @@
-using Torrelia.License.Managers;
 using Microsoft.Win32;
 using System;
 using System.IO;
