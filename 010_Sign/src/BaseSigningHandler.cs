@@ -33,10 +33,10 @@ namespace Sign
 
 			_providerToDllName = new Dictionary<CertificateProvider, string>
 			{
-				[CertificateProvider.AthenaProviderName] = "athenaCSP.dll",
-				[CertificateProvider.IDProviderName] = "eTokenMD.dll",
-				[CertificateProvider.MicrosoftBaseSmartCardCryptoProviderName] = "etpkcs11.dll",
-				[CertificateProvider.ASEJProviderName] = "asepkcs.dll",
+				[CertificateProvider.Athena] = "athenaCSP.dll",
+				[CertificateProvider.Gemalto] = "eTokenMD.dll",
+				[CertificateProvider.None] = "etpkcs11.dll",
+				[CertificateProvider.NXP] = "asepkcs.dll",
 			};
 		}
 
@@ -100,9 +100,9 @@ namespace Sign
 
 		protected string GetDriverName(X509Certificate2 cert, out List<SLOT_DATA> slotDataList)
 		{
-			string providerName = (cert.PrivateKey as System.Security.Cryptography.RSACryptoServiceProvider).CspKeyContainerInfo.ProviderName;
+			string providerName = (cert.PrivateKey as System.Security.Cryptography.RSACryptoServiceProvider)?.CspKeyContainerInfo.ProviderName ?? string.Empty;
 			_logs.Debug("Selected signing driver provider name " + providerName);
-			CertificateProvider key = (providerName.Contains("eToken") ? CertificateProvider.IDProviderName : (providerName.StartsWith("Athena") ? CertificateProvider.AthenaProviderName : CertificateProvider.MicrosoftBaseSmartCardCryptoProviderName));
+			CertificateProvider key = (providerName.Contains("eToken") ? CertificateProvider.Gemalto : (providerName.StartsWith("Athena") ? CertificateProvider.Athena : CertificateProvider.None));
 			string dll = _providerToDllName[key];
 			if (!tryGetSlot(dll, out slotDataList))
 			{
@@ -236,7 +236,7 @@ namespace Sign
 				dictionary.Add(item.Item1, new List<int>());
 				switch (item.Item2.PageSigningType)
 				{
-					case SignatureLocationType.GivenPageNumber:
+					case SignatureLocationType.FirstPage:
 						dictionary[item.Item1].Add(1);
 						break;
 					case SignatureLocationType.AllPages:
@@ -250,7 +250,7 @@ namespace Sign
 					case SignatureLocationType.LastPage:
 						dictionary[item.Item1].Add(pageCount);
 						break;
-					case SignatureLocationType.GivenPageNumbers:
+					case SignatureLocationType.SelectedPages:
 						if (!string.IsNullOrWhiteSpace(item.Item2.PageNumbers))
 						{
 							string[] array = item.Item2.PageNumbers.Split(',');
@@ -269,7 +269,7 @@ namespace Sign
 						}
 
 						break;
-					case SignatureLocationType.FirstAndLastPage:
+					case SignatureLocationType.FirstAndLastPages:
 						dictionary[item.Item1].Add(1);
 						dictionary[item.Item1].Add(pageCount);
 						break;

@@ -29,7 +29,7 @@ namespace Sign
         {
             if (string.IsNullOrWhiteSpace(pdf))
             {
-                throw new InvalidOperationException(ResultCode.PdfIsNullOrEmpty.GetDescription());
+                throw new InvalidOperationException(ResultCode.EmptyPDFValidationInput.GetDescription());
             }
 
             try
@@ -50,7 +50,7 @@ namespace Sign
                 else if (ex is FormatException || ex is IOException)
                 {
                     _logs.Error("Validation Error in input file.", ex);
-                    return new VerificationPDFResult() { DocumentApprovedType = Common.Models.DocumentApproved.Invalid, VerificationSuccsess = false };
+                    return new VerificationPDFResult() { DocumentApprovedType = Common.Models.DocumentApproved.NotLigalInput, VerificationSuccsess = false };
                 }
                 else
                 {

@@ -125,6 +125,11 @@ namespace Sign
             {
                 _logs.Debug("Found 1 certificate");
 
+                if (showNotaryOnly)
+                {
+                    Cache.Certificate = notaryCerts[0];
+                }
+
                 return notaryCerts[0];
             }
 
