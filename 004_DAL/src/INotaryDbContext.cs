@@ -1,6 +1,6 @@
 using Microsoft.EntityFrameworkCore;
+using Microsoft.EntityFrameworkCore.ChangeTracking;
 using DAL.DAOs;
-using Common.Exceptions;
 using Common.Interfaces;
 using Common;
 #nullable enable
@@ -19,6 +19,7 @@ namespace DAL
         public DbSet<NotaryRecordDAO> NotaryRecords { get; set; }
         public DbSet<SigningProfileDAO> SigningProfile { get; set; }
         public DbSet<UserSettingDAO> UserSettings { get; set; }
+        ChangeTracker ChangeTracker { get; }
         int SaveChanges();
         bool FirstInit();
     }

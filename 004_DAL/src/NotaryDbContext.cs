@@ -41,7 +41,7 @@ namespace DAL
 		/// </summary>
 		protected override void OnConfiguring(DbContextOptionsBuilder optionsBuilder)
 			=> optionsBuilder.UseQueryTrackingBehavior(QueryTrackingBehavior.NoTracking)
-							 .UseSqlite($"Filename={Cache.DbFileName}")
+							 .UseSqlite($"Filename={System.IO.Path.Combine(AppContext.BaseDirectory, Cache.DbFileName)}")
 							 .EnableSensitiveDataLogging(true);
 
 		/// <summary>
@@ -58,7 +58,7 @@ namespace DAL
 			{
 				return false;
 			}
-			if (!checkIfColumnsExist("WillDate") && !addColumnsToDatabase("WillDate"))
+			if (!checkIfColumnsExist("WillDate") && !addColumnsToDatabase("WillDate", "TEXT NOT NULL DEFAULT '0001-01-01 00:00:00'"))
 			{
 				return false;
 			}

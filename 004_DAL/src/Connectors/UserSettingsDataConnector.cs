@@ -48,9 +48,8 @@ namespace DAL.Connectors
                 return false;
             }
 
-            // A new row takes the default rather than the passed value, so a value given for a
-            // missing key is not stored by this call.
-            UserSettingDAO newSetting = new UserSettingDAO { Key = userSettingKey, Value = defaultValue };
+            // A new row takes the passed value, or the default when none is given.
+            UserSettingDAO newSetting = new UserSettingDAO { Key = userSettingKey, Value = !String.IsNullOrWhiteSpace(value) ? value : defaultValue };
 
             settings.Add(newSetting); // add to memory Cache
             _notoryDbContext.UserSettings.Add(newSetting); //add to DB
@@ -75,7 +74,7 @@ namespace DAL.Connectors
                 addOrUpdateUserSettingToDb(settings, userSettings.FirstName, UserSettingKey.FirstName),
                 addOrUpdateUserSettingToDb(settings, userSettings.LastName, UserSettingKey.LastName),
                 addOrUpdateUserSettingToDb(settings, userSettings.Address, UserSettingKey.Address),
-                addOrUpdateUserSettingToDb(settings, userSettings.BackUpType.ToString(), UserSettingKey.BackUpType, ((int)BackUpType.Always).ToString()),
+                addOrUpdateUserSettingToDb(settings, userSettings.BackUpType.ToString(), UserSettingKey.BackUpType, ((int)BackUpType.Auto).ToString()),
                 addOrUpdateUserSettingToDb(settings, userSettings.LicenseNumber, UserSettingKey.LicenseNumber),
                 addOrUpdateUserSettingToDb(settings, userSettings.LogsPath, UserSettingKey.LogsPath),
                 addOrUpdateUserSettingToDb(settings, userSettings.PersonalId, UserSettingKey.PersonalId),
@@ -87,7 +86,7 @@ namespace DAL.Connectors
                 addOrUpdateUserSettingToDb(settings, userSettings.BackupPath, UserSettingKey.BackupPath, @"c:\torrelia\NotaryArchiveBackup"),
                 addOrUpdateUserSettingToDb(settings, userSettings.LastBackupDate, UserSettingKey.LastBackupDate, DateTime.UtcNow.ToString("dd'/'MM'/'yyyy")),
                 addOrUpdateUserSettingToDb(settings, userSettings.BackupWarningInDays, UserSettingKey.BackupWarningInDays, "14"),
-                addOrUpdateUserSettingToDb(settings, userSettings.PdfFormFieldMinFontSize, UserSettingKey.PDFFontSize, "7")
+                addOrUpdateUserSettingToDb(settings, userSettings.PdfFormFieldMinFontSize, UserSettingKey.PdfFormFieldMinFontSize, "7")
            }.Any(c => c == true))
             {
                 // Changes to existing rows alone are not saved here and are left to the caller.
@@ -108,7 +107,7 @@ namespace DAL.Connectors
                 Address = settings.FirstOrDefault(x => x.Key == UserSettingKey.Address)?.Value,
 
                 BackUpType = settings.FirstOrDefault(x => x.Key == UserSettingKey.BackUpType)?.Value == null
-                    ? BackUpType.Always :
+                    ? BackUpType.Auto :
                     settings.FirstOrDefault(x => x.Key == UserSettingKey.BackUpType).Value.ParseEnum<BackUpType>(),
 
                 LicenseNumber = settings.FirstOrDefault(x => x.Key == UserSettingKey.LicenseNumber)?.Value,
@@ -137,7 +136,7 @@ namespace DAL.Connectors
 
                 BackupWarningInDays = settings.FirstOrDefault(x => x.Key == UserSettingKey.BackupWarningInDays)?.Value,
 
-                PdfFormFieldMinFontSize = settings.FirstOrDefault(x => x.Key == UserSettingKey.PDFFontSize)?.Value
+                PdfFormFieldMinFontSize = settings.FirstOrDefault(x => x.Key == UserSettingKey.PdfFormFieldMinFontSize)?.Value
             };
 
             return userSettings;

@@ -17,7 +17,7 @@ namespace Common.Interfaces.IDAL
 
         Template GetTemplateFromDb(TemplateResponse template);
 
-        IEnumerable<Template> ReadTemplatesFromDb(string templateName, SearchTemplateSource searchTemplateSource);
+        IEnumerable<Template> ReadTemplatesFromDb(string templateName = "", SearchTemplateSource searchTemplateSource = SearchTemplateSource.Both);
 
         void DeleteTemplateFromDb(Template localTemplate);
     }

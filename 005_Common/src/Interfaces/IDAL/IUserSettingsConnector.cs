@@ -9,7 +9,7 @@ namespace Common.Interfaces.IDAL
     {
         void UpdateUserSettingsInCacheAndInDb(IUserSettings userSettings);
 
-        UserSettings ReadUserSettingsInDBOrCache(string prefix);
+        UserSettings ReadUserSettingsInDBOrCache(string prefix = "");
 
         void UpdateUserSettingsInDbAndInCache();
 
