@@ -211,9 +211,9 @@ namespace NotaryArchiveUI.View.NotaryServices.Settings
             else if (mandatoryLanguage == NotarySealMandatoryLanguages.Arab ||
                 mandatoryLanguage == NotarySealMandatoryLanguages.Heb)
             {
-                if (secondaryLanguage == NotarySealSecondaryLanguages.Eng ||
+                if (secondaryLanguage == NotarySealSecondaryLanguages.EngAndGer ||
                     secondaryLanguage == NotarySealSecondaryLanguages.EngAndFra ||
-                    secondaryLanguage == NotarySealSecondaryLanguages.Fra)
+                    secondaryLanguage == NotarySealSecondaryLanguages.FraAndGer)
                 {
                     return true;
                 }
@@ -251,12 +251,12 @@ namespace NotaryArchiveUI.View.NotaryServices.Settings
             {
                 languages = NotarySealSecondaryLanguages.Eng;
                 if (french) languages = NotarySealSecondaryLanguages.EngAndFra;
-                else if (arabic) languages = NotarySealSecondaryLanguages.Eng;
+                else if (arabic) languages = NotarySealSecondaryLanguages.EngAndGer;
             }
             else if (french)
             {
                 languages = NotarySealSecondaryLanguages.Fra;
-                if (arabic) languages = NotarySealSecondaryLanguages.Fra;
+                if (arabic) languages = NotarySealSecondaryLanguages.FraAndGer;
             }
             else if (arabic)
             {
