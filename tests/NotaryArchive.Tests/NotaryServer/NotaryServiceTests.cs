@@ -64,6 +64,12 @@ namespace NotaryArchive.Tests.NotaryServer
 
             Assert.False(connector("99999").IsNotaryActive(out error));
             Assert.Equal(string.Empty, error);
+
+            // An active notary's number with another notary's certificate is refused before any call.
+            var service = connector("12345");
+            Cache.Certificate = newCertificate("23456");
+            Assert.False(service.IsNotaryActive(out error));
+            Assert.Null(service.GetPrices(out error));
         }
 
         [Fact]
@@ -87,11 +93,18 @@ namespace NotaryArchive.Tests.NotaryServer
         {
             Assert.True(new NotaryDbContext(_log).FirstInit());
 
-            connector("12345").ReadAndUpdateTemplates(out string error);
+            // The service refuses an inactive notary: the sync stops with the error, storing nothing.
+            connector("34567").ReadAndUpdateTemplates(out string error);
+            Assert.Contains("Forbidden", error);
+            Assert.Empty(templates());
+
+            var service = connector("12345");
+            service.ReadAndUpdateTemplates(out error);
             Assert.Equal(string.Empty, error);
             Assert.Equal(3, templates().Length);
 
-            // The service gets a new template and a changed one; the next start syncs again.
+            // The service gets a new template and a changed one; the next sync (same handler, as the
+            // program registers it once) takes both.
             string index = Path.Combine(_data, "templates.json");
             byte[] changedPdf = File.ReadAllBytes(Path.Combine(_data, "Templates", "signature-validation.pdf"));
             File.WriteAllBytes(Path.Combine(_data, "Templates", "copy-confirmation.pdf"), changedPdf);
@@ -99,7 +112,7 @@ namespace NotaryArchive.Tests.NotaryServer
                 .Replace("2024-05-21T12:30:00", "2025-01-01T08:00:00")
                 .Replace("]", ", { \"Id\": \"0d3c6f3e-4b7e-4f43-9a55-7c1d2e9f0a11\", \"Name\": \"New\", \"Type\": 10, \"UpdateDate\": \"2025-02-02T10:00:00\", \"File\": \"copy-confirmation.pdf\" } ]"));
 
-            connector("12345").ReadAndUpdateTemplates(out error);
+            service.ReadAndUpdateTemplates(out error);
             Assert.Equal(string.Empty, error);
             Template[] local = templates();
             Assert.Equal(4, local.Length);
@@ -114,7 +127,12 @@ namespace NotaryArchive.Tests.NotaryServer
         [Fact]
         public void ValidatePDF_SignedPdfReportsItsSigner_ChangedPdfFails()
         {
-            byte[] signed = signedPdf(newCertificate("12345"));
+            byte[] signed;
+            using (RSA rsa = RSA.Create(2048))
+            {
+                CertificateRequest request = new CertificateRequest("CN=Test Notary, OU=Notary ID 12345", rsa, HashAlgorithmName.SHA256, RSASignaturePadding.Pkcs1);
+                signed = signedPdf(request.CreateSelfSigned(DateTimeOffset.Now.AddDays(-1), DateTimeOffset.Now.AddYears(1)));
+            }
             ValidationPDFHandler validation = new ValidationPDFHandler();
 
             PDFValidationResult result = validation.ValidatePDF(signed, "signed.pdf");
@@ -152,10 +170,10 @@ namespace NotaryArchive.Tests.NotaryServer
 
         private static X509Certificate2 newCertificate(string notaryNumber)
         {
-            using (RSA rsa = RSA.Create(2048))
+            using (ECDsa key = ECDsa.Create(ECCurve.NamedCurves.nistP256))
             {
-                CertificateRequest request = new CertificateRequest($"CN=Test Notary, OU=Notary ID {notaryNumber}", rsa, HashAlgorithmName.SHA256, RSASignaturePadding.Pkcs1);
-                return request.CreateSelfSigned(DateTimeOffset.Now.AddDays(-1), DateTimeOffset.Now.AddYears(1));
+                return new CertificateRequest($"CN=Test Notary, OU=Notary ID {notaryNumber}", key, HashAlgorithmName.SHA256)
+                    .CreateSelfSigned(DateTimeOffset.Now.AddDays(-1), DateTimeOffset.Now.AddYears(1));
             }
         }
 
