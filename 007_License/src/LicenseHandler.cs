@@ -7,7 +7,6 @@ using Torrelia.License.Enums;
 using Torrelia.License.Interfaces;
 using Torrelia.License.Models;
 using Torrelia.License.SDK.Models.License;
-using Torrelia.License.SDK.Models.UserLicense;
 using License;
 using Newtonsoft.Json;
 using System;
@@ -36,32 +35,32 @@ namespace License
 
         public ArchiveLicenseStatus Activate(string licenseActivationKey)
         {
-            // Expired and valid are mapped separately; every other manager status becomes InValid.
+            // Activated is mapped to Activated; expired and every other manager status become Failed.
             var status = _licenseManager.Activate(licenseActivationKey, false);
-            if (status == Torrelia.License.Enums.LicenseStatus.Valid)
-                return ArchiveLicenseStatus.Valid;
-            if (status == Torrelia.License.Enums.LicenseStatus.TheLicenseExpired)
-                return ArchiveLicenseStatus.Expire;
-            return ArchiveLicenseStatus.InValid;
+            if (status == Torrelia.License.Enums.LicenseStatus.Activated)
+                return ArchiveLicenseStatus.Activated;
+            if (status == Torrelia.License.Enums.LicenseStatus.Expired)
+                return ArchiveLicenseStatus.Failed;
+            return ArchiveLicenseStatus.Failed;
         }
 
         public UpdateKeyResultCode UpdatePropertyUsage(string key, object input)
         {
             if (!allowedInputs.Contains(key))
-                return UpdateKeyResultCode.InputError;
+                return UpdateKeyResultCode.NotExists;
             // Indexes 0 to 2 are the boolean notary and validation flags; changing the order of
             // allowedInputs changes which keys need a bool.
             if (key == allowedInputs[0] || key == allowedInputs[1] || key == allowedInputs[2])
                 if (!(input is bool))
-                    return UpdateKeyResultCode.BoolError;
+                    return UpdateKeyResultCode.InvalidInput;
             // NUMBER_OF_DOCUMENTS must be a boxed int exactly; a long or short value is rejected,
-            // and the code returned is BoolError too.
+            // and the code returned is InvalidInput too.
             if (key == allowedInputs[3])
                 if (!(input is int))
-                    return UpdateKeyResultCode.BoolError;
+                    return UpdateKeyResultCode.InvalidInput;
 
             _licenseManager.UpdatePropertyUsage(key, input);
-            { return UpdateKeyResultCode.OK; }
+            { return UpdateKeyResultCode.Success; }
         }
 
         public async Task<GenerateLicenseKeyResponse> Generate(LicenseUserInfo userInfo)
@@ -83,12 +82,12 @@ namespace License
 
             // This check runs after the debug line above has already dereferenced data, so a null
             // result from Init fails there first.
-            if (data == null || data.Status != Torrelia.License.Enums.LicenseStatus.OK)
-                throw new InvalidOperationException(ResultCode.GetLicenseContentFailed.GetNumericString());
+            if (data == null || data.Status != Torrelia.License.Enums.LicenseStatus.Init)
+                throw new InvalidOperationException(ResultCode.FailedInitLicenseRequest.GetNumericString());
 
             return new GenerateLicenseKeyResponse()
             {
-                LicenseStatus = ArchiveLicenseStatus.Valid,
+                LicenseStatus = ArchiveLicenseStatus.Activated,
                 License = data?.HashedLicenseRequest
             };
         }
@@ -99,7 +98,7 @@ namespace License
             // whenever false is returned.
             licInfo = new ArchiveAndSigningLicense(null, DateTime.MinValue);
             var licenseExpiration = _licenseManager.ValidateExpirationTime();
-            if (licenseExpiration.Status != Torrelia.License.Enums.LicenseStatus.Valid)
+            if (licenseExpiration.Status != Torrelia.License.Enums.LicenseStatus.Activated)
                 return false;
             try
             {
@@ -136,7 +135,7 @@ namespace License
             // non-blank key; an expired key yields false like an invalid one.
             bool succeed = 
                 (apiResopnse.ActivationProcessSuccess && !string.IsNullOrWhiteSpace(apiResopnse.ActivationKey)) &&
-                (this.Activate(apiResopnse.ActivationKey) == ArchiveLicenseStatus.Valid);
+                (this.Activate(apiResopnse.ActivationKey) == ArchiveLicenseStatus.Activated);
             return succeed;
         }
     }

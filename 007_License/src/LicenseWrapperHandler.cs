@@ -1,14 +1,15 @@
 using Common.Interfaces;
 using Torrelia.License.Interfaces;
-using Torrelia.License.Manager;
+using Torrelia.License;
 using System.Collections.Concurrent;
+using System.Configuration;
 using System.IO.Abstractions;
 
 namespace License
 {
     /// <summary>
-    /// Holds the log, file system and path mapper passed in; no license manager is created or
-    /// returned by the code here.
+    /// Makes the licence manager from the log, the licence folder of the path mapper and the
+    /// ProductId and LicenseDMZPath settings.
     /// </summary>
     public class LicenseWrapperHandler : ILicenseWrapper
     {
@@ -23,5 +24,9 @@ namespace License
             _filesPathMapper = filesPathMapper;
         }
 
+        public ILicenseManager GetLicenseManager()
+        {
+            return new Manager(ConfigurationManager.AppSettings["ProductId"], _log.Debug, _log.Error, ConfigurationManager.AppSettings["LicenseDMZPath"], _filesPathMapper.GetLicenseRootPath());
+        }
     }
 }

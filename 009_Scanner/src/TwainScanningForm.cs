@@ -34,6 +34,7 @@ namespace Scanner
         /// <summary>
         /// This stays null unless a transfer completes.
         /// </summary>
+        [DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]
         public byte[] PdfAsByteArray { get; set; }
 
         /// <summary>
