@@ -4,6 +4,7 @@ using Common.Interfaces;
 using Common.Interfaces.IDAL;
 using Common.Models;
 using FileHandler;
+using Microsoft.Data.Sqlite;
 using System;
 using System.IO;
 using System.IO.Abstractions;
@@ -52,7 +53,7 @@ namespace BackUp
                 _fileHandler.GetFileExtension(filePath).ToLower() != ZipExtension)
             {
                 _logs.Warn("Request to export failed the user send illegal/empty path");
-                throw new InvalidOperationException(ResultCode.BackupInvalidFilePath.GetNumericString());
+                throw new InvalidOperationException(ResultCode.InvalidInputFoeExportData.GetNumericString());
             }
 
             string tempDirectory = "";
@@ -68,6 +69,7 @@ namespace BackUp
                 _logs.Debug("Create unique temp Directory to save temp data ");
                 tempDirectory = CreateUniqueTempDirectory();
 
+                SqliteConnection.ClearAllPools();
                 _fileHandler.Copy(dbLiveFileFullPath, _fileHandler.Combine(tempDirectory, Cache.DbFileName));
                 _logs.Debug("Copy all files to temp Directory [" + tempDirectory + "]");
 
@@ -162,6 +164,7 @@ namespace BackUp
                 var newDbSourceFullPath = _fileHandler.Combine(tempDirectory, Cache.DbFileName);
                 // The live file is overwritten in place rather than replaced, so its path stays
                 // the same for anything that opens it by name.
+                SqliteConnection.ClearAllPools();
                 _fileHandler.WriteAllBytes(dbLiveFileFullPath, _fileHandler.ReadAllBytes(newDbSourceFullPath));
 
                 // The extracted db is removed before the bulk copy so the copy to the user data
@@ -186,6 +189,7 @@ namespace BackUp
                 // then the live db was never touched, so there is nothing to restore.
                 if (_fileHandler.Exists(oldDbFilePath) && !string.IsNullOrEmpty(dbLiveFileFullPath))
                 {
+                    SqliteConnection.ClearAllPools();
                     _fileHandler.WriteAllBytes(dbLiveFileFullPath, _fileHandler.ReadAllBytes(oldDbFilePath));
                     _fileHandler.DeleteFile(oldDbFilePath);
                 }
@@ -199,13 +203,13 @@ namespace BackUp
         }
 
         /// <summary>
-        /// The live db is expected beside the executing assembly; a missing file throws so that
-        /// both export and import stop before touching anything.
+        /// The live db is resolved as the db context opens it (Cache.DbFileName against the
+        /// working directory); a missing file throws so that both export and import stop before
+        /// touching anything.
         /// </summary>
         private string getLiveDbFileName()
         {
-            var liveRootDirectory = _fileHandler.GetDirectoryName(Assembly.GetExecutingAssembly().Location);
-            var dbLiveFileFullPath = _fileHandler.Combine(liveRootDirectory, Cache.DbFileName);
+            var dbLiveFileFullPath = _fileHandler.GetFullPath(Cache.DbFileName);
             if (!_fileHandler.Exists(dbLiveFileFullPath))
             {
                 throw new Exception("DB file not in location: " + dbLiveFileFullPath);

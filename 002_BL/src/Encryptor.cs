@@ -41,10 +41,9 @@ namespace BL
                                     // The plaintext is never longer than the ciphertext, so this
                                     // buffer is large enough.
                                     var plainTextBytes1 = new byte[cipherTextBytes.Length];
-                                    // A single Read call is relied on to return the whole
-                                    // plaintext; the returned count trims the padding off the
-                                    // buffer.
-                                    var decryptedByteCount = cryptoStream.Read(plainTextBytes1, 0, plainTextBytes1.Length);
+                                    // Reads until the stream ends; the returned count trims the
+                                    // padding off the buffer.
+                                    var decryptedByteCount = cryptoStream.ReadAtLeast(plainTextBytes1, plainTextBytes1.Length, false);
                                     memoryStream.Close();
                                     cryptoStream.Close();
                                     return Encoding.UTF8.GetString(plainTextBytes1, 0, decryptedByteCount);

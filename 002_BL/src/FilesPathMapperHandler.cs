@@ -35,7 +35,7 @@ namespace BL
             // Cache by every instance.
             if (string.IsNullOrEmpty(Cache.RootFilePath)) {
                 UserSettings userSettings = _settings.ReadUserSettingsDB();
-                if (userSettings.RootFilePath == null) {
+                if (userSettings?.RootFilePath == null) {
                     // A null root becomes "", so the path checks below see an empty string rather
                     // than null.
                     Cache.RootFilePath = "";
@@ -46,28 +46,28 @@ namespace BL
             }
         }
         /// <summary>
-        /// For example, the NodeFile type maps to Root\NotaryRecords\&lt;recordId&gt;, while
-        /// AdditinalDocsDir adds \AdditinalDocs under that folder.
+        /// For example, the Base type maps to Root\NotaryRecords\&lt;recordId&gt;, while
+        /// AdditionalDocuments adds \AdditinalDocs under that folder.
         /// </summary>
-        public string GetNotaryDirecrotyPath(System.Guid recordId, FileMapperType fileMapperType)
+        public string GetNotaryDirecrotyPath(System.Guid recordId, FileMapperType fileMapperType = FileMapperType.Base)
         {
             _validator.ValidateDirectoryPath(Cache.RootFilePath);
             // Any other enum value leaves this empty and passes "" to CreateDirectory.
             string returnDirPath="";
             switch (fileMapperType) {
-                case FileMapperType.NodeFile: {
+                case FileMapperType.Base: {
                         returnDirPath = _fileSystem.Path.Combine(Cache.RootFilePath,NOTARY_RECORDS,recordId.ToString());
                         break;
                     }
-                case FileMapperType.AdditinalDocsDir: {
+                case FileMapperType.AdditionalDocuments: {
                         returnDirPath = _fileSystem.Path.Combine(Cache.RootFilePath,NOTARY_RECORDS,recordId.ToString(),ADDITIONAL_DOCS);
                         break;
                     }
-                case FileMapperType.CustomerApprovalsDir: {
+                case FileMapperType.CustomerApprovals: {
                         returnDirPath = _fileSystem.Path.Combine(Cache.RootFilePath,NOTARY_RECORDS,recordId.ToString(),CUSTOMER_APPROVALS);
                         break;
                     }
-                case FileMapperType.Template: {
+                case FileMapperType.Templates: {
                         returnDirPath = _fileSystem.Path.Combine(Cache.RootFilePath, TEMPLATES, recordId.ToString());
                         break;
                     }

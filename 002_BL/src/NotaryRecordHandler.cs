@@ -10,7 +10,6 @@ using Common.Models;
 using Common.Enums.Results;
 using System.IO.Abstractions;
 using Common.Consts;
-using Common.Models.Dto.Responses;
 using System.Globalization;
 
 namespace BL
@@ -180,11 +179,11 @@ namespace BL
         {
             if (includeWillRecords)
             {
-                return readNotaryRecordsInHandler(string.Empty, NotaryDataType.NotaryRecord, 0, Int32.MaxValue, true);
+                return readNotaryRecordsInHandler(string.Empty, NotaryDataType.NotaryBook, 0, Int32.MaxValue, true);
             }
             else
             {
-                return readNotaryRecordsInHandler(string.Empty, NotaryDataType.NotaryRecord, 0, Int32.MaxValue);
+                return readNotaryRecordsInHandler(string.Empty, NotaryDataType.NotaryBook, 0, Int32.MaxValue);
             }
         }
         public bool UpdateNotaryRecordInHandler(NotaryRecord record)
@@ -283,7 +282,7 @@ namespace BL
             // documents receive Ids.
             _notaryBookDataConnector.UpdateNotaryRecordInDb(notaryRecordFromDb);
             
-            var directoryPath = _filesPathMapper.GetNotaryDirecrotyPath(notaryRecordFromDb.Id, FileMapperType.Additional);
+            var directoryPath = _filesPathMapper.GetNotaryDirecrotyPath(notaryRecordFromDb.Id, FileMapperType.AdditionalDocuments);
             _fileSystem.Directory.CreateDirectory(directoryPath);
             // Stored documents are matched back to in-memory ones by Title and Type to find their
             // bytes.
@@ -341,7 +340,7 @@ namespace BL
         private void saveAllInternalFilesData(NotaryRecord notaryRecord, NotaryRecord notaryRecordFromDB)
         {
             //save the additional files
-            var directoryPath = _filesPathMapper.GetNotaryDirecrotyPath(notaryRecordFromDB.Id, FileMapperType.Additional);
+            var directoryPath = _filesPathMapper.GetNotaryDirecrotyPath(notaryRecordFromDB.Id, FileMapperType.AdditionalDocuments);
             _fileSystem.Directory.CreateDirectory(directoryPath);
 
             foreach (var additinalDbDoc in notaryRecordFromDB.AdditinalNotoryDocuments ?? Enumerable.Empty<AdditionalNotaryDocument>())
@@ -360,7 +359,7 @@ namespace BL
             }
 
             //save the approval records
-            directoryPath = _filesPathMapper.GetNotaryDirecrotyPath(notaryRecordFromDB.Id, FileMapperType.Customer);
+            directoryPath = _filesPathMapper.GetNotaryDirecrotyPath(notaryRecordFromDB.Id, FileMapperType.CustomerApprovals);
             _fileSystem.Directory.CreateDirectory(directoryPath);    
             foreach (var customerApproval in notaryRecordFromDB.CustomerApproval ?? Enumerable.Empty<CustomerApproval>())
             {
@@ -411,7 +410,7 @@ namespace BL
                 };
             }
 
-            directoryPath = _filesPathMapper.GetNotaryDirecrotyPath(notaryData.Id, FileMapperType.Additional);
+            directoryPath = _filesPathMapper.GetNotaryDirecrotyPath(notaryData.Id, FileMapperType.AdditionalDocuments);
             filePaths = _fileSystem.Directory.GetFiles(directoryPath);
             foreach (var additinalDoc in notaryData.AdditinalNotoryDocuments ?? Enumerable.Empty<AdditionalNotaryDocument>())
             {
@@ -428,7 +427,7 @@ namespace BL
                 }
             }
 
-            directoryPath = _filesPathMapper.GetNotaryDirecrotyPath(notaryData.Id, FileMapperType.Customer);
+            directoryPath = _filesPathMapper.GetNotaryDirecrotyPath(notaryData.Id, FileMapperType.CustomerApprovals);
             filePaths = _fileSystem.Directory.GetFiles(directoryPath);
             foreach (var approvalData in notaryData.CustomerApproval ?? Enumerable.Empty<CustomerApproval>())
             {
@@ -461,13 +460,13 @@ namespace BL
             // The extension check ignores case, so ".ZIP" is accepted.
             if (string.IsNullOrWhiteSpace(path) || _fileSystem.Path.GetExtension(path).ToLower() != ZIP)
             {
-                _log.Error($"SaveNotaryRecordToFile - InvalidOperationException: {ResultCode.InvalidInputFileName.GetNumericString()}");
+                _log.Error($"SaveNotaryRecordToFile - InvalidOperationException: {ResultCode.InvalidInput.GetNumericString()}");
                 return false;
             }
 
             if (selectedNotaryRecord == null)
             {
-                _log.Error($"SaveNotaryRecordToFile - InvalidOperationException: {ResultCode.NotaryRecordFromSearchIsNull.GetNumericString()}");
+                _log.Error($"SaveNotaryRecordToFile - InvalidOperationException: {ResultCode.EmptySelectedNotartRecord.GetNumericString()}");
                 return false;
             }
 

@@ -110,7 +110,7 @@ namespace BL
 
             // Any local record whose RemoteServerTemplateId is absent from the remote list is
             // deleted with its folder, so this pass runs only after the remote fetch succeeded.
-            var localTemplateIDsToCheck = _templatesConnector.ReadTemplatesFromDb(searchTemplateSource: SearchTemplateSource.RemoteOrLocal).ToList();
+            var localTemplateIDsToCheck = _templatesConnector.ReadTemplatesFromDb(searchTemplateSource: SearchTemplateSource.Remote).ToList();
             foreach (var templateToCheck in localTemplateIDsToCheck)
             {
                 var checkIfExistsInRemote = templatesFromNotaryRemote.FirstOrDefault(x => x.Id == templateToCheck.RemoteServerTemplateId.ToString());
@@ -124,7 +124,7 @@ namespace BL
             // comparison ignores case, and a folder name that is not a GUID makes the Guid
             // constructor throw.
             var directoryTemplatesIds = Directory.GetDirectories(Path.Combine(Cache.RootFilePath, "Templates"));
-            var localTemplateIDsToCheckForDirectories = _templatesConnector.ReadTemplatesFromDb(searchTemplateSource:SearchTemplateSource.Local).ToList();
+            var localTemplateIDsToCheckForDirectories = _templatesConnector.ReadTemplatesFromDb(searchTemplateSource:SearchTemplateSource.Both).ToList();
             foreach (var directoryIdToCheck in directoryTemplatesIds)
             {
                 string dirName = new DirectoryInfo(directoryIdToCheck).Name;
@@ -299,7 +299,7 @@ namespace BL
 
             _templatesConnector.CreateTemplateInDb(newTemplate);
 
-            string directoryPath = _filesPathMapper.GetNotaryDirecrotyPath(newTemplate.Id, FileMapperType.TemplatesDirectory);
+            string directoryPath = _filesPathMapper.GetNotaryDirecrotyPath(newTemplate.Id, FileMapperType.Templates);
             _fileSystem.Directory.CreateDirectory(directoryPath);
             directoryPath = _fileSystem.Path.Combine(directoryPath, $"{newTemplate.Id}.pdf");
             _fileSystem.File.WriteAllBytes(directoryPath, fullTemplate.Data);
@@ -321,7 +321,7 @@ namespace BL
                 return;
             }
 
-            string directoryPath = _filesPathMapper.GetNotaryDirecrotyPath(localTemplate.Id, FileMapperType.TemplatesDirectory);
+            string directoryPath = _filesPathMapper.GetNotaryDirecrotyPath(localTemplate.Id, FileMapperType.Templates);
             directoryPath = _fileSystem.Path.Combine(directoryPath, $"{localTemplate.Id}.pdf");
             _fileSystem.File.WriteAllBytes(directoryPath, remoteFullTemplate.Data);
 
@@ -408,7 +408,7 @@ namespace BL
         private void deleteTemplateFromDbAndFile(Template localTemplate)
         {
             var templateId = localTemplate.Id;
-            var templateFileDirectory = _filesPathMapper.GetNotaryDirecrotyPath(templateId, FileMapperType.TemplatesDirectory);
+            var templateFileDirectory = _filesPathMapper.GetNotaryDirecrotyPath(templateId, FileMapperType.Templates);
             _templatesConnector.DeleteTemplateFromDb(localTemplate);
 
             if (_fileSystem.Directory.Exists(templateFileDirectory))
@@ -419,7 +419,7 @@ namespace BL
 
         private void deleteTemplateDirectory(Guid templateId)
         {
-            var templateFileDirectory = _filesPathMapper.GetNotaryDirecrotyPath(templateId, FileMapperType.TemplatesDirectory);
+            var templateFileDirectory = _filesPathMapper.GetNotaryDirecrotyPath(templateId, FileMapperType.Templates);
 
             if (_fileSystem.Directory.Exists(templateFileDirectory))
             {

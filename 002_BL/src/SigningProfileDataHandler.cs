@@ -140,6 +140,22 @@ namespace BL
 
 
 
+        public void DeleteAllProfiles()
+        {
+            try
+            {
+                for (var profile = _signingProfileDataConnector.ReadSigningProfile(nameof(DeleteAllProfiles)); profile != null;
+                     profile = _signingProfileDataConnector.ReadSigningProfile(nameof(DeleteAllProfiles)))
+                {
+                    InternalDelete(profile);
+                }
+            }
+            catch (Exception e)
+            {
+                _log?.Error("Error in Delete all signing profiles", e);
+            }
+        }
+
         private void saveSealProfileImage(SigningProfile signingProfile)
         {
             // The image is written only when all the seal data is present; otherwise any existing

@@ -35,7 +35,7 @@ namespace BL
             Template newTemplate = new Template
             {
                 Name = template.Name,
-                TemplateSource = AddedTemplateSource.MyApp,
+                TemplateSource = AddedTemplateSource.Manually,
                 UpdateDate = DateTime.Now,
                 Type = template.Type
             };
@@ -88,8 +88,9 @@ namespace BL
             Template newTemplate = new Template
             {
                 Name = name,
-                TemplateSource = AddedTemplateSource.MyApp,
-                UpdateDate = DateTime.Now
+                TemplateSource = AddedTemplateSource.Manually,
+                UpdateDate = DateTime.Now,
+                Type = sourceTemplateFromDb.Type
             };
 
             _templateDataConnector.CreateTemplateInDb(newTemplate);
@@ -108,7 +109,7 @@ namespace BL
         }
 
         public IEnumerable<Template> ReadTemplates(string name = "",
-            SearchTemplateSource templateSource = SearchTemplateSource.All)
+            SearchTemplateSource templateSource = SearchTemplateSource.Both)
         {
             return _templateDataConnector.ReadTemplatesFromDb(name, templateSource);
         }
@@ -161,9 +162,7 @@ namespace BL
             technicalTemplate.FileData.Path = template.FileData.Path;
             technicalTemplate.Name = template.Name;
 
-            // The caller's template, not the merged copy, is what is saved and whose Id picks the
-            // file path.
-            _templateDataConnector.UpdateTemplateOnDb(template);
+            _templateDataConnector.UpdateTemplateOnDb(technicalTemplate);
 
             string templatePath = getTemplatePath(template);
             // Overwrites the existing PDF with the caller's bytes; FileData must not be null.

@@ -117,6 +117,14 @@ namespace BL
             }
         }
 
+        public void ValidateNotaryLicense(string license)
+        {
+            if (string.IsNullOrWhiteSpace(license) || !IsValidNumber(license) || !int.TryParse(license, out _))
+            {
+                throw new InvalidOperationException($"Invalid notary license [{license}]");
+            }
+        }
+
         public void ValidateEmail(string email)
         {
             if (string.IsNullOrWhiteSpace(email))

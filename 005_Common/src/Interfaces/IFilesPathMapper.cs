@@ -8,7 +8,7 @@ namespace Common.Interfaces
     /// </summary>
     public interface IFilesPathMapper
     {
-        string GetNotaryDirecrotyPath(Guid recordId, FileMapperType fileMapperType);
+        string GetNotaryDirecrotyPath(Guid recordId, FileMapperType fileMapperType = FileMapperType.Base);
 
         string GetProfileSealDirectoryPath();
 
