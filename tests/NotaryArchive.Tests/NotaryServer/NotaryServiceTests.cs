@@ -22,9 +22,9 @@ namespace NotaryArchive.Tests.NotaryServer
 {
     /// <summary>
     /// BL's notary service and PDF validation clients against the stand-in server, started here on
-    /// a free port over a copy of its data folder. Cache is static, so these run one at a time.
+    /// a free port over a copy of its data folder. Cache is static: one collection with the DAL tests.
     /// </summary>
-    [Collection("Cache")]
+    [Collection("Cache.DbFileName")]
     public sealed class NotaryServiceTests : IDisposable
     {
         private readonly string _temp = Path.Combine(Path.GetTempPath(), "notary-server-" + Guid.NewGuid().ToString("N"));
