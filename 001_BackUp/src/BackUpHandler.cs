@@ -203,13 +203,12 @@ namespace BackUp
         }
 
         /// <summary>
-        /// The live db is resolved as the db context opens it (Cache.DbFileName against the
-        /// working directory); a missing file throws so that both export and import stop before
-        /// touching anything.
+        /// The live db is expected beside the program, where the db context opens it; a missing
+        /// file throws so that both export and import stop before touching anything.
         /// </summary>
         private string getLiveDbFileName()
         {
-            var dbLiveFileFullPath = _fileHandler.GetFullPath(Cache.DbFileName);
+            var dbLiveFileFullPath = _fileHandler.Combine(AppContext.BaseDirectory, Cache.DbFileName);
             if (!_fileHandler.Exists(dbLiveFileFullPath))
             {
                 throw new Exception("DB file not in location: " + dbLiveFileFullPath);
