@@ -247,7 +247,7 @@ namespace Sign
                 return false;
             }
 
-            var licenseIdStr = certificate.Subject.Split(',').ToList().FirstOrDefault(x => x.Contains("OID.2.5.4.97")).Split(' ').LastOrDefault().Trim();
+            var licenseIdStr = certificate.Subject.Split(',').ToList().FirstOrDefault(x => x.Contains("OID.2.5.4.97") || x.Contains("organizationIdentifier")).Split(' ').LastOrDefault().Trim();
             licenseFromCertificate = licenseIdStr.Split('_').LastOrDefault()!.Trim();
             return licenseFromCertificate == licenseId.Trim();
         }
