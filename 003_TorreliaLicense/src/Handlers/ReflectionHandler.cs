@@ -29,11 +29,12 @@ namespace Torrelia.License.Handlers
 
         /// <summary>
         /// Same as GetModels(), but each type needs a constructor taking the Action&lt;string&gt;
-        /// logger.
+        /// logger. Only this library can implement its internal T, so only its assembly is
+        /// scanned: GetTypes() on another loaded assembly with an unresolvable reference throws.
         /// </summary>
         public static IEnumerable<T> GetModels(Action<string> logE)
         {
-            var types = AppDomain.CurrentDomain.GetAssemblies().SelectMany(s => s.GetTypes()).Where(p => typeof(T).IsAssignableFrom(p) && p != typeof(T)).ToList();
+            var types = typeof(T).Assembly.GetTypes().Where(p => typeof(T).IsAssignableFrom(p) && p != typeof(T)).ToList();
             var listInstances = new List<T>();
             foreach (var t in types)
             {
