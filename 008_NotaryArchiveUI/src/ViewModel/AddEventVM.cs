@@ -602,6 +602,7 @@ namespace NotaryArchiveUI.ViewModel
             FirstNameP = customer.FirstName;
             LastNameP = customer.LastName;
             IdP = customer.PersonalId;
+            IdTypeSelected = customer.IdType;
             // ToList gives the edit fields their own copy, so adding files changes the stored
             // customer only once UpdateCurrentCustomer or the add methods write the list back. A
             // customer with null files leaves both properties null, and the add methods recreate
@@ -1017,6 +1018,7 @@ namespace NotaryArchiveUI.ViewModel
                 FirstNameP = CustomersP[0].FirstName;
                 LastNameP = CustomersP[0].LastName;
                 IdP = CustomersP[0].PersonalId;
+                IdTypeSelected = CustomersP[0].IdType;
                 CustomerApprovalFilesP = CustomersP[0].CustomerApprovalFiles.ToList();
                 CustomerApprovalFileNamesP = CustomersP[0].CustomerApprovalFiles.Select(x => x.Title).ToObservableCollection();
 

@@ -698,6 +698,8 @@ namespace NotaryArchiveUI.View.NotaryServices
         private void loadProfilesData()
         {
             var profile = _bl.SigningProfile.ReadSigningProfileData("loadProfilesData");
+            _profiles = new List<SigningProfile> { profile };
+            LBProfiles.ItemsSource = _profiles;
             _selectedProfile = profile;
             Cache.CurrentProfile = _selectedProfile;
             LoadSelected();

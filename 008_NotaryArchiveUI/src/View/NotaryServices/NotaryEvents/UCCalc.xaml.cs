@@ -77,6 +77,8 @@ namespace NotaryArchiveUI.View.NotaryServices.NotaryEvents
             // calculator frame is hidden.
             addEvent.btnOk.Visibility = addEvent.btnReturn.Visibility = Visibility.Visible;
             addEvent.frameCalc.Visibility = Visibility.Collapsed;
+            if (addEventVM.IsPrinted)
+                Helper.GetUserControl<NotaryPrintedEvents.UCAddPrintedEvent>().frameCalc.Visibility = Visibility.Collapsed;
         }
 
         private void btnOk_OnClick(object sender, RoutedEventArgs e)
@@ -87,6 +89,8 @@ namespace NotaryArchiveUI.View.NotaryServices.NotaryEvents
             UCAddEvent addEvent = Helper.GetUserControl<UCAddEvent>();
             addEvent.btnOk.Visibility = addEvent.btnReturn.Visibility = Visibility.Visible;
             addEvent.frameCalc.Visibility = Visibility.Collapsed;
+            if (addEventVM.IsPrinted)
+                Helper.GetUserControl<NotaryPrintedEvents.UCAddPrintedEvent>().frameCalc.Visibility = Visibility.Collapsed;
                                     // proposed fee
             addEventVM.FeeP = tbTotalNoVAT.Text;
 

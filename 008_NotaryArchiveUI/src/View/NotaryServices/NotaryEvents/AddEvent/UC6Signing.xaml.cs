@@ -133,16 +133,17 @@ namespace NotaryArchiveUI.View.NotaryServices.NotaryEvents.AddEvent
             Mouse.OverrideCursor = Cursors.Wait;
             addEventVM.IsSignSuccess = await ucViewTemplate.SignTemplateAsync(signatureLocationDesc);
 
-            // VerifyPDF takes the signed confirmation file as a Base64 string.
+            // VerifyPDF takes the signed confirmation file as a Base64 string. Only a signed file
+            // is checked; a failed check stops here, so PageNum is decremented once.
             string base64Res = Convert.ToBase64String(addEventVM.NotaryConfirmationFileP.Bytes);
-            if (_signingValidation.VerifyPDF(base64Res).NumberOfSigntures == 0)
+            if (addEventVM.IsSignSuccess && _signingValidation.VerifyPDF(base64Res).NumberOfSigntures == 0)
             {
                 Mouse.OverrideCursor = null;
                 // Change to default
                 ucAddEvent.btnOk.Content = "חתום";
                 addEventVM.PageNum -= 1;
                 CustomMessageBox.Show("וידוא חתימה", "בעיה בוידוא חתימת המסמך", true);
-
+                return;
             }
 
             if (addEventVM.IsSignSuccess)
@@ -246,6 +247,7 @@ namespace NotaryArchiveUI.View.NotaryServices.NotaryEvents.AddEvent
             {
                 if (alicense.NumberOfDocumentsUsed == alicense.NumberOfDocumentsTotal)
                 {
+                    addEventVM.PageNum -= 1;
                     CustomMessageBox.Show("לא ניתן לבצע חיתום מסמכים", "מספר החתימות שהוקצה ללקוח/ה נוצל במלואו",
                         true);
                     return;
@@ -253,6 +255,7 @@ namespace NotaryArchiveUI.View.NotaryServices.NotaryEvents.AddEvent
             }
             else
             {
+                addEventVM.PageNum -= 1;
                 CustomMessageBox.Show("לא ניתן לבצע חיתום מסמכים", "רישיון פג תוקף או אינו חוקי", true);
                 return;
             }

@@ -1,5 +1,7 @@
+using System.Windows;
 using Common.Interfaces;
 using Common.Models;
+using NotaryArchiveUI.View.NotaryServices.NotaryEvents;
 using NotaryArchiveUI.ViewModel;
 
 namespace NotaryArchiveUI.View.NotaryServices.NotaryPrintedEvents.AddPrintedEvent
@@ -37,6 +39,19 @@ namespace NotaryArchiveUI.View.NotaryServices.NotaryPrintedEvents.AddPrintedEven
                 gridWillFields.Visibility = System.Windows.Visibility.Collapsed;
                 tbNotaryNumber.Focus();
             }
+        }
+
+        /// <summary>
+        /// Same as the digital page 1: the calculator opens in this host's frameCalc, and its OK
+        /// writes FeeP.
+        /// </summary>
+        private void btnCalc_OnClick(object sender, RoutedEventArgs e)
+        {
+            var ucAddPrintedEvent = Helper.GetUserControl<UCAddPrintedEvent>();
+            UCCalc ucCalc = Helper.GetUserControl<UCCalc>();
+            ucCalc.Init();
+            ucAddPrintedEvent.frameCalc.Navigate(ucCalc);
+            ucAddPrintedEvent.frameCalc.Visibility = Visibility.Visible;
         }
     }
 }
