@@ -412,7 +412,8 @@ namespace NotaryArchiveUI.View
 
         private void btnMovie_Click(object sender, RoutedEventArgs e)
         {
-            Process.Start(Cache.GuidingVideos);
+            // The URL is handed to the shell so it opens in the default browser.
+            Process.Start(new ProcessStartInfo(Cache.GuidingVideos) { UseShellExecute = true });
         }
 
         private void btnGuide_Click(object sender, RoutedEventArgs e)

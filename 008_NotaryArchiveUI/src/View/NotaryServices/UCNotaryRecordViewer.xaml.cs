@@ -61,7 +61,7 @@ namespace NotaryArchiveUI.View.NotaryServices
         void AdjustUI()
         {
             tbEventTitle.Text = _notaryRecord.EventType.GetDescription() ?? "";
-            // The cancel button is offered only while the record is issued and pending withdrawal;
+            // The cancel button is offered only for a signed record, the one status the BL cancels;
             // Hidden keeps its layout space.
             btnCancelRecord.Visibility = _notaryRecord.Status == NotaryRecordStatus.Signed ? Visibility.Visible : Visibility.Hidden;
 

@@ -52,6 +52,11 @@ namespace NotaryArchiveUI.View.NotaryServices.Settings
                 _validator = validator;
                 fixBackupLastDate();
                 gridSystemSettings.DataContext = _systemSettingsVM;
+                // ucTimePicker shows the backup warning interval in days.
+                if (int.TryParse(_systemSettingsVM.BackupWarningInDaysP, out var backupWarningInDays))
+                {
+                    ucTimePicker.NumValue = backupWarningInDays;
+                }
                 _backupPathTextChanged = false;
 
                 if (Cache.AutoBackup)
@@ -77,6 +82,15 @@ namespace NotaryArchiveUI.View.NotaryServices.Settings
             // Cleared after the first update, so every later change to the path text marks the
             // path as edited.
             isFirstRun = false;
+        }
+
+        /// <summary>
+        /// Click is raised before the button's command runs, so the picker's days reach the view
+        /// model before UpdateSystemSettings saves it.
+        /// </summary>
+        private void btnSave_Click(object sender, RoutedEventArgs e)
+        {
+            _systemSettingsVM.BackupWarningInDaysP = ucTimePicker.NumValue.ToString();
         }
 
         private void cancelBackupPathAction()
