@@ -517,6 +517,7 @@ namespace NotaryArchiveUI.View.NotaryServices.Templates
             // what is on screen. ShowDialog blocks until the wizard window closes.
             Cache.PdfDocument = _pdfViewerData.PdfViewer.SavePdfFields();
             var ucWizard = Helper.GetUserControl<UCWizard>();
+            ucWizard.UpdatePdfView = () => fromCacheToPdf(_mode);
             ucWizard.Init();
             var window = new Window()
             {
@@ -526,7 +527,8 @@ namespace NotaryArchiveUI.View.NotaryServices.Templates
             };
 
             window.ShowDialog();
-
+            // The wizard is one shared instance: the closed window lets go of it, so it can open again.
+            window.Content = null;
         }
     }
 }

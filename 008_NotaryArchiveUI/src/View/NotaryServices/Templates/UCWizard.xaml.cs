@@ -45,15 +45,6 @@ namespace NotaryArchiveUI.View.NotaryServices.Templates
 			uiFields = new List<List<UIElement>>() { };
 			uiCaptions = new List<Label>() { };
 			gridContent = new Grid() { };
-			// The wizard edits Cache.PdfDocument of the viewer that opened it (the shared current
-			// viewer), so Update reloads that viewer from the cache the way UCViewTemplate loads it.
-			UpdatePdfView = () =>
-			{
-				var pdfViewer = Helper.GetUserControl<PDF.IPdfViewerData>().PdfViewer;
-				pdfViewer.BuildPdfDocumentImages();
-				pdfViewer.CleanFieldsFromUI();
-				pdfViewer.LoadPdfFields(false, false, SearchTemplateSource.Remote);
-			};
 		}
 
 		/// <summary>
@@ -171,6 +162,7 @@ namespace NotaryArchiveUI.View.NotaryServices.Templates
 		private void btnUpdate_OnClick(object sender, RoutedEventArgs e)
 		{
 			// UI values are copied into the fields first, so the PDF gets what was just entered.
+			// UpdatePdfView must be assigned before this runs.
 			FromUIFieldsToWizFields();
 			Cache.PdfDocument = _pdf.EmbedWizardFieldsInPDF(Cache.PdfDocument, wizardVM.WizFieldsP.ToList());
 			UpdatePdfView();
