@@ -27,7 +27,7 @@ namespace License
         {
             _licenseManager = licenseWrapper.GetLicenseManager();
             _log = log;
-            // Only these four keys may have their usage updated; any other key returns InputError
+            // Only these four keys may have their usage updated; any other key returns NotExists
             // before the manager is called.
             allowedInputs = new List<string> { "ALLOW_NOTARY_ACTIONS", "ALLOW_NOTARY_BOOK", "ALLOW_VALIDATION", "NUMBER_OF_DOCUMENTS" };
             this._licenseActivationAPIWrapper = licenseActivationAPIWrapper;
