@@ -11,13 +11,6 @@ using Xunit;
 
 namespace NotaryArchive.Tests.Scanner
 {
-    /// <summary>
-    /// Runs after the parallel tests: once Scanner.dll is loaded, the licence library's machine
-    /// criteria scan (GetTypes over every loaded assembly) meets WinForms types that do not load
-    /// off Windows.
-    /// </summary>
-    [CollectionDefinition(nameof(ScannerFactoryHandlerTests), DisableParallelization = true)]
-    [Collection(nameof(ScannerFactoryHandlerTests))]
     public class ScannerFactoryHandlerTests
     {
         [Fact]
