@@ -118,13 +118,9 @@ namespace CTInterfaces
     /// <summary>Signs the digest of the document's byte range and returns the CMS (detached PKCS#7).</summary>
     public delegate SignHashResult SignHashCallback(byte[] hash);
 
-    /// <summary>One signature of a PDF: its field, signer and what the check found.</summary>
+    /// <summary>One signature of a PDF that the check found valid.</summary>
     public class VerificationResult
     {
-        public string FieldName { get; set; }
-        public string SignerSubject { get; set; }
-        public DateTime SigningTime { get; set; }
-        public bool CoversWholeDocument { get; set; }
     }
 
     public interface IImage

@@ -7,23 +7,16 @@ namespace WIA
 {
     public enum WiaDeviceType
     {
-        UnspecifiedDeviceType = 0,
-        ScannerDeviceType = 1,
-        CameraDeviceType = 2,
-        VideoDeviceType = 3
+        ScannerDeviceType = 1
     }
 
     public enum WiaImageIntent
     {
-        UnspecifiedIntent = 0,
-        ColorIntent = 1,
-        GrayscaleIntent = 2,
         TextIntent = 4
     }
 
     public enum WiaImageBias
     {
-        MinimizeSize = 65536,
         MaximizeQuality = 131072
     }
 
@@ -55,7 +48,7 @@ namespace WIA
     {
         private const int WIA_S_NO_DEVICE_AVAILABLE = unchecked((int)0x80210015);
 
-        public Device ShowSelectDevice(WiaDeviceType DeviceType = WiaDeviceType.UnspecifiedDeviceType, bool AlwaysSelectDevice = false, bool CancelError = false)
+        public Device ShowSelectDevice(WiaDeviceType DeviceType, bool AlwaysSelectDevice, bool CancelError)
         {
             throw new COMException("No WIA device is available", WIA_S_NO_DEVICE_AVAILABLE);
         }

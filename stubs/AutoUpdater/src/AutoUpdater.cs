@@ -19,8 +19,6 @@ namespace AutoUpdaterDotNET
     {
         public bool IsUpdateAvailable { get; internal set; }
 
-        internal Version CurrentVersion { get; set; }
-
         internal string DownloadURL { get; set; }
     }
 
@@ -77,7 +75,6 @@ namespace AutoUpdaterDotNET
                 var url = item.Element("url").Value.Trim();
                 return new UpdateInfoEventArgs
                 {
-                    CurrentVersion = version,
                     DownloadURL = new Uri(new Uri(appCast), url).ToString(),
                     IsUpdateAvailable = InstalledVersion == null || version > InstalledVersion
                 };

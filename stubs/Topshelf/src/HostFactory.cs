@@ -10,7 +10,6 @@ namespace Topshelf
     public enum TopshelfExitCode
     {
         Ok = 0,
-        AbnormalExit = 1,
     }
 
     public interface ServiceConfigurator<T> where T : class
