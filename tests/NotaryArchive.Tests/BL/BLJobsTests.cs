@@ -75,7 +75,7 @@ namespace NotaryArchive.Tests.BL
         public void Dispose()
         {
             Microsoft.Data.Sqlite.SqliteConnection.ClearAllPools();
-            foreach (var f in new[] { "", "-wal", "-shm" }.Select(x => Path.GetFullPath(Cache.DbFileName + x)).Where(File.Exists))
+            foreach (var f in new[] { "", "-wal", "-shm" }.Select(x => Path.Combine(AppContext.BaseDirectory, Cache.DbFileName + x)).Where(File.Exists))
                 File.Delete(f);
             try { Directory.Delete(Root, true); } catch (IOException) { }
         }
