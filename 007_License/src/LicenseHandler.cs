@@ -35,10 +35,13 @@ namespace License
 
         public ArchiveLicenseStatus Activate(string licenseActivationKey)
         {
-            // Activated is mapped to Activated; expired and every other manager status become Failed.
+            // Activated and LicenseActivatedBefore keep their meaning; expired and every other
+            // manager status become Failed.
             var status = _licenseManager.Activate(licenseActivationKey, false);
             if (status == Torrelia.License.Enums.LicenseStatus.Activated)
                 return ArchiveLicenseStatus.Activated;
+            if (status == Torrelia.License.Enums.LicenseStatus.LicenseActivatedBefore)
+                return ArchiveLicenseStatus.LicenseActivatedBefore;
             if (status == Torrelia.License.Enums.LicenseStatus.Expired)
                 return ArchiveLicenseStatus.Failed;
             return ArchiveLicenseStatus.Failed;
