@@ -97,7 +97,7 @@ namespace NotaryArchiveUI.View.NotaryServices
 
             }
 
-            // This uses the same flag test as the rebind branch. Notary or Handled picks the
+            // This uses the same flag test as the rebind branch. NotaryBook or NotaryBookPrinted picks the
             // notary grid and anything else picks the will grid, so the tests must stay in step.
             var gridIndex = notarySearchModel.NotaryDataType.HasFlag(NotaryDataType.NotaryBook) ||
                             notarySearchModel.NotaryDataType.HasFlag(NotaryDataType.NotaryBookPrinted)
@@ -122,7 +122,7 @@ namespace NotaryArchiveUI.View.NotaryServices
             var source = _bl.NotaryBooks.ReadNotaryRecordsInHandler(notarySearchModel);
             if (source != null)
             {
-                // Only Approved and Handled records are listed. Records with any other status
+                // Only Signed and Cancelled records are listed. Records with any other status
                 // never reach either grid.
                 return source.Where(x => (x.Status == NotaryRecordStatus.Signed) ||
                                          (x.Status == NotaryRecordStatus.Cancelled))
@@ -167,6 +167,9 @@ namespace NotaryArchiveUI.View.NotaryServices
             // This blocks until the search window closes, so IsCancelled is read only after the
             // user has finished.
             wsearch.ShowDialog();
+            // The search control is a single instance; the closed window lets it go so the next
+            // search window can host it.
+            wsearch.Content = null;
 
             bool isCancelled = searchControl.IsCancelled;
             // The active tab is recognised only by its header's Foreground, which InitNotaryBook
@@ -231,7 +234,7 @@ namespace NotaryArchiveUI.View.NotaryServices
         {
             _log.Debug("User clicked on Notary events tab");
 
-            // The first visit creates a default model covering both the Notary and Handled flags.
+            // The first visit creates a default model covering both the NotaryBook and NotaryBookPrinted flags.
             // Later visits reuse the cached search.
             Cache.NotarySearchModel ??= new NotarySearchModel(NotaryDataType.NotaryBook | NotaryDataType.NotaryBookPrinted);
             _disableGridSelectedChanged = true;

@@ -123,7 +123,7 @@ namespace NotaryArchiveUI.View.NotaryServices.Settings
                         return;
                     }
 
-                    _systemSettingsVM.BackupPathP = tbPath.Text.Trim();
+                    _systemSettingsVM.BackupPathP = _settings.BackupPath = tbPath.Text.Trim();
                     _backupPathTextChanged = false;
                 }
 
@@ -280,7 +280,7 @@ namespace NotaryArchiveUI.View.NotaryServices.Settings
             Common.Models.Cache.AutoBackupMessage = "נא להמתין, מתבצע גיבוי אוטומטי טרם השחזור";
             if (string.IsNullOrWhiteSpace(_systemSettingsVM.BackupPathP))
             {
-                _systemSettingsVM.BackupPathP = _settings.RootFilePath;
+                _systemSettingsVM.BackupPathP = _settings.BackupPath = _settings.RootFilePath;
             }
 
             // Restore is offered only after a fresh backup succeeds, so the data as it was before
