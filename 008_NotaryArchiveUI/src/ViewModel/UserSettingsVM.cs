@@ -155,10 +155,10 @@ namespace NotaryArchiveUI.ViewModel
 
 		/// <summary>
 		/// The order is: local format checks, then the smart-card certificate check, then save,
-		/// then a background refresh. The catches at the end show any exception message in
-		/// ErrorTextP.
+		/// then a background refresh, awaited so that a failed download is reported. The catches
+		/// at the end show any exception message in ErrorTextP.
 		/// </summary>
-		public void UpdateNotaryDetails()
+		public async void UpdateNotaryDetails()
 		{
 			var remoteApiErrorMessage = string.Empty;
 			try
@@ -214,7 +214,7 @@ namespace NotaryArchiveUI.ViewModel
 				// Steps are chained: prices, then languages, then the language file. Each runs
 				// only if the one before set no error. Templates are fetched only while isValid is
 				// still true, even after a caught exception.
-				Task.Run(() => {
+				await Task.Run(() => {
 					try
 					{
 						languagesVM.Visibility_FetchNotaryDataFromWebP = Visibility.Visible;
