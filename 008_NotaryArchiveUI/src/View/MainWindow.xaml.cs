@@ -308,7 +308,7 @@ namespace NotaryArchiveUI.View
                             // state carries over between visits.
                             if (Cache.NotarySearchModel == null)
                             {
-                                Cache.NotarySearchModel = new NotarySearchModel(NotaryDataType.NotaryBook | NotaryDataType.Will | NotaryDataType.NotaryBookPrinted | NotaryDataType.WillPrinted);
+                                Cache.NotarySearchModel = new NotarySearchModel(NotaryDataType.NotaryBook | NotaryDataType.NotaryBookPrinted);
                             }
 
                             notaryBook.InitNotaryBook(Cache.NotarySearchModel, true, true);
