@@ -66,17 +66,21 @@ namespace DAL
 			{
 				return false;
 			}
+			if (!checkIfColumnsExist("IdType", "CustomerApproval") && !addColumnsToDatabase("IdType", "INTEGER NOT NULL DEFAULT 0", "CustomerApproval"))
+			{
+				return false;
+			}
 			
 			return true;
 		}
 
 		/// <summary>
-		/// Reads the NotaryRecord column list; an exact, case-sensitive name match counts as
+		/// Reads the column list of the table (NotaryRecord unless named); an exact, case-sensitive name match counts as
 		/// present.
 		/// </summary>
-		private bool checkIfColumnsExist(string colName)
+		private bool checkIfColumnsExist(string colName, string tableName = "NotaryRecord")
 		{
-			string sqlQuery = "PRAGMA table_info(NotaryRecord)";
+			string sqlQuery = $"PRAGMA table_info({tableName})";
 			using (DbCommand command = Database.GetDbConnection().CreateCommand())
 			{
 				command.CommandText = sqlQuery;
@@ -100,16 +104,16 @@ namespace DAL
 		}
 
 		/// <summary>
-		/// Adds one column to NotaryRecord, logging and returning false on any error. Names and
+		/// Adds one column to the table (NotaryRecord unless named), logging and returning false on any error. Names and
 		/// types come only from FirstInit and are placed straight into the SQL text.
 		/// </summary>
-		private bool addColumnsToDatabase(string colName, string colType = "TEXT")
+		private bool addColumnsToDatabase(string colName, string colType = "TEXT", string tableName = "NotaryRecord")
 		{
 			try
 			{
 				using (var transaction = Database.BeginTransaction())
 				{
-					var cmdraw = $"ALTER TABLE NotaryRecord ADD COLUMN {colName} {colType};";
+					var cmdraw = $"ALTER TABLE {tableName} ADD COLUMN {colName} {colType};";
 					Database.ExecuteSqlRaw(cmdraw);
 					// Existing rows get 1 in a new INTEGER column instead of NULL, so an old
 					// record reads as Copies = 1.

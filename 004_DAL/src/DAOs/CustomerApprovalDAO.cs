@@ -26,6 +26,7 @@ namespace DAL.DAOs
 			LastName = customerApproval.LastName;
 			PersonalId = customerApproval.PersonalId;
 			SigningType = customerApproval.SigningType;
+			IdType = customerApproval.IdType;
 			CustomerApprovalFiles = customerApproval?.CustomerApprovalFiles?.Select(x => new CustomerApprovalFileDAO(x)).ToList();
 		}
 
@@ -42,6 +43,8 @@ namespace DAL.DAOs
 		public string PersonalId { get; set; }
 
 		public CustomerSigningType SigningType { get; set; }
+
+		public CustomerIdType IdType { get; set; }
 
 		public virtual NotaryRecordDAO NotoryRecord { get; set; }
 

@@ -126,7 +126,8 @@ namespace DAL.Extensions
 				InternalCustomerIndex = customerApprovalDAO.InternalCustomerIndex,
 				LastName = customerApprovalDAO.LastName,
 				PersonalId = customerApprovalDAO.PersonalId,
-				SigningType = customerApprovalDAO.SigningType
+				SigningType = customerApprovalDAO.SigningType,
+				IdType = customerApprovalDAO.IdType
 			};
 		}
 

@@ -75,7 +75,7 @@ namespace NotaryArchive.Tests.DAL
                 CustomerApproval = new List<CustomerApproval>
                 {
                     new CustomerApproval { InternalCustomerIndex = 0, FirstName = "Dana", PersonalId = "1", CustomerApprovalFiles = new List<CustomerApprovalFile> { new CustomerApprovalFile { Title = "id-dana" } } },
-                    new CustomerApproval { InternalCustomerIndex = 1, FirstName = "Avi", PersonalId = "2", CustomerApprovalFiles = new List<CustomerApprovalFile> { new CustomerApprovalFile { Title = "id-avi" } } }
+                    new CustomerApproval { InternalCustomerIndex = 1, FirstName = "Avi", PersonalId = "2", IdType = CustomerIdType.Passport, CustomerApprovalFiles = new List<CustomerApprovalFile> { new CustomerApprovalFile { Title = "id-avi" } } }
                 },
                 AdditinalNotoryDocuments = new List<AdditionalNotaryDocument>
                 {
@@ -96,6 +96,7 @@ namespace NotaryArchive.Tests.DAL
             Assert.Equal(("2024-17", NotaryDataType.NotaryBook, 2, 180.5f), (read.InternalNotoryNumber, read.RecordType, read.Copies, read.Fee));
             Assert.Equal(new[] { "Avi", "Dana" }, read.CustomerApproval.Select(x => x.FirstName).OrderBy(x => x));
             Assert.All(read.CustomerApproval, x => Assert.Single(x.CustomerApprovalFiles));
+            Assert.Equal(CustomerIdType.Passport, read.CustomerApproval.Single(x => x.FirstName == "Avi").IdType);
             Assert.Equal(new[] { "deed", "map" }, read.AdditinalNotoryDocuments.Select(x => x.Title).OrderBy(x => x));
 
             Assert.Equal(record.Id, Assert.Single(records().ReadNotaryRecordsInDb(new NotarySearchModel(NotaryDataType.NotaryBook) { NotaryInternalNumber = "17" })).Id);
@@ -215,7 +216,7 @@ namespace NotaryArchive.Tests.DAL
             records().CreateNotaryRecord(record);
             using (var old = new NotaryDbContext(_log))
             {
-                old.Database.ExecuteSqlRaw("ALTER TABLE NotaryRecord DROP COLUMN WillNumber; ALTER TABLE NotaryRecord DROP COLUMN WillDate; ALTER TABLE NotaryRecord DROP COLUMN Copies;");
+                old.Database.ExecuteSqlRaw("ALTER TABLE NotaryRecord DROP COLUMN WillNumber; ALTER TABLE NotaryRecord DROP COLUMN WillDate; ALTER TABLE NotaryRecord DROP COLUMN Copies; ALTER TABLE CustomerApproval DROP COLUMN IdType;");
             }
 
             Assert.True(new NotaryDbContext(_log).FirstInit());
@@ -224,6 +225,7 @@ namespace NotaryArchive.Tests.DAL
             var read = records().ReadNotaryRecordInDb(record);
             Assert.Equal(("old-1", 1, DateTime.MinValue, null), (read.InternalNotoryNumber, read.Copies, read.WillDate, read.WillNumber));
             Assert.Equal(2, read.CustomerApproval.Count);
+            Assert.All(read.CustomerApproval, x => Assert.Equal(CustomerIdType.ID, x.IdType));
         }
 
         [Fact]
