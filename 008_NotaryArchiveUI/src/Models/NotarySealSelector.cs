@@ -152,7 +152,7 @@ namespace NotaryArchiveUI.Models
 
             notaryFetchModelMapper = CreateEmptyMapper(NotaryGender.Male,
                 NotarySealMandatoryLanguages.HebAndArab);
-            notaryFetchModelMapper.NotarySealSecondaryLanguages = NotarySealSecondaryLanguages.EngAndGer;
+            notaryFetchModelMapper.NotarySealSecondaryLanguages = NotarySealSecondaryLanguages.Eng;
             notaryFetchModelMapper.Bitmap = Properties.Resources.Not_HE_AR_EN;
             _notaryFetchModelMappers.Add(notaryFetchModelMapper);
 
@@ -262,7 +262,7 @@ namespace NotaryArchiveUI.Models
 
             notaryFetchModelMapper = CreateEmptyMapper(NotaryGender.Female,
                 NotarySealMandatoryLanguages.HebAndArab);
-            notaryFetchModelMapper.NotarySealSecondaryLanguages = NotarySealSecondaryLanguages.EngAndGer;
+            notaryFetchModelMapper.NotarySealSecondaryLanguages = NotarySealSecondaryLanguages.Eng;
             notaryFetchModelMapper.Bitmap = Properties.Resources.Not_HE_AR_EN_FEMALE;
             _notaryFetchModelMappers.Add(notaryFetchModelMapper);
 
