@@ -89,6 +89,24 @@ namespace NotaryArchive.Tests.NotaryServer
         }
 
         [Fact]
+        public void UserLanguages_FirstReadSeedsTheFileFromTheService_SavedNamesReadBack()
+        {
+            Cache.UserLanguagesPath = Path.Combine(_temp, "UserLanguages.json");
+            Cache.UserLanguages = new Languages();
+            var userLanguages = new UserLanguagesHandler(_log, null, connector("12345"));
+
+            Assert.True(userLanguages.ReadFromLanguageFile());
+            Assert.Equal(new[] { LanguageType.English, LanguageType.French, LanguageType.Russian }, Cache.UserLanguages.LanguagesInputs.Select(x => x.LangType));
+            Assert.All(Cache.UserLanguages.LanguagesInputs, x => Assert.Equal("", x.Name));
+
+            Cache.UserLanguages.LanguagesInputs[1].Name = "דנה";
+            Assert.True(userLanguages.SerializeFileFromCacheToJson());
+            Cache.UserLanguages = new Languages();
+            Assert.True(userLanguages.ReadFromLanguageFile());
+            Assert.Equal("דנה", Cache.UserLanguages.LanguagesInputs[1].Name);
+        }
+
+        [Fact]
         public void ReadAndUpdateTemplates_AddsNewRemoteTemplates_AndUpdatesChangedOnes()
         {
             Assert.True(new NotaryDbContext(_log).FirstInit());
