@@ -20,20 +20,6 @@ namespace NotaryArchive.Tests.DAL
     [Collection("Cache.DbFileName")]
     public class DataConnectorsTests : IDisposable
     {
-        private class NoLogs : ILogs
-        {
-            public void Info(string message) { }
-            public void Info(string message, Exception exception) { }
-            public void Debug(string message) { }
-            public void Debug(string message, Exception exception) { }
-            public void Warn(string message) { }
-            public void Warn(string message, Exception exception) { }
-            public void Error(string message) { }
-            public void Error(string message, Exception exception) { }
-            public void Fatal(string message) { }
-            public void Fatal(string message, Exception exception) { }
-        }
-
         private class DictionaryCaching : ICaching
         {
             private readonly Dictionary<string, object> _items = new Dictionary<string, object>();
@@ -41,7 +27,7 @@ namespace NotaryArchive.Tests.DAL
             public List<object> GetFromCache(string key) => _items.TryGetValue(key, out var o) ? new List<object> { o } : null;
         }
 
-        private readonly ILogs _log = new NoLogs();
+        private readonly ILogs _log = new Logs.SerilogLogsHandler(new Serilog.LoggerConfiguration().CreateLogger());
         private readonly string _folder = Path.Combine(Path.GetTempPath(), "dal-tests-" + Guid.NewGuid().ToString("N"));
 
         public DataConnectorsTests()
