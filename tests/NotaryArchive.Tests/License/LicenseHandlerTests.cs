@@ -46,13 +46,16 @@ namespace NotaryArchive.Tests.License
             ConfigurationManager.AppSettings["Key2"] = "h/4D5OAwJu8E8yjD7VM94hSIeAgfB67IxuTCsTRocYm5a/BjmpzLnMSkVTKJ2Q1Mjb7sQTI2TzTrN9oZk5bpow==";
 
             ILogs log = new SerilogLogsHandler(new LoggerConfiguration().CreateLogger());
-            var wrapper = new LicenseWrapperHandler(log, new FileSystem(), new LicenseFolder(Path.Combine(_root, "License")));
+            // The licence folder comes from the program's path mapper: {root}/License.
+            Cache.RootFilePath = _root;
+            var wrapper = new LicenseWrapperHandler(log, new FileSystem(), new FilesPathMapperHandler(new FileSystem(), null, new ValidatorHandler(null)));
             _license = new LicenseHandler(wrapper, log, new LicenseActivationAPIWrapperHandler(log, new Encryptor()));
         }
 
         public void Dispose()
         {
             _server.Dispose();
+            Cache.RootFilePath = null;
             Directory.Delete(_root, true);
         }
 
@@ -94,28 +97,6 @@ namespace NotaryArchive.Tests.License
             Assert.Equal(UpdateKeyResultCode.NotExists, _license.UpdatePropertyUsage("UNKNOWN_KEY", 1));
             Assert.Equal(UpdateKeyResultCode.InvalidInput, _license.UpdatePropertyUsage("NUMBER_OF_DOCUMENTS", 1L));
             Assert.Equal(UpdateKeyResultCode.InvalidInput, _license.UpdatePropertyUsage("ALLOW_NOTARY_BOOK", 1));
-        }
-
-        private class LicenseFolder : IFilesPathMapper
-        {
-            private readonly string _path;
-
-            public LicenseFolder(string path)
-            {
-                _path = path;
-            }
-
-            public string GetLicenseRootPath()
-            {
-                Directory.CreateDirectory(_path);
-                return _path;
-            }
-
-            public string GetNotaryDirecrotyPath(Guid recordId, FileMapperType fileMapperType = FileMapperType.Base) => throw new NotSupportedException();
-            public string GetProfileSealDirectoryPath() => throw new NotSupportedException();
-            public string GetNotaryRecordRootPath() => throw new NotSupportedException();
-            public string GetTemplatesRootPath() => throw new NotSupportedException();
-            public string GetProfileSignatureDirectoryPath() => throw new NotSupportedException();
         }
     }
 }
