@@ -2,11 +2,9 @@ using Common.Enums;
 using Common.Interfaces;
 using Common.Models;
 using FileHandler;
-using Logs;
 using Scan;
 using Scan.Factory;
-using Serilog;
-using System;
+using NotaryArchive.Tests.BL;
 using Xunit;
 
 namespace NotaryArchive.Tests.Scanner
@@ -16,28 +14,12 @@ namespace NotaryArchive.Tests.Scanner
         [Fact]
         public void GivesTheScannerOfTheSavedTypeAndOfAGivenType()
         {
-            var factory = new ScannerFactoryHandler(new SavedSettings(ScanDriverType.WIA), new WindowsFileHandler(),
-                new SerilogLogsHandler(new LoggerConfiguration().CreateLogger()), null);
+            using var env = new BLEnv();
+            env.Settings.CreateOnceUserSettingsDB(new UserSettings { RootFilePath = env.Root, ScannerType = ScanDriverType.WIA });
+            var factory = new ScannerFactoryHandler(env.Settings, new WindowsFileHandler(), env.Logs, null);
 
             Assert.IsType<WiaScanner>(factory.GetScanner());
             Assert.IsType<TwainScanner>(factory.GetScannerByType(ScanDriverType.Twain));
-        }
-
-        private class SavedSettings : ISettings
-        {
-            private readonly ScanDriverType _scannerType;
-
-            public SavedSettings(ScanDriverType scannerType)
-            {
-                _scannerType = scannerType;
-            }
-
-            public UserSettings ReadUserSettingsDB() => new UserSettings { ScannerType = _scannerType };
-            public void CreateOnceUserSettingsDB(IUserSettings settings) => throw new NotSupportedException();
-            public bool UpdateUserSettingsDB(IUserSettings settings, bool saveSignatureToFile = false) => throw new NotSupportedException();
-            public void DeleteUserSettingsDB() => throw new NotSupportedException();
-            public bool IsValidSettings() => throw new NotSupportedException();
-            public string GetUserSignatureImagePath() => throw new NotSupportedException();
         }
     }
 }
