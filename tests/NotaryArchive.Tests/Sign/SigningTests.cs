@@ -84,7 +84,8 @@ namespace NotaryArchive.Tests.Sign
         [Fact]
         public void Login_FindsNotaryCertificateById_ReadsIdNameLicence_AndChecksCardPin()
         {
-            var smartCard = new SmartCardHandler(new PdfHandler(_logs), _pdfSigner, new PDFImage(), new CSign(), _logs, new NoSettings());
+            using var env = new NotaryArchive.Tests.BL.BLEnv();
+            var smartCard = new SmartCardHandler(new PdfHandler(_logs), _pdfSigner, new PDFImage(), new CSign(), _logs, env.Settings);
             Cache.Certificate = null;
 
             X509Certificate2 certificate = smartCard.LoadCertificate(_notary.Id, true);
@@ -177,16 +178,6 @@ namespace NotaryArchive.Tests.Sign
             var reader = new PdfReader(pdf);
             return reader.AcroFields.GetSignatureNames()
                 .Select(n => reader.AcroFields.GetFieldPositions(n)[0]).Select(p => (int)p).OrderBy(p => p).ToArray();
-        }
-
-        private sealed class NoSettings : ISettings
-        {
-            public void CreateOnceUserSettingsDB(IUserSettings settings) { }
-            public UserSettings ReadUserSettingsDB() => null;
-            public bool UpdateUserSettingsDB(IUserSettings settings, bool saveSignatureToFile = false) => false;
-            public void DeleteUserSettingsDB() { }
-            public bool IsValidSettings() => false;
-            public string GetUserSignatureImagePath() => null;
         }
     }
 }
