@@ -226,6 +226,7 @@ namespace NotaryArchiveUI.View.NotaryServices.Settings
                 pbStatus.Visibility = Visibility.Visible;
 
                 string fileName = "";
+                Directory.CreateDirectory(_settings.BackupPath);
                 fileName = _fileSystem.Path.Combine(_settings.BackupPath,
                     $"NotaryBackup_{DateTime.Now.ToString("dd_MM_yyyy_HH_mm_ss", System.Globalization.CultureInfo.InvariantCulture)}.zip");
 
