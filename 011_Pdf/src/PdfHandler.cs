@@ -43,11 +43,13 @@ namespace Pdf
         private static BaseFont _hebrewFont;
 
         private readonly ILogs _logs;
+        private readonly ISettings _settings;
         private byte[] _document;
 
-        public PdfHandler(ILogs logs)
+        public PdfHandler(ILogs logs, ISettings settings)
         {
             _logs = logs;
+            _settings = settings;
         }
 
         public void Load(byte[] file)
@@ -291,11 +293,14 @@ namespace Pdf
             return stamp(pdfData, false, (reader, stamper) =>
             {
                 var acroFields = stamper.AcroFields;
+                // The smallest font size the user allows (other settings screen), 7 where none is stored.
+                var minFontSize = applyPdfDynamicFontResizing &&
+                    int.TryParse(_settings.ReadUserSettingsDB()?.PdfFormFieldMinFontSize, out var stored) ? stored : 7;
                 foreach (var field in pdfFields.TextFields)
                 {
                     if (applyPdfDynamicFontResizing)
                     {
-                        fitFontSize(acroFields, field.Name, field.Value);
+                        fitFontSize(acroFields, field.Name, field.Value, minFontSize);
                     }
                     setText(acroFields, field.Name, field.Value);
                 }
@@ -488,7 +493,7 @@ namespace Pdf
             acroFields.SetField(name, value ?? "");
         }
 
-        private void fitFontSize(AcroFields acroFields, string name, string value)
+        private void fitFontSize(AcroFields acroFields, string name, string value, int minFontSize)
         {
             var item = acroFields.GetFieldItem(name);
             var da = item?.GetMerged(0).GetAsString(PdfName.Da)?.ToUnicodeString();
@@ -503,7 +508,7 @@ namespace Pdf
             var needed = hebrewFont().GetWidthPoint(value, size ?? 12);
             if (size > 0 && needed > width)
             {
-                acroFields.SetFieldProperty(name, "textsize", (float)Math.Max(4, Math.Floor(size.Value * width / needed)), null);
+                acroFields.SetFieldProperty(name, "textsize", (float)Math.Max(minFontSize, Math.Floor(size.Value * width / needed)), null);
             }
         }
 

@@ -44,7 +44,7 @@ namespace NotaryArchive.Tests.BL
             Validator = new ValidatorHandler(UserSettingsConnector);
             Settings = new SettingsHandler(UserSettingsConnector, Validator, Fs, Logs);
             Mapper = new FilesPathMapperHandler(Fs, Settings, Validator);
-            Records = new NotaryRecordHandler(RecordConnector, Validator, Logs, Fs, Mapper, new global::Pdf.PdfHandler(Logs));
+            Records = new NotaryRecordHandler(RecordConnector, Validator, Logs, Fs, Mapper, new global::Pdf.PdfHandler(Logs, Settings));
         }
 
         public static byte[] Pdf(string text)

@@ -15,9 +15,18 @@ using Xunit;
 
 namespace NotaryArchive.Tests.Pdf
 {
-    public class PdfHandlerTests
+    [Collection("Cache.DbFileName")]
+    public class PdfHandlerTests : IDisposable
     {
-        private readonly PdfHandler _pdf = new PdfHandler(null);
+        private readonly NotaryArchive.Tests.BL.BLEnv _env = new NotaryArchive.Tests.BL.BLEnv();
+        private readonly PdfHandler _pdf;
+
+        public PdfHandlerTests()
+        {
+            _pdf = new PdfHandler(_env.Logs, _env.Settings);
+        }
+
+        public void Dispose() => _env.Dispose();
 
         [Fact]
         public void ConcatenatePDFs_KeepsOrderAndFields_SkipsItemsWithoutBytes()
@@ -69,6 +78,19 @@ namespace NotaryArchive.Tests.Pdf
             _pdf.Load(filled);
             _pdf.FlattenAllFields();
             Assert.Contains("ישראל ישראלי", pageText(_pdf.Save(), 0));
+        }
+
+        [Fact]
+        public void EmbedPDFFieldsToDocument_TooLongValue_ShrinksNoSmallerThanUsersMinimumFontSize()
+        {
+            _env.Settings.CreateOnceUserSettingsDB(new UserSettings { RootFilePath = _env.Root, PdfFormFieldMinFontSize = "9" });
+            var fields = _pdf.GetAllPDFFields(makeForm());
+            fields.TextFields[0].Value = string.Concat(Enumerable.Repeat("ישראל ישראלי בן משה ושרה ", 6));
+
+            var filled = _pdf.EmbedPDFFieldsToDocument(makeForm(), fields, true);
+
+            var da = new PdfReader(filled).AcroFields.GetFieldItem("Name").GetMerged(0).GetAsString(PdfName.Da).ToString();
+            Assert.Equal(9f, (float)AcroFields.SplitDAelements(da)[AcroFields.DA_SIZE]);
         }
 
         [Fact]

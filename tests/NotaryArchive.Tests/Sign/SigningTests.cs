@@ -77,7 +77,7 @@ namespace NotaryArchive.Tests.Sign
         {
             _notary = notary;
             Cache.ValidateCert = false;
-            _signing = new SigningHandler(new PdfHandler(_logs), _pdfSigner, new PDFImage(), new CSign(), _logs);
+            _signing = new SigningHandler(new PdfHandler(_logs, null), _pdfSigner, new PDFImage(), new CSign(), _logs);
             _validation = new SigningValidationHandler(_logs, _pdfSigner, new WindowsFileHandler());
         }
 
@@ -85,7 +85,7 @@ namespace NotaryArchive.Tests.Sign
         public void Login_FindsNotaryCertificateById_ReadsIdNameLicence_AndChecksCardPin()
         {
             using var env = new NotaryArchive.Tests.BL.BLEnv();
-            var smartCard = new SmartCardHandler(new PdfHandler(_logs), _pdfSigner, new PDFImage(), new CSign(), _logs, env.Settings);
+            var smartCard = new SmartCardHandler(new PdfHandler(_logs, env.Settings), _pdfSigner, new PDFImage(), new CSign(), _logs, env.Settings);
             Cache.Certificate = null;
 
             X509Certificate2 certificate = smartCard.LoadCertificate(_notary.Id, true);
