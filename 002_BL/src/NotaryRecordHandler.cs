@@ -215,8 +215,13 @@ namespace BL
                             && record.FileData.Bytes != null 
                             && !string.IsNullOrWhiteSpace(record.FileData.Extension))
                         {
-                            _fileSystem.File.WriteAllBytes(_fileSystem.Path
-                                .Combine(directoryPath, $"{record.Id}{record.FileData.Extension}"), record.FileData.Bytes);
+                            var mainFilePath = _fileSystem.Path.Combine(directoryPath, $"{record.Id}{record.FileData.Extension}");
+                            _fileSystem.File.WriteAllBytes(mainFilePath, record.FileData.Bytes);
+                            foreach (var oldMainFile in _fileSystem.Directory.GetFiles(directoryPath)
+                                .Where(x => !string.Equals(x, mainFilePath, StringComparison.OrdinalIgnoreCase)))
+                            {
+                                _fileSystem.File.Delete(oldMainFile);
+                            }
                         }
 
                         saveAllInternalFilesData(record, notaryFromDB);
@@ -289,6 +294,10 @@ namespace BL
             foreach (var additinalDbDoc in _notaryBookDataConnector.ReadNotaryRecordInDb(notaryRecordFromDb).AdditinalNotoryDocuments ?? Enumerable.Empty<AdditionalNotaryDocument>())
             {
                 var additinalDoc = notaryRecordFromDb.AdditinalNotoryDocuments.FirstOrDefault(x => x.Title == additinalDbDoc.Title && x.Type == additinalDbDoc.Type);
+                if (additinalDoc?.FileData?.Bytes == null)
+                {
+                    continue;
+                }
                 var filePath = _fileSystem.Path.Combine(directoryPath, $"{additinalDbDoc.Id}{additinalDoc.FileData.Extension}");
 
                 // Files that already exist are not rewritten, so in practice only the newly added
@@ -346,8 +355,12 @@ namespace BL
             foreach (var additinalDbDoc in notaryRecordFromDB.AdditinalNotoryDocuments ?? Enumerable.Empty<AdditionalNotaryDocument>())
             {
 
-                var additinalDoc = notaryRecord.AdditinalNotoryDocuments
+                var additinalDoc = notaryRecord.AdditinalNotoryDocuments?
                                           .FirstOrDefault(x => x.Title == additinalDbDoc.Title && x.Type == additinalDbDoc.Type);
+                if (additinalDoc?.FileData?.Bytes == null)
+                {
+                    continue;
+                }
 
                 var filePath = _fileSystem.Path.Combine(directoryPath, $"{additinalDbDoc.Id}{additinalDoc.FileData.Extension}");
                 _fileSystem.File.WriteAllBytes(filePath, additinalDoc.FileData.Bytes);
@@ -375,7 +388,11 @@ namespace BL
                     foreach (var customerApprovalFile in customerApproval.CustomerApprovalFiles ?? Enumerable.Empty<CustomerApprovalFile>())
                     {
                         // Within an approval, files are matched only by Title.
-                        var externalCustomerApprovalFile = externalCustomerApproval.CustomerApprovalFiles.FirstOrDefault(x => x.Title == customerApprovalFile.Title);
+                        var externalCustomerApprovalFile = externalCustomerApproval.CustomerApprovalFiles?.FirstOrDefault(x => x.Title == customerApprovalFile.Title);
+                        if (externalCustomerApprovalFile?.FileData?.Bytes == null)
+                        {
+                            continue;
+                        }
                         var filePath = _fileSystem.Path.Combine(directoryPath, $"{customerApprovalFile.Id}{externalCustomerApprovalFile.FileData.Extension}");
                         _fileSystem.File.WriteAllBytes(filePath, externalCustomerApprovalFile.FileData.Bytes);
                         externalCustomerApprovalFile.FileData.Path = filePath;
