@@ -101,7 +101,7 @@ namespace BL
             var second = new StringBuilder();
             foreach (var name in namesArr)
             {
-                if (firstStr.Length == 0 || firstStr.Length + name.Length < Cache.SealInternalNameCharsCountInARow)
+                if (second.Length == 0 && (firstStr.Length == 0 || firstStr.Length + name.Length < Cache.SealInternalNameCharsCountInARow))
                 {
                     firstStr.Append(name + " ");
                     continue;
