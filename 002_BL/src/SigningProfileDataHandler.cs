@@ -50,6 +50,7 @@ namespace BL
             catch (Exception e)
             {
                 _log?.Error("Error in Create signing profile", e);
+                throw;
             }
         }
 
@@ -172,6 +173,13 @@ namespace BL
                     sealPath, signingProfile.Id.ToString(), $"{signingProfile.Id}{signingProfile.Seal.Extension}");
                 _fileSystem.Directory.CreateDirectory(Path.GetDirectoryName(sealPath));
                 _fileSystem.File.WriteAllBytes(sealPath, signingProfile.Seal.Bytes);
+                foreach (var oldFile in _fileSystem.Directory.GetFiles(_fileSystem.Path.GetDirectoryName(sealPath)))
+                {
+                    if (_fileSystem.Path.GetFileName(oldFile) != _fileSystem.Path.GetFileName(sealPath))
+                    {
+                        _fileSystem.File.Delete(oldFile);
+                    }
+                }
                 signingProfile.Seal.Path = sealPath;
             }
         }
