@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Runtime.ExceptionServices;
 using System.Threading;
 using System.Threading.Tasks;
 
@@ -165,13 +166,28 @@ namespace Common
         public static bool TryExecuteFuncWithTimeLimit<T>(Func<T> func, int timeout, out T result)
         {
             T localResult = default(T);
+            ExceptionDispatchInfo localError = null;
 
-            Thread t = new Thread(() => localResult = func());
+            Thread t = new Thread(() =>
+            {
+                try
+                {
+                    localResult = func();
+                }
+                catch (Exception e)
+                {
+                    localError = ExceptionDispatchInfo.Capture(e);
+                }
+            });
             t.Start();
             bool completed = t.Join(timeout);
             if (!completed)
             {
                 t.Abort();
+            }
+            else if (localError != null)
+            {
+                localError.Throw();
             }
 
             result = localResult;
