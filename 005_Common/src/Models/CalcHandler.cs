@@ -82,11 +82,11 @@ namespace Common.Models
             }
 
             // Minutes beyond the first hour are rounded up to half hours. For example, 61 minutes
-            // gives (1 + 30) / 30 = 1 and 91 minutes gives (31 + 30) / 30 = 2.
+            // gives (1 + 29) / 30 = 1 and 91 minutes gives (31 + 29) / 30 = 2.
             if (totalMinutesNotInWork > 60)
             {
                 totalMinutesNotInWork -= 60;
-                totalMinutesNotInWork += 30;
+                totalMinutesNotInWork += 29;
                 totalMinutesNotInWork /= 30;
 
                 price += (totalMinutesNotInWork * this._ousideWorkEveryExtraHalfHour);
