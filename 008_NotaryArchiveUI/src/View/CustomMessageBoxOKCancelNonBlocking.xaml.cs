@@ -13,8 +13,8 @@ namespace NotaryArchiveUI.View
         public static CustomMessageBoxOKCancelNonBlocking CustomMessageBoxOKCancelNonBlockingWindow;
 
         /// <summary>
-        /// Shared by all instances. Closing from the title bar sets nothing, so the value from the
-        /// previous box remains.
+        /// Shared by all instances. Each new window starts it at Cancel, which closing from the
+        /// title bar leaves in place.
         /// </summary>
         private static MessageBoxResult _result;
         public static MessageBoxResult Result
@@ -27,6 +27,7 @@ namespace NotaryArchiveUI.View
         {
             InitializeComponent();
             CustomMessageBoxOKCancelNonBlockingWindow = this;
+            Result = MessageBoxResult.Cancel;
         }
 
         /// <summary>
