@@ -265,6 +265,8 @@ namespace NotaryArchiveUI.View
                 // if user pressed the current tab again
                 if (prevBtn != null && prevBtn == btnClicked)
                 {
+                    guideFrame.Visibility = Visibility.Collapsed;
+                    mainFrame.Visibility = Visibility.Visible;
                     return;
                 }
 
@@ -283,6 +285,9 @@ namespace NotaryArchiveUI.View
                 }
 
                 prevBtn = btnClicked;
+
+                guideFrame.Visibility = Visibility.Collapsed;
+                mainFrame.Visibility = Visibility.Visible;
 
 
                 // Dispatch uses x:Name, so renaming a button in XAML makes its click match no case
@@ -420,7 +425,7 @@ namespace NotaryArchiveUI.View
         {
             var userGuide = Helper.GetUserControl<UCUserGuide>();
             // guideFrame and mainFrame share row 2, and only one is visible at a time.
-            // btnHome_OnClick switches them back.
+            // btnHome_OnClick and the menu tabs switch them back.
             guideFrame.Visibility = Visibility.Visible;
             mainFrame.Visibility = Visibility.Collapsed;
 
