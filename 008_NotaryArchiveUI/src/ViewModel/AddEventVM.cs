@@ -1133,6 +1133,7 @@ namespace NotaryArchiveUI.ViewModel
 
         public void AddAsDraft()
         {
+            var saved = false;
             try
             {
               
@@ -1143,9 +1144,9 @@ namespace NotaryArchiveUI.ViewModel
                 // An empty Id means the record was never stored, so it is created; otherwise the
                 // existing record is updated.
                 if (_notaryRecord.Id == Guid.Empty)
-                    _notaryBookData.CreateNotaryRecordInHandler(_notaryRecord);
+                    saved = _notaryBookData.CreateNotaryRecordInHandler(_notaryRecord);
                 else
-                    _notaryBookData.UpdateNotaryRecordInHandler(_notaryRecord);
+                    saved = _notaryBookData.UpdateNotaryRecordInHandler(_notaryRecord);
                 return;
             }
             catch (Exception ex)
@@ -1155,16 +1156,21 @@ namespace NotaryArchiveUI.ViewModel
             }
             finally
             {
-                InProcess = false;
-                // This block runs on both the success path and the error path, so InProcess is
-                // always cleared and CloseFrame is always passed as the message callback.
-                if (IsDraftP)
+                if (saved)
                 {
-                    CustomMessageBox.Show("עדכון טיוטה", "הטיוטה עודכנה בהצלחה", false, CloseFrame);
+                    InProcess = false;
+                    if (IsDraftP)
+                    {
+                        CustomMessageBox.Show("עדכון טיוטה", "הטיוטה עודכנה בהצלחה", false, CloseFrame);
+                    }
+                    else 
+                        CustomMessageBox.Show("הוספת טיוטה", "הטיוטה נוספה בהצלחה", false, CloseFrame);
                 }
-                else 
-                    CustomMessageBox.Show("הוספת טיוטה", "הטיוטה נוספה בהצלחה", false, CloseFrame);
-
+                else
+                {
+                    // A failed save leaves the event open, so the notary can try again or cancel.
+                    CustomMessageBox.Show("שגיאה שמירת טיוטה", ".log נא להתייץ עם קובץ", true, null);
+                }
             }
         }
 

@@ -113,13 +113,6 @@ namespace NotaryArchiveUI.View.NotaryServices.NotaryEvents
 
         public void btnOk_OnClick(object sender, RoutedEventArgs e)
         {
-            // This runs before validation, so the back button appears on stage 1 even when the
-            // move forward then fails.
-            if (_addEventVM.PageNum == 1)
-            {
-                btnReturn.Visibility = Visibility.Visible;
-            }
-
             if (_addEventVM.PageNum < 6)
             {
                 btnOk.Content = "הבא";
@@ -130,6 +123,12 @@ namespace NotaryArchiveUI.View.NotaryServices.NotaryEvents
                 // through ErrorTextP.
                 _addEventVM.IsInfoValid();
                 _addEventVM.ErrorTextP = "";
+                // This runs after validation, so the back button appears on stage 1 only when
+                // the move forward goes ahead.
+                if (_addEventVM.PageNum == 1)
+                {
+                    btnReturn.Visibility = Visibility.Visible;
+                }
                 switch (_addEventVM.PageNum)
                 {
                     case 1:
@@ -318,9 +317,9 @@ namespace NotaryArchiveUI.View.NotaryServices.NotaryEvents
             }
             catch (Exception exception)
             {
-                // Errors other than invalid input are only logged, and ErrorTextP is left
-                // unchanged.
+                // Errors other than invalid input are logged and shown through ErrorTextP.
                 _log.Error("Failed saving event as draft: " + exception);
+                _addEventVM.ErrorTextP = exception.Message;
             }
         }
 
