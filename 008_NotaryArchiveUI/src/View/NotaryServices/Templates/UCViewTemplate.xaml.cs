@@ -82,7 +82,7 @@ namespace NotaryArchiveUI.View.NotaryServices.Templates
                 txtTemplateSubtitleForCustomerSignature.Visibility = Visibility.Collapsed;
                 borderViewTemplate.BorderThickness = mode == TemplateViewMode.SelectionFromAddEvent ? new Thickness(0) : new Thickness(1);
                 btnBack.Visibility = mode == TemplateViewMode.SelectionFromAddEvent ? Visibility.Collapsed: Visibility.Visible;
-                btnChooseProfile.Visibility = btnCreateSignatureOnPad.Visibility = btnSignCustomerSignature.Visibility = Visibility.Collapsed;
+                btnChooseProfile.Visibility = btnCreateSignatureOnPad.Visibility = btnSignCustomerSignature.Visibility = btnSign.Visibility = Visibility.Collapsed;
                 // Cleared so DoCustomerSign cannot reuse a pad signature from an earlier document.
                 _uCSignautePad = null;
                 // Stamp and signature images are cleared only for customer signature and for the
