@@ -331,8 +331,14 @@ namespace NotaryArchiveUI.View.NotaryServices
                             // example, "123.txt" becomes "123.zip", "123" becomes "123.zip", and
                             // "a.b" becomes "a.zip".
                             saveFileDialog.FileName = _fileSystem.Path.GetExtension(saveFileDialog.FileName).ToLower() != ".zip" ? _fileSystem.Path.ChangeExtension(saveFileDialog.FileName, ".zip") : saveFileDialog.FileName;
-                            _ = _bl.NotaryBooks.SaveNotaryRecordToFile(saveFileDialog.FileName ?? "", selected);
-                            _ = CustomMessageBox.Show("הורדת מסמך", "ההורדה בוצעה בהצלחה", false);
+                            if (!_bl.NotaryBooks.SaveNotaryRecordToFile(saveFileDialog.FileName ?? "", selected))
+                            {
+                                _ = CustomMessageBox.Show("שמירה לקובץ zip", "בעיה שמירה לקובץ zip. נא להתייץ עם קובץ log", true);
+                            }
+                            else
+                            {
+                                _ = CustomMessageBox.Show("הורדת מסמך", "ההורדה בוצעה בהצלחה", false);
+                            }
                         }
                     }
                     finally
