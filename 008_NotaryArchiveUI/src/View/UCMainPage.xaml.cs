@@ -175,8 +175,8 @@ namespace NotaryArchiveUI.View
         private void AddNotaryButtonsCaptions()
         {
             menuButtonsWithApostille[0].Tag = menuButtonsDisabled[0].Tag = "תעודת אפוסטיל";
-            // With 14 plain buttons, the loop covers types 1 to 13, and the last plain button gets
-            // type 14 after the loop.
+            // With 14 plain buttons, the loop covers types 1 to 13, and the last tile of each list
+            // gets type 14 after the loop.
             var numOfButtons = menuButtons.Count();
             for (int i = 1; i < numOfButtons; i++)
             {
@@ -186,6 +186,8 @@ namespace NotaryArchiveUI.View
             }
 
             menuButtons[numOfButtons - 1].Tag = ((TemplateType) numOfButtons).GetDescription();
+            menuButtonsWithApostille[numOfButtons].Tag = ((TemplateType) numOfButtons).GetDescription();
+            menuButtonsDisabled[numOfButtons].Tag = ((TemplateType) numOfButtons).GetDescription();
         }
 
         private void btnNotaryService_OnClick(object sender, RoutedEventArgs e)
@@ -263,9 +265,9 @@ namespace NotaryArchiveUI.View
                 // disappear.
                 grid.Children.Clear();
                 var row = 0;
-                // The count comes from menuButtons (14), so the other lists are walked only to
-                // index 13.
-                for (var i = 0; i < menuButtons.Count(); i++)
+                // The count comes from the list that matches the grid, so every tile is walked.
+                var count = grid.Name == "gridMainButtons" ? menuButtons.Count() : menuButtonsWithApostille.Count();
+                for (var i = 0; i < count; i++)
                 {
                     Button adjustedButton;
                     if (grid.Name == "gridMainButtons")
@@ -332,6 +334,8 @@ namespace NotaryArchiveUI.View
                     menuButtonsWithApostille[i].IsTabStop = tbQuickSearch.Text == "" ||
                                                menuButtonsWithApostille[i].Tag.ToString().Contains(tbQuickSearch.Text);
                 }
+                menuButtonsWithApostille[menuButtons.Count()].IsTabStop = tbQuickSearch.Text == "" ||
+                                           menuButtonsWithApostille[menuButtons.Count()].Tag.ToString().Contains(tbQuickSearch.Text);
 
                 RepopulateGrid();
             }
