@@ -52,6 +52,8 @@ namespace NotaryArchiveUI.View
             // Bad text reverts to the last value, and typing "20" shows "12".
             if ((string.IsNullOrEmpty(txtNum.Text)) || !isValid)
                 txtNum.Text = _numValue.ToString();
+            else if (num == 1)
+                return; // "1" may be the first digit of 10, 11 or 12, so it is not clamped yet.
             else
                 NumValue = num;
         }
