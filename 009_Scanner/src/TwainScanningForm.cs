@@ -3,6 +3,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Drawing;
+using System.Runtime.InteropServices;
 using System.Threading;
 using System.Windows.Forms;
 using Common.Interfaces;
@@ -28,6 +29,9 @@ namespace Scanner
         private const int MAX_NOT_CALLS = 240;
 
         private IContainer components;
+
+        [DllImport("kernel32.dll", ExactSpelling = true)]
+        private static extern IntPtr GlobalFree(IntPtr handle);
 
         public int PreFilterMessageNotCounter { get; private set; }
 
@@ -126,8 +130,9 @@ namespace Scanner
                             // In memory DIB
                             Bitmap memoryImage = DibToImage.WithStream(dibptr);
 
-                            // Unlock memory
-                            Twain.GlobalUnlock(dibptr);
+                            // Unlock and release memory
+                            Twain.GlobalUnlock((IntPtr)pics[loop]);
+                            GlobalFree((IntPtr)pics[loop]);
 
                             _images.Add(memoryImage);
                         }
