@@ -116,6 +116,24 @@ namespace NotaryArchive.Tests.BL
         }
 
         [Fact]
+        public void UpdateNotaryRecord_ListedRecordWithoutBytes_NewMainFileTypeReplacesOld()
+        {
+            using var env = new BLEnv();
+            var record = BLEnv.NewRecord(NotaryRecordStatus.Created);
+            env.Records.CreateNotaryRecordInHandler(record);
+            var listed = env.Records.ReadNotaryRecordsInHandler().Single();
+            Assert.True(env.Records.UpdateNotaryRecordInHandler(listed));
+            var read = env.Records.ReadNotaryRecordInHandler(new NotaryRecord { Id = record.Id });
+            Assert.Equal(new byte[] { 1, 2 }, read.AdditinalNotoryDocuments.Single().FileData.Bytes);
+            Assert.Equal(new byte[] { 3 }, read.CustomerApproval.Single().CustomerApprovalFiles.Single().FileData.Bytes);
+
+            read.FileData = new FileData { Bytes = new byte[] { 4 }, Extension = ".png" };
+            Assert.True(env.Records.UpdateNotaryRecordInHandler(read));
+            Assert.Equal(new byte[] { 4 }, env.Records.ReadNotaryRecordInHandler(new NotaryRecord { Id = record.Id }).FileData.Bytes);
+            Assert.Single(Directory.GetFiles(Path.Combine(env.Root, "NotaryRecords", record.Id.ToString())));
+        }
+
+        [Fact]
         public void CancelNotaryRecord_StampsPdfAddsCancellationDocument_OnlyWhenSigned()
         {
             using var env = new BLEnv();
@@ -188,6 +206,10 @@ namespace NotaryArchive.Tests.BL
             var read = profiles.ReadSigningProfileData("test");
             Assert.Equal("Main", read.ProfileName);
             Assert.Equal(new byte[] { 5, 6 }, read.Seal.Bytes);
+            Cache.CurrentProfile.Seal = new FileData { Bytes = new byte[] { 8 }, Extension = ".jpg" };
+            profiles.UpdateSigningProfileOverall(Cache.CurrentProfile);
+            Assert.Equal(new byte[] { 8 }, profiles.ReadSigningProfileData("test").Seal.Bytes);
+            Assert.Single(Directory.GetFiles(Path.Combine(env.Root, "ProfileSeals", id.ToString())));
 
             profiles.DeleteAllProfiles();
             Assert.Equal("", profiles.ReadSigningProfileData("test").ProfileName);
@@ -268,6 +290,8 @@ namespace NotaryArchive.Tests.BL
             var inputs = new CalcUserInputs { FirstSignerPrice = fixedPrices.FirstSignerPrice, EveryOtherSignerPrice = fixedPrices.EveryOtherSignerPrice, NumberOfSigners = 3, NumberOfAdditionalConfirmations = 1 };
             Assert.Equal(430f, calc.CalculatePrice(inputs));
             Assert.Equal(430f * 1.17f, calc.CalculatePrice(inputs, prices.VAT), 3);
+            var outsideWork = new CalcUserInputs { FirstSignerPrice = fixedPrices.FirstSignerPrice, NumberOfSigners = 1, OutSideWorkHours = 1, OutSideWorkMinutes = 30 };
+            Assert.Equal(200f + 100 + 50, calc.CalculatePrice(outsideWork));
         }
     }
 }
