@@ -304,7 +304,6 @@ namespace NotaryArchiveUI.View.NotaryServices.Settings
                 CustomMessageBox.Show("שגיאה", "חסרה תמונת חתימה גראפית", isError: true); 
                 return false;
             }
-			#region CR06032023-01
 			try
 			{
                 // These values are persisted later, in profileConfirmed through
@@ -315,8 +314,6 @@ namespace NotaryArchiveUI.View.NotaryServices.Settings
                 dBUserSettings.SignatureImageExtention = _sigFileImageExtention;
 
                 Common.Models.Cache.SettingsSignatureImage = new Common.Models.FileData() { Bytes = _sigFileDataBytes, Extension = _sigFileImageExtention };
-
-                #endregion
 
                 return true;
             } catch(Exception ex)
@@ -330,10 +327,8 @@ namespace NotaryArchiveUI.View.NotaryServices.Settings
         /// </summary>
         private void profileConfirmed()
         {
-			#region stage 3 - 071223
 			ViewModel.ProfilesVM profilesVM = Helper.GetUserControl<ViewModel.ProfilesVM>();
 			profilesVM.HasProfilesP = true;
-            #endregion
             // The name comes from the text box, not from the view model.
             Common.Models.Cache.CurrentProfile.ProfileName = this.tbProfileName.Text;
             // Only an empty name is rejected; a name made of spaces passes.
