@@ -136,7 +136,6 @@ namespace NotaryArchiveUI.ViewModel
             WillDateP = DateTime.Now;
             NotaryDateP = DateTime.Now;
             CopiesP = "1";
-            Guid _ = TemplateIdP;
             TemplateIdP = Guid.Empty;
             IsSignSuccess = false;
             eventsVM = Helper.GetUserControl<EventsVM>();
@@ -1061,7 +1060,6 @@ namespace NotaryArchiveUI.ViewModel
                 _notaryRecord.Copies = (IsWill) ? 0 : int.Parse(CopiesP);
                 _notaryRecord.CustomerApproval = CustomersP;
                 _notaryRecord.FileData = NotaryConfirmationFileP;
-                Guid _ = TemplateIdP;
                 _notaryRecord.TemplateId = TemplateIdP;
                 List<AdditionalNotaryDocument> list = new List<AdditionalNotaryDocument>();
                 list.AddRange(AttachmentsP);
@@ -1118,7 +1116,6 @@ namespace NotaryArchiveUI.ViewModel
                 _notaryRecord.Copies = (IsWill) ? 0 : int.Parse(CopiesP);
                 _notaryRecord.CustomerApproval = CustomersP;
                 _notaryRecord.FileData = NotaryConfirmationFileP;
-                Guid _ = TemplateIdP;
                 _notaryRecord.TemplateId = TemplateIdP;
                 List<AdditionalNotaryDocument> list = new List<AdditionalNotaryDocument>();
                 list.AddRange(AttachmentsP);
