@@ -297,8 +297,8 @@ namespace NotaryArchiveUI.View.NotaryServices.Settings
         private void SetSelectedGender(NotaryFetchModel selector)
         {
             selector.NotaryGender = NotaryGender.Male;
-            var temp = rbGender.Children.OfType<Viewbox>().ToList().Where(x => (x.Child as RadioButton).IsChecked.HasValue && (x.Child as RadioButton).IsChecked.Value).FirstOrDefault().Child as RadioButton;
-            if (temp == rbNoteryFemale)
+            var checkedGenderButton = rbGender.Children.OfType<Viewbox>().ToList().Where(x => (x.Child as RadioButton).IsChecked.HasValue && (x.Child as RadioButton).IsChecked.Value).FirstOrDefault().Child as RadioButton;
+            if (checkedGenderButton == rbNoteryFemale)
             {
                 selector.NotaryGender = NotaryGender.Female;
             }
