@@ -63,7 +63,6 @@ namespace Sign
 				FieldName = signature.Name,
 				PDF = file
 			};
-			SLOT_FIND_BY SlotFindBy = SLOT_FIND_BY.BY_SLOT_DESCRIPTION;
 			List<SLOT_DATA> slotDataList;
 			string driverName = GetDriverName(certificate, out slotDataList);
 			CERT_DATA cert_Data = new CERT_DATA
@@ -78,7 +77,7 @@ namespace Sign
 			{
 				Driver = driverName,
 				Label = slotDataList.FirstOrDefault() != null ? slotDataList.FirstOrDefault().Label : "Velladex",
-				SlotFind = SlotFindBy,
+				SlotFind = SLOT_FIND_BY.BY_SLOT_DESCRIPTION,
 				PIN = pinCode
 			};
 			SIGN_DATA sign_Data = new SIGN_DATA
@@ -88,8 +87,8 @@ namespace Sign
 			};
 			CTResult cTResult = _pdfSigner.SignDirect(CTDigestAlg.CTDigestAlgSha256, cert_Data, pdf_VIS_SIG_APPEARANCE, pdf_SIG_METADATA, pdf_SIG_CONTEXT, delegate (byte[] hash)
 			{
-				var (cTResult2, bytes3) = _iSign.SignCMS(cred, cert_Data, sign_Data, null, hash);
-				return new SignHashResult(cTResult2, bytes3);
+				var (signResult, cms) = _iSign.SignCMS(cred, cert_Data, sign_Data, null, hash);
+				return new SignHashResult(signResult, cms);
 			});
 			if (cTResult == CTResult.CTR_OK)
 			{
@@ -218,8 +217,7 @@ namespace Sign
 				{
 					if (item.Page == pageNumber)
 					{
-						var t = (Page: item.Page, PageWidth: item.PageWidth, PageHeight: item.PageHeight);
-						result[item].Add((t.Page, (int)t.PageWidth, (int)t.PageHeight));
+						result[item].Add((item.Page, (int)item.PageWidth, (int)item.PageHeight));
 						break;
 					}
 				}
