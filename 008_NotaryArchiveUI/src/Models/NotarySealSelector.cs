@@ -31,13 +31,13 @@ namespace NotaryArchiveUI.Models
 
         /// <summary>
         /// Returns the matching seal as PNG bytes. A null model, or a combination with no entry,
-        /// gets the Male, Language2, no-secondary seal instead.
+        /// gets the Male, HebAndArab, no-secondary seal instead.
         /// </summary>
         public static byte[] GetNotarySeal(Common.Models.NotaryFetchModel notaryFetchModel)
         {
-            // This is the fallback entry. If it were removed from InitImages, bmp would be null
-            // and any unmatched request would fail at the return.
-            var bmp = _notaryFetchModelMappers
+            // This is the fallback entry. If it were removed from InitImages, defaultMapper would be
+            // null and any unmatched request would fail at the return.
+            var defaultMapper = _notaryFetchModelMappers
                 .FirstOrDefault(x => x.NotaryGender == NotaryGender.Male
             && x.NotarySealMandatoryLanguages == NotarySealMandatoryLanguages.HebAndArab
             && x.NotarySealSecondaryLanguages == NotarySealSecondaryLanguages.None);
@@ -45,13 +45,13 @@ namespace NotaryArchiveUI.Models
 
             // The null check keeps the lambda from dereferencing a null model. All three keys must
             // match exactly, so a partial match still falls back to the default.
-            var bmpFromList = notaryFetchModel == null ? null : _notaryFetchModelMappers
+            var matchingMapper = notaryFetchModel == null ? null : _notaryFetchModelMappers
                 .FirstOrDefault(x => x.NotaryGender == notaryFetchModel.NotaryGender
             && x.NotarySealMandatoryLanguages == notaryFetchModel.NotarySealMandatoryLanguages
             && x.NotarySealSecondaryLanguages == notaryFetchModel.NotarySealSecondaryLanguages);
 
             // The image is encoded to PNG on every call, and no result is cached.
-            return (bmpFromList ?? bmp).Bitmap.ToByteArray(ImageFormat.Png);
+            return (matchingMapper ?? defaultMapper).Bitmap.ToByteArray(ImageFormat.Png);
         }
         /// <summary>
         /// Adds one entry per combination: 2 genders × 3 mandatory languages × 6 secondary values =
@@ -136,7 +136,7 @@ namespace NotaryArchiveUI.Models
             notaryFetchModelMapper.Bitmap = Properties.Resources.Not_HE_AR_DE;
             _notaryFetchModelMappers.Add(notaryFetchModelMapper);
 
-            // The first entry of this group (Male, Language2, None) is the fallback that
+            // The first entry of this group (Male, HebAndArab, None) is the fallback that
             // GetNotarySeal depends on.
             notaryFetchModelMapper = CreateEmptyMapper(NotaryGender.Male,
                 NotarySealMandatoryLanguages.HebAndArab);

@@ -20,8 +20,8 @@ namespace NotaryArchiveUI.ViewModel
         readonly IBL _bl;
         private string _profileName;
         private string _pagesNumbers;
-        private string _bcSealUse;
-        private string _bcGraphicSealUse;
+        private string _sealUse;
+        private string _graphicSealUse;
         private double _width;
         private double _height;
         private double _top;
@@ -71,20 +71,20 @@ namespace NotaryArchiveUI.ViewModel
 
         public string SealUse
         {
-            get { return _bcSealUse; }
+            get { return _sealUse; }
             set
             {
-                _bcSealUse = value;
+                _sealUse = value;
                 OnPropertyChanged("SealUse");
             }
         }
 
         public string GraphicSealUse
         {
-            get { return _bcGraphicSealUse; }
+            get { return _graphicSealUse; }
             set
             {
-                _bcGraphicSealUse = value;
+                _graphicSealUse = value;
                 OnPropertyChanged("GraphicSealUse");
             }
         }

@@ -22,7 +22,7 @@ namespace NotaryArchiveUI.ViewModel
         private IUserSettings settings;
         private Handlers.ValidatorHandler validatorHandler;
         private string errorText;
-        private string backupMessage;
+        private string mainWindowMessage;
 
         private BackUpType _backupTypeSelected;
 
@@ -157,10 +157,10 @@ namespace NotaryArchiveUI.ViewModel
 
         public string MainWindowMessageP
         {
-            get { return backupMessage; }
+            get { return mainWindowMessage; }
             set
             {
-                backupMessage = value;
+                mainWindowMessage = value;
                 OnPropertyChanged("MainWindowMessageP");
             }
         }
