@@ -57,24 +57,23 @@ namespace Common
         {
             object result = null;
 
-            var v = new Thread(() =>
+            var thread = new Thread(() =>
             {
                 try 
                 {
                     result = act.Invoke(obj);
                 }
-                catch(Exception e)
+                catch (Exception)
                 {
-                    string d = e.Message;   
                 }
             });
-            v.Start();
+            thread.Start();
 
             // Join after Dispose has no timeout, so this call blocks until act returns or throws.
-            if (!v.Join(timeout))
+            if (!thread.Join(timeout))
             {
                 obj.Dispose();
-                v.Join();
+                thread.Join();
             }
 
             return result;
@@ -86,23 +85,22 @@ namespace Common
         {
             T result = default(T);
 
-            var v = new Thread(() =>
+            var thread = new Thread(() =>
             {
                 try 
                 {
                     result = act.Invoke();
                 }
-                catch(Exception e)
+                catch (Exception)
                 {
-                    string d = e.Message;   
                 }
             });
-            v.Start();
+            thread.Start();
 
-            if (!v.Join(timeout))
+            if (!thread.Join(timeout))
             {
                 obj.Dispose();
-                v.Join();
+                thread.Join();
             }
 
             return result;
@@ -113,23 +111,22 @@ namespace Common
         /// </summary>
         public static void RunWithTimeoutReturnVoid<T>(Action act, int timeout, T obj) where T : IDisposable
         {
-            var v = new Thread(() =>
+            var thread = new Thread(() =>
             {
                 try
                 {
                     act.Invoke();
                 }
-                catch (Exception e)
+                catch (Exception)
                 {
-                    string d = e.Message;
                 }
             });
-            v.Start();
+            thread.Start();
 
-            if (!v.Join(timeout))
+            if (!thread.Join(timeout))
             {
                 obj.Dispose();
-                v.Join();
+                thread.Join();
             }
 
         }
