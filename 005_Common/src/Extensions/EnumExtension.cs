@@ -20,10 +20,10 @@ namespace Common.Extensions
 
         public static string EnumDescription(this Enum value)
         {
-            var valueNotNullOrNotEmpty = value.ToString();
+            var memberName = value.ToString();
             // Combined flag values or undefined numbers have no matching field, so GetField
             // returns null and this throws.
-            var descriptions = value.GetType().GetField(valueNotNullOrNotEmpty).GetCustomAttributes(typeof(DescriptionAttribute), false);
+            var descriptions = value.GetType().GetField(memberName).GetCustomAttributes(typeof(DescriptionAttribute), false);
             if (descriptions.Any())
                 return (descriptions.First() as DescriptionAttribute).Description;
 
@@ -31,7 +31,7 @@ namespace Common.Extensions
             var textInfo = CultureInfo.CurrentCulture.TextInfo;
             // ToLower comes first because ToTitleCase leaves all-caps words unchanged. For
             // example, SHA256 becomes "Sha256".
-            return textInfo.ToTitleCase(textInfo.ToLower(valueNotNullOrNotEmpty.Replace("_", " ")));
+            return textInfo.ToTitleCase(textInfo.ToLower(memberName.Replace("_", " ")));
         }
 
         public static IEnumerable<ValueDescription> GetAllValuesAndDescriptions(Type t)

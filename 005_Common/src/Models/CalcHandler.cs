@@ -59,17 +59,17 @@ namespace Common.Models
                     int moreThan100Words = userInputs.NumberOfWordsInTranslation - 1;
                     moreThan100Words = (moreThan100Words / 100);
 
-                    price += ((float)moreThan100Words * this._fixedPrices.EveryAdditional100UpTo1000);
+                    price += (moreThan100Words * this._fixedPrices.EveryAdditional100UpTo1000);
                 }
                 else
                 {
                     // Beyond 1000 words: 9 full units, then (words - 1000) / 100 + 1 at the higher
                     // rate. For example, 1050 gives 1 and 1100 gives 2.
                     price += (9 * this._fixedPrices.EveryAdditional100UpTo1000);
-                    int moreThan100WordsUpTo1000 = (userInputs.NumberOfWordsInTranslation - 1000);
-                    moreThan100WordsUpTo1000 = (moreThan100WordsUpTo1000 / 100) + 1;
+                    int moreThan1000Words = (userInputs.NumberOfWordsInTranslation - 1000);
+                    moreThan1000Words = (moreThan1000Words / 100) + 1;
 
-                    price += ((float)moreThan100WordsUpTo1000 * this._fixedPrices.EveryAdditional100Beyond1000);
+                    price += (moreThan1000Words * this._fixedPrices.EveryAdditional100Beyond1000);
                 }
             }
 

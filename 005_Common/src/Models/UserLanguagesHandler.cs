@@ -133,13 +133,13 @@ namespace Common.Models
             // if no internet connection and file dont exist user get "No languages library" on login
             // after first successfull login only, another failed attempt will use the local file without error
 
-            string rro = string.Empty;
+            string errorMessage = string.Empty;
 
             try
             {
                 // A failed call is only logged below. With no file yet, the later read then fails
                 // and returns false.
-                Cache.AllLanguages = _notaryServiceAPIConnector.GetLanguages(out rro);
+                Cache.AllLanguages = _notaryServiceAPIConnector.GetLanguages(out errorMessage);
 
                 // Convert to List Tuple (LangType, LangCode, LangName)
                 // Cache.AllLanguages.LanguagesInputs - all languages in azure db (LangCode, LangName, LangType)
