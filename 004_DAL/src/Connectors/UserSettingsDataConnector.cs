@@ -98,7 +98,7 @@ namespace DAL.Connectors
 
         public UserSettings DaoListToUserSettings(List<UserSettingDAO> settings)
         {
-            var userSettings = new UserSettings
+            return new UserSettings
             {
                 FirstName = settings.FirstOrDefault(x => x.Key == UserSettingKey.FirstName)?.Value,
 
@@ -138,8 +138,6 @@ namespace DAL.Connectors
 
                 PdfFormFieldMinFontSize = settings.FirstOrDefault(x => x.Key == UserSettingKey.PdfFormFieldMinFontSize)?.Value
             };
-
-            return userSettings;
         }
 
         /// <summary>
@@ -167,16 +165,16 @@ namespace DAL.Connectors
                     // The cache entry holds either a DAO list, written by
                     // CreateUserSettingsInDbAndCache, or a UserSettings object, written by the
                     // update and read paths.
-                    object first2Element = memoryCacheUserSettings[0];
+                    object cachedEntry = memoryCacheUserSettings[0];
 
-                    if (first2Element is List<UserSettingDAO>)
+                    if (cachedEntry is List<UserSettingDAO>)
                     {
-                        List<UserSettingDAO> settingList = (List<UserSettingDAO>)first2Element;
+                        List<UserSettingDAO> settingList = (List<UserSettingDAO>)cachedEntry;
                         userSettings = DaoListToUserSettings(settingList);
                     }
                     else
                     {
-                        userSettings = (UserSettings)first2Element;
+                        userSettings = (UserSettings)cachedEntry;
                     }
 
                 }
@@ -222,7 +220,7 @@ namespace DAL.Connectors
                 {
                     UserSettingDAO userSetting = new UserSettingDAO()
                     {
-                        Key = (UserSettingKey)Enum.Parse(typeof(UserSettingKey), prop.Name),
+                        Key = enumKey,
                         Value = prop.GetValue(settings)?.ToString()
                     };
 

@@ -96,18 +96,18 @@ namespace DAL.Extensions
 		/// <summary>
 		/// Id and Title, but not the parent record link, are carried over to the model.
 		/// </summary>
-		public static AdditionalNotaryDocument ToAdditinalNotoryDocument(this AdditionalNotaryDocumentDAO notaryRecordDAO)
+		public static AdditionalNotaryDocument ToAdditinalNotoryDocument(this AdditionalNotaryDocumentDAO additionalNotaryDocumentDAO)
 		{
-			if (notaryRecordDAO == null)
+			if (additionalNotaryDocumentDAO == null)
 			{
 				return null;
 			}
 
 			return new AdditionalNotaryDocument
 			{
-				Id = notaryRecordDAO.Id,
-				Title = notaryRecordDAO.Title,
-				Type = notaryRecordDAO.Type
+				Id = additionalNotaryDocumentDAO.Id,
+				Title = additionalNotaryDocumentDAO.Title,
+				Type = additionalNotaryDocumentDAO.Type
 			};
 		}
 
