@@ -40,13 +40,13 @@ namespace BL
                                 using (var cryptoStream = new CryptoStream(memoryStream, decryptor, CryptoStreamMode.Read)) {
                                     // The plaintext is never longer than the ciphertext, so this
                                     // buffer is large enough.
-                                    var plainTextBytes1 = new byte[cipherTextBytes.Length];
+                                    var plainTextBytes = new byte[cipherTextBytes.Length];
                                     // Reads until the stream ends; the returned count trims the
                                     // padding off the buffer.
-                                    var decryptedByteCount = cryptoStream.ReadAtLeast(plainTextBytes1, plainTextBytes1.Length, false);
+                                    var decryptedByteCount = cryptoStream.ReadAtLeast(plainTextBytes, plainTextBytes.Length, false);
                                     memoryStream.Close();
                                     cryptoStream.Close();
-                                    return Encoding.UTF8.GetString(plainTextBytes1, 0, decryptedByteCount);
+                                    return Encoding.UTF8.GetString(plainTextBytes, 0, decryptedByteCount);
                                 }
                             }
                         }

@@ -514,11 +514,11 @@ namespace BL
                             // becomes "A_B_0_1", then "A_B_0_2", and so on until the name is free.
                             while (filesNames.Contains(fileName))
                             {
-                                var randPostfix = 1;
+                                var suffixNumber = 1;
                                 var tempFileName = fileName;
                                 while (filesNames.Contains(tempFileName))
                                 {
-                                    tempFileName = $"{fileName}_{randPostfix++}";
+                                    tempFileName = $"{fileName}_{suffixNumber++}";
                                 }
                                 fileName = tempFileName;
                             }
@@ -556,11 +556,11 @@ namespace BL
 
                         while (filesNames.Contains(fileName))
                         {
-                            var randPostfix = 1;
+                            var suffixNumber = 1;
                             var tempFileName = fileName;
                             while (filesNames.Contains(tempFileName))
                             {
-                                tempFileName = $"{fileName}_{randPostfix++}";
+                                tempFileName = $"{fileName}_{suffixNumber++}";
                             }
                             fileName = tempFileName;
                         }

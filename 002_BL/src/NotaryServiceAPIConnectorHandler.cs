@@ -199,8 +199,7 @@ namespace BL
 
                 if (response.IsSuccessStatusCode)
                 {
-                    CalcCommonFixedPrices prices = JsonConvert.DeserializeObject<CalcCommonFixedPrices>(response.Content.ReadAsStringAsync().Result);
-                    return prices;
+                    return JsonConvert.DeserializeObject<CalcCommonFixedPrices>(response.Content.ReadAsStringAsync().Result);
                 }
                 else
                 {
@@ -225,8 +224,7 @@ namespace BL
 
                 if (response.IsSuccessStatusCode)
                 {
-                    Languages languages = JsonConvert.DeserializeObject<Languages>(response.Content.ReadAsStringAsync().Result);
-                    return languages;
+                    return JsonConvert.DeserializeObject<Languages>(response.Content.ReadAsStringAsync().Result);
                 }
                 else
                 {

@@ -76,12 +76,12 @@ namespace BL
         /// </summary>
         private void AddTextToSeal(Graphics graphics, List<string> names, Font arialFont, float xLocation, StringFormat stringFormat, Bitmap b, ref float top)
         {
-            foreach (var engName in names)
+            foreach (var line in names)
             {
-                if (!string.IsNullOrWhiteSpace(engName))
+                if (!string.IsNullOrWhiteSpace(line))
                 {
-                    RectangleF rectHe = new RectangleF(0, top, b.Width, 25);
-                    graphics.DrawString(engName, arialFont, Brushes.Black, rectHe, stringFormat);
+                    RectangleF lineRect = new RectangleF(0, top, b.Width, 25);
+                    graphics.DrawString(line, arialFont, Brushes.Black, lineRect, stringFormat);
                     top += 25;
                 }
             }
@@ -94,9 +94,9 @@ namespace BL
         /// the first overflowing word goes to the second. The first word always lands on line one,
         /// even when it is too long.
         /// </summary>
-        private List<string> GetSplittedName(string hebrewName)
+        private List<string> GetSplittedName(string fullName)
         {
-            var namesArr = hebrewName.Trim().Split(' ');
+            var namesArr = fullName.Trim().Split(' ');
             var firstStr = new StringBuilder();
             var second = new StringBuilder();
             foreach (var name in namesArr)

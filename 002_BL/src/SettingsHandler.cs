@@ -107,7 +107,7 @@ namespace BL
                     }
                     else
                     {
-                        signatureImagePath = _fileSystem.Path.Combine(path, ("userSignature.png"));
+                        signatureImagePath = _fileSystem.Path.Combine(path, USER_SIGNATURE_FILE + DEFAULT_USER_SIGNATURE_FILE_EXTENSION);
                         settings.SignatureImageExtention = DEFAULT_USER_SIGNATURE_FILE_EXTENSION;
                     }
 

@@ -103,7 +103,7 @@ namespace BL
             {
                 try
                 {
-                    var profile = readSigningProfile(signingProfile);
+                    readSigningProfile(signingProfile);
 
                 }
                 catch(Exception)

@@ -155,14 +155,14 @@ namespace BL
         {
             // Loads the stored record and file, then overlays the caller's file data and name onto
             // that copy.
-            Template technicalTemplate = ReadTemplate(template);
+            Template storedTemplate = ReadTemplate(template);
 
-            technicalTemplate.FileData.Bytes = template.FileData.Bytes;
-            technicalTemplate.FileData.Extension = template.FileData.Extension;
-            technicalTemplate.FileData.Path = template.FileData.Path;
-            technicalTemplate.Name = template.Name;
+            storedTemplate.FileData.Bytes = template.FileData.Bytes;
+            storedTemplate.FileData.Extension = template.FileData.Extension;
+            storedTemplate.FileData.Path = template.FileData.Path;
+            storedTemplate.Name = template.Name;
 
-            _templateDataConnector.UpdateTemplateOnDb(technicalTemplate);
+            _templateDataConnector.UpdateTemplateOnDb(storedTemplate);
 
             string templatePath = getTemplatePath(template);
             // Overwrites the existing PDF with the caller's bytes; FileData must not be null.
