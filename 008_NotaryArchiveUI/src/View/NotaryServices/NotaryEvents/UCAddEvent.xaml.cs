@@ -331,7 +331,7 @@ namespace NotaryArchiveUI.View.NotaryServices.NotaryEvents
             {
                 // Viewer fields are read before the dialog opens, so they are collected even when
                 // the dialog is cancelled.
-                var mainVisualData = _pdfViewerData.PdfViewer.SavePdfFields();
+                var filledPdfBytes = _pdfViewerData.PdfViewer.SavePdfFields();
                 List<SignatureImageField> stampsAndSigsFields = new List<SignatureImageField>();
                 List<SignatureImageField> stampPdfFields = _pdfViewerData.PdfViewer.BuildStampOrSigImagePdfFields("previewPicture");
                 List<SignatureImageField> signaturePdfFields = _pdfViewerData.PdfViewer.BuildStampOrSigImagePdfFields("sigImage");
@@ -348,8 +348,8 @@ namespace NotaryArchiveUI.View.NotaryServices.NotaryEvents
                     // as save-and-print.
                     if (dlg.ShowDialog() == true)
                     {
-                        var scanData = _signingHandler.PdfFileDataBeforeSigning(mainVisualData, stampsAndSigsFields);
-                        _pdfHandler.Load(scanData);
+                        var pdfBytesBeforeSigning = _signingHandler.PdfFileDataBeforeSigning(filledPdfBytes, stampsAndSigsFields);
+                        _pdfHandler.Load(pdfBytesBeforeSigning);
                         _pdfHandler.FlattenAllFields();
                         var flattenedBytes = _pdfHandler.Save();
 
@@ -360,16 +360,15 @@ namespace NotaryArchiveUI.View.NotaryServices.NotaryEvents
                         if (Path.GetExtension(fileNameWithExtension) != ".pdf")
                             fileNameWithExtension = Path.ChangeExtension(fileNameWithExtension, ".pdf");
 
-                        fileFlatNameWithExtension = fileNameWithExtension;
                         // The flattened copy sits next to the plain file. For example,
                         // C:\docs\event.pdf gives C:\docs\event_flattened.pdf.
-                        fileFlatNameWithExtension = Path.GetDirectoryName(fileFlatNameWithExtension) + "\\" + Path.GetFileNameWithoutExtension(fileFlatNameWithExtension) + "_flattened" + Path.GetExtension(fileFlatNameWithExtension);
+                        fileFlatNameWithExtension = Path.GetDirectoryName(fileNameWithExtension) + "\\" + Path.GetFileNameWithoutExtension(fileNameWithExtension) + "_flattened" + Path.GetExtension(fileNameWithExtension);
                         File.Delete(fileFlatNameWithExtension);
 
 
                         // The plain file gets the bytes before flattening. Only the _flattened
                         // file has its fields flattened.
-                        File.WriteAllBytes(fileNameWithExtension, scanData);
+                        File.WriteAllBytes(fileNameWithExtension, pdfBytesBeforeSigning);
                         File.WriteAllBytes(fileFlatNameWithExtension, flattenedBytes);
                     }
                     else

@@ -114,7 +114,7 @@ namespace NotaryArchiveUI.View.NotaryServices.NotaryPrintedEvents
                 else
                 {
                     // Taken from Helper rather than from eventStagePages[1].
-                    var appendices = Helper.GetUserControl<UC4AppendicesPrinted>() as UC4AppendicesPrinted;
+                    var appendices = Helper.GetUserControl<UC4AppendicesPrinted>();
                     appendices!.SavePrintedEvent();
                 }
             }

@@ -166,13 +166,13 @@ namespace NotaryArchiveUI.View.NotaryServices.PDF
 
                     // The flag is true only when the name contains no '_'. It selects which of the
                     // two parses is tried first.
-                    var includeUnderscore = currentRadioGroupFieldName.IndexOf('_') < 0;
+                    var hasNoUnderscore = currentRadioGroupFieldName.IndexOf('_') < 0;
                     if (currentRadioGroupFieldName.StartsWith("id") && currentRadioGroupFieldName.Length > "id".Length)
                     {
                         // Names such as "id2" (no underscore) are parsed after "id", and names
                         // such as "id_2" after "id_". The number is a 1-based customer position,
                         // so "id_2" checks CustomersP[1]. The first matching radio wins.
-                        if ((includeUnderscore &&
+                        if ((hasNoUnderscore &&
                                      int.TryParse(currentRadioGroupFieldName.Substring(currentRadioGroupFieldName.IndexOf("id") + "id".Length), out int idRadio) ||
                                      int.TryParse(currentRadioGroupFieldName.Substring(currentRadioGroupFieldName.IndexOf("id_") + "id_".Length), out idRadio))
                                     && addEventVM.CustomersP[idRadio - 1].IdType == CustomerIdType.ID)
@@ -184,7 +184,7 @@ namespace NotaryArchiveUI.View.NotaryServices.PDF
 
                     if (currentRadioGroupFieldName.StartsWith("passport") && currentRadioGroupFieldName.Length > "passport".Length)
                     {
-                        if ((includeUnderscore &&
+                        if ((hasNoUnderscore &&
                                      int.TryParse(currentRadioGroupFieldName.Substring(currentRadioGroupFieldName.IndexOf("passport") + "passport".Length), out int passportRadio) ||
                                      int.TryParse(currentRadioGroupFieldName.Substring(currentRadioGroupFieldName.IndexOf("passport_") + "passport_".Length), out passportRadio))
                                     && addEventVM.CustomersP[passportRadio - 1].IdType == CustomerIdType.Passport)
@@ -217,11 +217,11 @@ namespace NotaryArchiveUI.View.NotaryServices.PDF
                     }
                     else if (field.Name.StartsWith("IdNumber"))
                     {
-                        var includeUnderscore = field.Name.IndexOf('_') < 0;
+                        var hasNoUnderscore = field.Name.IndexOf('_') < 0;
                         // "IdNumber2" and "IdNumber_2" both take the personal ID of CustomersP[1].
                         // The suffix is a 1-based customer position.
                         if (field.Name.Length > "IdNumber".Length &&
-                                 ((includeUnderscore &&
+                                 ((hasNoUnderscore &&
                                      int.TryParse(field.Name.Substring(field.Name.IndexOf("IdNumber") + "IdNumber".Length), out int result) ||
                                      int.TryParse(field.Name.Substring(field.Name.IndexOf("IdNumber_") + "IdNumber_".Length), out result))
                                  ) && addEventVM.CustomersP != null && addEventVM.CustomersP[result - 1] != null)
@@ -437,7 +437,7 @@ namespace NotaryArchiveUI.View.NotaryServices.PDF
         private void tb_TextChanged(object sender, EventArgs e)
         {
             var control = sender as Control;
-            UpdateFieldValue(control.Name, (control as TextBox).Text.ToString());
+            UpdateFieldValue(control.Name, (control as TextBox).Text);
         }
 
         public void CleanFieldsFromUI()
@@ -1339,10 +1339,10 @@ namespace NotaryArchiveUI.View.NotaryServices.PDF
                         Canvas.SetTop(imageElement, 0);
                     }
 
-                    top = Canvas.GetBottom(imageElement);
-                    if (top > Canvas.GetBottom(myCanvas))
+                    var bottom = Canvas.GetBottom(imageElement);
+                    if (bottom > Canvas.GetBottom(myCanvas))
                     {
-                        imageElement.Height = myCanvas.ActualHeight - top;
+                        imageElement.Height = myCanvas.ActualHeight - bottom;
                     }
 
                     var left = Canvas.GetLeft(imageElement);

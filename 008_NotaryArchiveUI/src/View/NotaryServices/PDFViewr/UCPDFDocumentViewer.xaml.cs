@@ -113,7 +113,7 @@ namespace NotaryArchiveUI.View.NotaryServices.PDFViewr
                     Title = "Save an PDF File",
                 };
 
-                string filePathWithNoExtension;
+                string flattenedFilePath;
                 if (saveDialog.ShowDialog() == true)
                 {
                     // Only the handler's loaded copy is flattened; the original bytes are written
@@ -125,12 +125,12 @@ namespace NotaryArchiveUI.View.NotaryServices.PDFViewr
                     // Any other extension, or none, is replaced with ".pdf".
                     var filePath = extension == ".pdf" ? saveDialog.FileName : Path.ChangeExtension(saveDialog.FileName, ".pdf");
                     extension = Path.GetExtension(filePath);
-                    filePathWithNoExtension = Path.GetDirectoryName(filePath) + "\\" + 
+                    flattenedFilePath = Path.GetDirectoryName(filePath) + "\\" + 
                                               Path.GetFileNameWithoutExtension(filePath) + "_flattened" + extension;
                     // File.Delete does nothing when the file is absent.
-                    System.IO.File.Delete(filePathWithNoExtension ?? "");
+                    System.IO.File.Delete(flattenedFilePath ?? "");
                     System.IO.File.WriteAllBytes(filePath, _fileData.Bytes);
-                    System.IO.File.WriteAllBytes(filePathWithNoExtension, newPdfFile);
+                    System.IO.File.WriteAllBytes(flattenedFilePath, newPdfFile);
                 }
                 else
                 {
@@ -143,7 +143,7 @@ namespace NotaryArchiveUI.View.NotaryServices.PDFViewr
                 framePdfviewer.Navigate(viewer);
                 viewer.CleanSignatureAndStampImages();
                 // Printing reads the flattened file from disk, not the bytes in memory.
-                viewer.PrintSignedDocument(filePathWithNoExtension);
+                viewer.PrintSignedDocument(flattenedFilePath);
             }
             catch (Exception ex)
             {

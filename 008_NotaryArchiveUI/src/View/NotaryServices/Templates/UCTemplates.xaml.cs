@@ -429,10 +429,10 @@ namespace NotaryArchiveUI.View.NotaryServices.Templates
 
                 btnMyTemplates.Visibility =
                     btnTemplatesReadyForSigning.Visibility = Visibility.Hidden;
-                var btnSender = btnEditTemplate.Tag as Template;
+                var selectedTemplate = btnEditTemplate.Tag as Template;
                 
 
-                if (btnSender != null)
+                if (selectedTemplate != null)
                 {
                     // When choosing for a new event, the template is handed to AddEventVM and the
                     // event screen is shown again instead of opening the viewer.
@@ -444,7 +444,7 @@ namespace NotaryArchiveUI.View.NotaryServices.Templates
                             vm.ConcatenatedFilesP.Clear();
                         }
                         
-                        vm.TemplateP = _bl.Templates.ReadTemplate(btnSender);
+                        vm.TemplateP = _bl.Templates.ReadTemplate(selectedTemplate);
                         vm.TemplateIdP = vm.TemplateP.Id;
                         vm.NotaryConfirmationFileNameP = vm.TemplateP.Name;
                         vm.NotaryConfirmationFileP = vm.TemplateP.FileData;
@@ -462,7 +462,7 @@ namespace NotaryArchiveUI.View.NotaryServices.Templates
                         ucAddEvent.frameCalc.Visibility = Visibility.Collapsed;
                         return;
                     }
-                    var template = _bl.Templates.ReadTemplate(btnSender);
+                    var template = _bl.Templates.ReadTemplate(selectedTemplate);
                     var ucViewTemplate = Helper.GetUserControl<UCViewTemplate>();
                     // Returning from the viewer goes through InitViewByMode, which restores the
                     // buttons hidden above.
@@ -535,17 +535,17 @@ namespace NotaryArchiveUI.View.NotaryServices.Templates
         {
             try
             {
-                var btnSender = btnEditTemplate.Tag as Template;
+                var selectedTemplate = btnEditTemplate.Tag as Template;
 
-                if (btnSender != null)
+                if (selectedTemplate != null)
                 {
-                    var template = _bl.Templates.ReadTemplate(btnSender);
+                    var template = _bl.Templates.ReadTemplate(selectedTemplate);
                     
                     var saveFileDialog = new SaveFileDialog
                     {
                         Filter = "Pdf Files|*.pdf",
                         Title = "Save an PDF File",
-                        FileName = btnSender.Name 
+                        FileName = selectedTemplate.Name 
                     };
                     bool? resultFlag = saveFileDialog.ShowDialog();
                     if (resultFlag == true)
@@ -617,13 +617,13 @@ namespace NotaryArchiveUI.View.NotaryServices.Templates
         {
             try
             {
-                var btnSender = btnEditTemplate.Tag as Template;
+                var selectedTemplate = btnEditTemplate.Tag as Template;
                 // Holds the template across the confirmation dialog, whose callbacks take no
                 // arguments. Cancel clears it.
-                _templateToDelete = btnSender;
+                _templateToDelete = selectedTemplate;
                 if (_templateToDelete != null)
                 {
-                    CustomMessageBoxOKCancel.Show("מחיקת תבנית", $"האם למחוק את התבנית\n'{btnSender.Name}'", false, DeleteAction, CancelDeleteAction, "אישור", "ביטול");
+                    CustomMessageBoxOKCancel.Show("מחיקת תבנית", $"האם למחוק את התבנית\n'{selectedTemplate.Name}'", false, DeleteAction, CancelDeleteAction, "אישור", "ביטול");
                 }
                
             }

@@ -242,8 +242,8 @@ namespace NotaryArchiveUI.View.NotaryServices.Templates
         public void PrepareTemplate()
         {
             var templateWithFieldsValue = _pdfViewerData.PdfViewer.SavePdfFields();
-            var ucAddEvent = Helper.GetUserControl<AddEventVM>();
-            ucAddEvent.SaveFromByteArrayToNotaryConfirmationFileP(templateWithFieldsValue, _template.Id);
+            var addEventVM = Helper.GetUserControl<AddEventVM>();
+            addEventVM.SaveFromByteArrayToNotaryConfirmationFileP(templateWithFieldsValue, _template.Id);
         }
 
         /// <summary>
@@ -265,8 +265,8 @@ namespace NotaryArchiveUI.View.NotaryServices.Templates
             signatures.AddRange(signaturesImages);
 
             var filledTemplateBytes = _signingHandler.PdfFileDataBeforeSigning(templateWithFieldsValue, signatures);
-            var ucAddEvent = Helper.GetUserControl<AddEventVM>();
-            ucAddEvent.SaveFromByteArrayToNotaryConfirmationFileP(filledTemplateBytes, _template.Id);
+            var addEventVM = Helper.GetUserControl<AddEventVM>();
+            addEventVM.SaveFromByteArrayToNotaryConfirmationFileP(filledTemplateBytes, _template.Id);
 
             return filledTemplateBytes;
         }
@@ -335,8 +335,8 @@ namespace NotaryArchiveUI.View.NotaryServices.Templates
                     {
                         // Uses the certificate and PIN already held in Cache.
                         var filledTemplateBytes = _signingHandler.SignNew(templateWithFieldsValue, Cache.Certificate, Cache.CertificatePin, signatures);
-                        var ucAddEvent = Helper.GetUserControl<AddEventVM>();
-                        ucAddEvent.SaveFromByteArrayToNotaryConfirmationFileP(filledTemplateBytes, _template.Id);
+                        var addEventVM = Helper.GetUserControl<AddEventVM>();
+                        addEventVM.SaveFromByteArrayToNotaryConfirmationFileP(filledTemplateBytes, _template.Id);
                     }
                     catch (Exception ex)
                     {
@@ -477,13 +477,13 @@ namespace NotaryArchiveUI.View.NotaryServices.Templates
                     {
                         var filledTemplateBytes = _signingHandler.Sign(templateWithFieldsValue, cred, password, signatures);
                         _isSigningSucceeded = filledTemplateBytes is not null;
-                        var ucAddEvent = Helper.GetUserControl<AddEventVM>();
+                        var addEventVM = Helper.GetUserControl<AddEventVM>();
                         // The signed bytes replace the attachment selected in AddEventVM at the
                         // moment signing finishes.
-                        int indx = ucAddEvent.SelectedCustomerAttachmentIndex;
+                        int indx = addEventVM.SelectedCustomerAttachmentIndex;
                         if (_isSigningSucceeded)
                         {
-                            ucAddEvent.AttachmentsP[indx].FileData.Bytes = filledTemplateBytes;
+                            addEventVM.AttachmentsP[indx].FileData.Bytes = filledTemplateBytes;
                         }
                     }
                     catch (Exception ex)

@@ -109,10 +109,10 @@ namespace NotaryArchiveUI.View.NotaryServices.VerifyPDF
                     CustomMessageBox.Show("בדיקת מסמך", "תקלה בעת בדיקת המסמך", isError: true);
                     return;
                 }
-                UCVerifyPDFSummary ucVerifyPdf = Helper.GetUserControl<UCVerifyPDFSummary>();
-                ucVerifyPdf.LoadSignaturesDetails(result.Signatures, _fileSystem.Path.GetFileName(_fileData.Path));
+                UCVerifyPDFSummary ucVerifyPdfSummary = Helper.GetUserControl<UCVerifyPDFSummary>();
+                ucVerifyPdfSummary.LoadSignaturesDetails(result.Signatures, _fileSystem.Path.GetFileName(_fileData.Path));
                 frameValidationSummary.Visibility = Visibility.Visible;
-                frameValidationSummary.Navigate(ucVerifyPdf);
+                frameValidationSummary.Navigate(ucVerifyPdfSummary);
             }
             catch (Exception exception)
             {

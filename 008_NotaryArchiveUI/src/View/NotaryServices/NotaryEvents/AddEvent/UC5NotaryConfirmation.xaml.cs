@@ -87,9 +87,9 @@ namespace NotaryArchiveUI.View.NotaryServices.NotaryEvents.AddEvent
                 // host's frameCalc.
                 ucTemplates.InitViewByMode(TemplateViewMode.SelectionFromAddEvent, addEventVM.EventNameP);
 
-                var ucUcAddEvent = Helper.GetUserControl<UCAddEvent>();
-                ucUcAddEvent.frameCalc.Visibility = Visibility.Visible;
-                ucUcAddEvent.frameCalc.Navigate(ucTemplates);
+                var ucAddEvent = Helper.GetUserControl<UCAddEvent>();
+                ucAddEvent.frameCalc.Visibility = Visibility.Visible;
+                ucAddEvent.frameCalc.Navigate(ucTemplates);
             }
             catch (Exception exception)
             {

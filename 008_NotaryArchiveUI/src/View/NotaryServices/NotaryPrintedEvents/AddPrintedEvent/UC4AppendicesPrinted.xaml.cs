@@ -75,10 +75,10 @@ namespace NotaryArchiveUI.View.NotaryServices.NotaryPrintedEvents.AddPrintedEven
             try
             {
                 // A null image means the scan failed, so the user is told and nothing is added.
-                var imageSource = _scannerFactory.GetScanner().Scan();
-                if (imageSource != null)
+                var fileBytes = _scannerFactory.GetScanner().Scan();
+                if (fileBytes != null)
                 {
-                    addEventVM.AddFileToAdditionalNotaryDocuments(imageSource, false);
+                    addEventVM.AddFileToAdditionalNotaryDocuments(fileBytes, false);
                 }
                 else
                 {
