@@ -18,7 +18,7 @@ namespace NotaryArchiveUI.View
 
                 // Needs a window instance to exist, because the static field is set only by its
                 // constructor. Errors get a red title and everything else a green one.
-                CustomMessageBoxOKCancelNonBlocking.CustomMessageBoxOKCancelNonBlockingWindow.title.Foreground = isError ? (System.Windows.Media.Brush)new System.Windows.Media.SolidColorBrush(System.Windows.Media.Colors.Red) : new System.Windows.Media.SolidColorBrush(System.Windows.Media.Colors.Green);
+                CustomMessageBoxOKCancelNonBlocking.CustomMessageBoxOKCancelNonBlockingWindow.title.Foreground = isError ? new System.Windows.Media.SolidColorBrush(System.Windows.Media.Colors.Red) : new System.Windows.Media.SolidColorBrush(System.Windows.Media.Colors.Green);
                 CustomMessageBoxOKCancelNonBlocking.CustomMessageBoxOKCancelNonBlockingWindow.title.Text = !string.IsNullOrWhiteSpace(title) ? title : "";
                 CustomMessageBoxOKCancelNonBlocking.CustomMessageBoxOKCancelNonBlockingWindow.btnApprove.Content = OkCaption;
                 CustomMessageBoxOKCancelNonBlocking.CustomMessageBoxOKCancelNonBlockingWindow.btnCancel.Content = CancelCaption;

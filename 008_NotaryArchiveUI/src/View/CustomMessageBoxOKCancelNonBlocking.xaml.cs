@@ -37,7 +37,7 @@ namespace NotaryArchiveUI.View
         private static void processMessageBoxAsync(IAsyncResult result)
         {
          // Completes the async call. The value is not kept here, and callers read Result instead.
-         AsyncMessageBox.EndMessageBoxAsync(result).ToString();
+         AsyncMessageBox.EndMessageBoxAsync(result);
         }
 
         public void Show(string title, string message, bool isError, string OkCaption = "אישור",

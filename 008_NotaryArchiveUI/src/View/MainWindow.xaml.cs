@@ -257,7 +257,6 @@ namespace NotaryArchiveUI.View
 
         private void btnMenu_OnClick(object sender, RoutedEventArgs e)
         {
-            var allLanguages = Cache.AllLanguages;
             var btnClicked = (Button)sender;
             var addEventVm = Helper.GetUserControl<AddEventVM>();
             try
@@ -304,9 +303,9 @@ namespace NotaryArchiveUI.View
                             if (notaryBook.frameEventView.Content != null && notaryBook.frameEventView.Content.GetType() == typeof(UCNotaryRecordViewer)
                                 && notaryBook.frameEventView.Visibility == Visibility.Visible)
                             {
-                                UCNotaryRecordViewer frame = Helper.GetUserControl<UCNotaryRecordViewer>();
-                                Button btnClose = (Button)frame.FindName("btnClose");
-                                frame.btnCloseEventShow(btnClose, null);
+                                UCNotaryRecordViewer recordViewer = Helper.GetUserControl<UCNotaryRecordViewer>();
+                                Button btnClose = (Button)recordViewer.FindName("btnClose");
+                                recordViewer.btnCloseEventShow(btnClose, null);
                             }
 
                             // The model is created only once and kept in Cache, so the search

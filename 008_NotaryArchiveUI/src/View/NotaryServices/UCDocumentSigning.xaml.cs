@@ -190,12 +190,12 @@ namespace NotaryArchiveUI.View.NotaryServices
         /// </summary>
         public void ScanAction()
         {
-            var run = _scannerFactory.GetScanner().Scan();
-            if (run != null)
+            var scannedBytes = _scannerFactory.GetScanner().Scan();
+            if (scannedBytes != null)
             {
                 _fileData = new FileData
                 {
-                    Bytes = run
+                    Bytes = scannedBytes
                 };
 
                 Cache.PdfDocument = _fileData.Bytes;
@@ -730,8 +730,7 @@ namespace NotaryArchiveUI.View.NotaryServices
         /// </summary>
         private void LoadSelected()
         {
-            var data = _selectedProfile?.Seal?.Bytes?.ToBitmapImage();
-            plompaImage.Source = data != null ? data : null;
+            plompaImage.Source = _selectedProfile?.Seal?.Bytes?.ToBitmapImage();
 
             cbUseStamp.IsChecked = true;
             cbUseSignature.IsChecked = true;
@@ -773,8 +772,7 @@ namespace NotaryArchiveUI.View.NotaryServices
             // image it puts in Cache.
             _settings = _bl.Settings.ReadUserSettingsDB();
 
-            var data = _settings.SignatureImageBytes.ToBitmapImage();
-            signatureImage.Source = data != null ? data : null;
+            signatureImage.Source = _settings.SignatureImageBytes.ToBitmapImage();
         }
 
         private void btnSaveDocument_Click(object sender, RoutedEventArgs e)

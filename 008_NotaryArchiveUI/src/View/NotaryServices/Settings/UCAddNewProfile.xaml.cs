@@ -342,8 +342,7 @@ namespace NotaryArchiveUI.View.NotaryServices.Settings
             addProfileVM.Add();
 
             // Refresh the profile in the userprofile window
-            ViewModel.ProfilesVM profilesVM1 = Helper.GetUserControl<ViewModel.ProfilesVM>();
-            profilesVM1.HasProfilesP = true;
+            profilesVM.HasProfilesP = true;
             
             // Update the profile in DB
             _bl.SigningProfile.UpdateSigningProfileOverall(Common.Models.Cache.CurrentProfile);

@@ -113,7 +113,7 @@ namespace NotaryArchiveUI.View.NotaryServices.Settings
             if (btn.Tag.ToString() == "en")
             {
                 btn.Style = LangButtonClickedStyle;
-                prevButton = (Button)btn;
+                prevButton = btn;
             }
             else
             {
@@ -124,7 +124,6 @@ namespace NotaryArchiveUI.View.NotaryServices.Settings
         {
             try
             {
-                Button selectedButton = getButtonFromLang(languagesVM.CurrentLanguageP);
                 var s = sender as Button;
                 s.Style = LangButtonClickedStyle;
                 if (prevButton != null)

@@ -70,8 +70,8 @@ namespace NotaryArchiveUI.View.NotaryServices.Settings
                 // choice and its geometry saved, while the inactive one gets only size and
                 // location. Its page choice was already saved when the user switched tabs. The !=
                 // compares brush instances by reference.
-                var sigSelected = borderStamp.Background is object;
-                updateProfileDetails(ImageMode.Stamp, sigSelected && borderStamp.Background != Brushes.White);
+                var stampHasBackground = borderStamp.Background is object;
+                updateProfileDetails(ImageMode.Stamp, stampHasBackground && borderStamp.Background != Brushes.White);
                 updateProfileDetails(ImageMode.Signature, borderSignature.Background != Brushes.White);
                 // The profile is stored before the cache is assigned. If the store throws, the
                 // general catch only logs, and the screen stays open.
