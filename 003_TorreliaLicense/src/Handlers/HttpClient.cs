@@ -166,7 +166,7 @@ namespace Torrelia.License.Handlers
                     client.DefaultRequestHeaders.Authorization = new System.Net.Http.Headers.AuthenticationHeaderValue("Bearer", jwt);
                 }
 
-                var content = Newtonsoft.Json.JsonConvert.SerializeObject(request).ToString();
+                var content = Newtonsoft.Json.JsonConvert.SerializeObject(request);
 
                 StringContent stringContent = new StringContent(content, Encoding.UTF8, MEDIA_TYPE);
                 var serverResponse = await client.PostAsync(requestUri, stringContent);
@@ -198,8 +198,8 @@ namespace Torrelia.License.Handlers
                 }
                 var serverResponse = await client.GetAsync(requestUri);
                 var resposnsString = await serverResponse.Content.ReadAsStringAsync();
-                var successResponse = Newtonsoft.Json.JsonConvert.DeserializeObject(resposnsString, responseType);
-                return (IResponse)successResponse;
+                var deserializedResponse = Newtonsoft.Json.JsonConvert.DeserializeObject(resposnsString, responseType);
+                return (IResponse)deserializedResponse;
             }
         }
     }

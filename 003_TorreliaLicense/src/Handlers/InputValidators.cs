@@ -47,16 +47,16 @@ namespace Torrelia.License.Handlers
             if (!string.IsNullOrEmpty(id))
             {
                 if (id.Length != 9) return false;
-                int Counter = 0, num;
+                int sum = 0, num;
                 for (int i = 0; i < 9; i++)
                 {
                     num = int.Parse(id[i].ToString());
                     num *= ((i % 2) + 1);
                     if (num > 9)
                         num = num - 9;
-                    Counter = Counter + num;
+                    sum = sum + num;
                 }
-                return (Counter % 10 == 0);
+                return (sum % 10 == 0);
             }
             else
                 return nullable;

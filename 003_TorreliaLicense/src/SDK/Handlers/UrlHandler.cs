@@ -19,8 +19,7 @@ namespace Torrelia.License.SDK.Handlers
                 query[arg.Key] = arg.Value;
             }
             uriBuilder.Query = query.ToString();
-            baseUrl = uriBuilder.ToString();
-            return baseUrl;
+            return uriBuilder.ToString();
         }
 
         internal static bool IsValidUrl(this string url)
