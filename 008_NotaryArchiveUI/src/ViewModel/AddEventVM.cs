@@ -1036,9 +1036,9 @@ namespace NotaryArchiveUI.ViewModel
         }
 
         /// <summary>
-        /// Copies the wizard state into _notaryRecord. A parse failure is logged and leaves the
-        /// fields after it unassigned. The record shares the CustomersP list instance. Attachments
-        /// are stored before appendices.
+        /// Copies the wizard state into _notaryRecord. A draft may be saved before page 1 is
+        /// checked, so an empty or unparsable fee or copies count is stored as 0. The record
+        /// shares the CustomersP list instance. Attachments are stored before appendices.
         /// </summary>
         private void updateFromVMToRecord()
         {
@@ -1055,9 +1055,9 @@ namespace NotaryArchiveUI.ViewModel
                     _notaryRecord.WillDate = WillDateP;
                     _notaryRecord.WillNumber = WillNumberP;
                 }
-                _notaryRecord.Fee = float.Parse(FeeP);
-                // Wills always store 0 copies; for other events CopiesP must parse as an int.
-                _notaryRecord.Copies = (IsWill) ? 0 : int.Parse(CopiesP);
+                _notaryRecord.Fee = float.TryParse(FeeP, out var fee) ? fee : 0;
+                // Wills always store 0 copies.
+                _notaryRecord.Copies = (IsWill || !int.TryParse(CopiesP, out var copies)) ? 0 : copies;
                 _notaryRecord.CustomerApproval = CustomersP;
                 _notaryRecord.FileData = NotaryConfirmationFileP;
                 _notaryRecord.TemplateId = TemplateIdP;

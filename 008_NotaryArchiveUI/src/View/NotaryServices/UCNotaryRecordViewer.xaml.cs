@@ -50,8 +50,8 @@ namespace NotaryArchiveUI.View.NotaryServices
         {
             _notaryRecord = notaryRecord;
 
-            // Decided from FileData as passed in, before AdjustUI may fill it from the issued
-            // directory.
+            // Decided from FileData as passed in; AdjustUI shows the link when it fills FileData
+            // from the issued directory.
             hlinkNotaryRecord.Visibility = _notaryRecord.FileData == null ? Visibility.Collapsed : Visibility.Visible;
 
             _isFromAddEvent = isFromAddEvent;
@@ -98,6 +98,7 @@ namespace NotaryArchiveUI.View.NotaryServices
                         Bytes = _fileSystem.File.ReadAllBytes(filePath),
                         Extension = _fileSystem.Path.GetExtension(filePath)
                     };
+                    hlinkNotaryRecord.Visibility = Visibility.Visible;
                 }
             }
 
