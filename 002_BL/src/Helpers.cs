@@ -17,9 +17,9 @@ namespace BL
                     if (!int.TryParse(pageNum.Trim(), out int page)) {
                         return false; 
                     } else {
-                        // Only an upper bound is checked, so 0, negative numbers and duplicates
-                        // are accepted; "1, 3" with 5 pages adds 1 and 3.
-                        if (page <= numOfPages) {
+                        // A page must lie in the document; duplicates are accepted. "1, 3" with
+                        // 5 pages adds 1 and 3.
+                        if (page > 0 && page <= numOfPages) {
                             pageNumbers.Add(page);
                         } else {
                             return false; 

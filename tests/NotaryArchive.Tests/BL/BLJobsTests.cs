@@ -257,6 +257,11 @@ namespace NotaryArchive.Tests.BL
             v.ValidatePagesFormat("1,3,10");
             foreach (var bad in new[] { "", "1,,2", "1-3", "1, 2" })
                 Assert.Throws<InvalidOperationException>(() => v.ValidatePagesFormat(bad));
+            var pages = new List<int>();
+            Assert.True(Helpers.ValidatePagesText("1, 3", 5, ref pages));
+            Assert.Equal(new[] { 1, 3 }, pages);
+            foreach (var bad in new[] { "0", "6" })
+                Assert.False(Helpers.ValidatePagesText(bad, 5, ref pages));
             v.ValidateNotaryLicense("0000000");
             v.ValidateNotaryLicense("12345");
             foreach (var bad in new[] { "", "12a", "-5", "99999999999" })
