@@ -134,7 +134,7 @@ namespace NotaryArchiveUI.View.NotaryServices.PDF
                             if (control.Uid.StartsWith("text"))
                             {
                                 TextBox textBox = control as TextBox;
-                                if (textBox.Name == field.Name)
+                                if (textBox.Tag as string == field.Name)
                                 {
                                     textBox.Text = val;
                                     break;
@@ -175,7 +175,7 @@ namespace NotaryArchiveUI.View.NotaryServices.PDF
                         if ((hasNoUnderscore &&
                                      int.TryParse(currentRadioGroupFieldName.Substring(currentRadioGroupFieldName.IndexOf("id") + "id".Length), out int idRadio) ||
                                      int.TryParse(currentRadioGroupFieldName.Substring(currentRadioGroupFieldName.IndexOf("id_") + "id_".Length), out idRadio))
-                                    && addEventVM.CustomersP[idRadio - 1].IdType == CustomerIdType.ID)
+                                    && addEventVM.CustomersP.ElementAtOrDefault(idRadio - 1)?.IdType == CustomerIdType.ID)
                         {
                             radioGroupField.SelectedRadioName = currentRadioGroupFieldName;
                             return;
@@ -187,7 +187,7 @@ namespace NotaryArchiveUI.View.NotaryServices.PDF
                         if ((hasNoUnderscore &&
                                      int.TryParse(currentRadioGroupFieldName.Substring(currentRadioGroupFieldName.IndexOf("passport") + "passport".Length), out int passportRadio) ||
                                      int.TryParse(currentRadioGroupFieldName.Substring(currentRadioGroupFieldName.IndexOf("passport_") + "passport_".Length), out passportRadio))
-                                    && addEventVM.CustomersP[passportRadio - 1].IdType == CustomerIdType.Passport)
+                                    && addEventVM.CustomersP.ElementAtOrDefault(passportRadio - 1)?.IdType == CustomerIdType.Passport)
                         {
                             radioGroupField.SelectedRadioName = currentRadioGroupFieldName;
                             return;
@@ -396,7 +396,9 @@ namespace NotaryArchiveUI.View.NotaryServices.PDF
 
             txtBox.Text = textField.Value;
             txtBox.IsReadOnly = readOnlyMode;
-            txtBox.Name = textField.Name;
+            // The PDF field name may hold dots or spaces, which a WPF Name rejects, so it is kept
+            // in Tag.
+            txtBox.Tag = textField.Name;
 
             txtBox.HorizontalContentAlignment = HorizontalAlignment.Left;
             txtBox.TextAlignment = TextAlignment.Left;
@@ -409,7 +411,7 @@ namespace NotaryArchiveUI.View.NotaryServices.PDF
 
             // Only the field named exactly "RecordSerialNumber" is hooked. Its edits are copied to
             // the other fields that share that prefix.
-            if (txtBox.Name == "RecordSerialNumber")
+            if (textField.Name == "RecordSerialNumber")
             {
                 txtBox.TextChanged += tb_TextChanged;
             }
@@ -437,7 +439,7 @@ namespace NotaryArchiveUI.View.NotaryServices.PDF
         private void tb_TextChanged(object sender, EventArgs e)
         {
             var control = sender as Control;
-            UpdateFieldValue(control.Name, (control as TextBox).Text);
+            UpdateFieldValue(control.Tag as string, (control as TextBox).Text);
         }
 
         public void CleanFieldsFromUI()
@@ -471,10 +473,9 @@ namespace NotaryArchiveUI.View.NotaryServices.PDF
                 }
                 if (uiElement.Uid.StartsWith("radio"))
                 {
-                    // Uids look like "radio_{i}_{groupName}". The group is taken as the text after
-                    // the last '_', so the lookup only matches group names that contain no
-                    // underscore.
-                    var groupName = uiElement.Uid.Split('_').Last();
+                    // Uids look like "radio_{i}_{groupName}". The group is the text after the
+                    // second '_', so a group name may itself contain underscores.
+                    var groupName = uiElement.Uid.Split(new[] { '_' }, 3)[2];
                     var index = int.Parse(uiElement.Uid.Split('_')[1]);
                     var radioGroupField = _fields.RadioGroupFields.FirstOrDefault(x => x.Name == groupName);
 
@@ -648,11 +649,11 @@ namespace NotaryArchiveUI.View.NotaryServices.PDF
                 tmpImg.Height = Math.Max(Cache.CurrentProfile.SignatureImage.Height, 20d);
                 tmpImg.Width = Math.Max(Cache.CurrentProfile.SignatureImage.Width, 20d);
                 Panel.SetZIndex(tmpImg, 2000);
-                // Each later page's copy is shifted down by one page step (next page height + 5 px
+                // Each later page's copy is shifted down by one page step (this page's height + 5 px
                 // gap). This keeps the same spot on every page.
                 if (i < _pdfViewerData.TotalPages)
                 {
-                    top += _pagesDimensions[i + 1].Height + 5;
+                    top += _pagesDimensions[i].Height + 5;
                     // A page whose width differs from page 1 by more than 25 px gets the signature
                     // pinned 10 px in from its right side. Example: width 1600 with a 140 px
                     // signature gives left = 1450. Pages of similar width reuse the profile's
@@ -703,7 +704,7 @@ namespace NotaryArchiveUI.View.NotaryServices.PDF
                 {
                     // Stamps move down one page step per page. Unlike signatures, they always keep
                     // the profile's left.
-                    top += _pagesDimensions[i + 1].Height + 5;
+                    top += _pagesDimensions[i].Height + 5;
                 }
             }
         }
@@ -909,7 +910,8 @@ namespace NotaryArchiveUI.View.NotaryServices.PDF
                 return;
             }
 
-            profileImage.Source = Cache.CurrentProfile.Seal.Bytes.ToBitmapImage();
+            // A profile without a seal falls back to the signature image, as the field builders do.
+            profileImage.Source = (Cache.CurrentProfile.Seal != null ? Cache.CurrentProfile.Seal.Bytes : Cache.SettingsSignatureImage?.Bytes).ToBitmapImage();
             createStampsOnPages(profileImage);
             SetStampsVisibilityOnPages(signLocation, true);
         }
