@@ -379,7 +379,8 @@ namespace Pdf
         }
 
         /// <summary>
-        /// Sets text values, and selects the radio option whose export value is Value.
+        /// Sets text values, selects the radio option whose export value is Value, and turns a
+        /// check box on (its own on state) unless Value is empty or "Off".
         /// </summary>
         public byte[] EmbedWizardFieldsInPDF(byte[] pdfData, List<WizardField> fields)
         {
@@ -395,6 +396,11 @@ namespace Pdf
                     else if (field.FieldType == DebenuFieldType.RadioGroupField && !string.IsNullOrEmpty(field.Value))
                     {
                         acroFields.SetField(field.FieldName, field.Value);
+                    }
+                    else if (field.FieldType == DebenuFieldType.CheckBoxField)
+                    {
+                        var on = acroFields.GetAppearanceStates(field.FieldName).FirstOrDefault(isOn);
+                        acroFields.SetField(field.FieldName, isOn(field.Value) && on != null ? on : "Off");
                     }
                 }
             });

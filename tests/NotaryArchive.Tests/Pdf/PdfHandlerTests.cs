@@ -105,10 +105,12 @@ namespace NotaryArchive.Tests.Pdf
 
             text.Value = "משה";
             radio.Value = "A";
+            fields.Single(x => x.FieldType == DebenuFieldType.CheckBoxField).Value = "Yes";
             var again = _pdf.GetFieldsForWizard(_pdf.EmbedWizardFieldsInPDF(makeForm(), fields));
 
             Assert.Equal("משה", again.Single(x => x.FieldName == "Name").Value);
             Assert.Equal("A", again.Single(x => x.FieldName == "Choice").Value);
+            Assert.Equal("Yes", again.Single(x => x.FieldName == "Agree").Value);
         }
 
         [Theory]

@@ -87,9 +87,11 @@ namespace NotaryArchiveUI.View.NotaryServices.Templates
 				List<UIElement> _row = new List<UIElement>() { };
 				if(field.FieldType == DebenuFieldType.TextField)
 				{
+					// The PDF field name may hold dots or spaces, which a WPF Name rejects, so it
+					// is kept in Tag.
 					var tb = new TextBox()
 					{
-						Name = field.FieldName,
+						Tag = field.FieldName,
 						Text = field.Value,
 						FontSize = 18,
 						Width = 400,
@@ -123,9 +125,11 @@ namespace NotaryArchiveUI.View.NotaryServices.Templates
 				}
 				else if (field.FieldType == DebenuFieldType.CheckBoxField)
 				{
+					// A check box reads "Off" or its on state from the PDF.
 					var cb = new CheckBox()
 					{
-						Name = field.FieldName,
+						Tag = field.FieldName,
+						IsChecked = !string.IsNullOrEmpty(field.Value) && field.Value != "Off",
 						Width = 30, Height = 30, 
 						HorizontalAlignment = HorizontalAlignment.Left, 
 						FlowDirection = FlowDirection.RightToLeft
@@ -187,6 +191,10 @@ namespace NotaryArchiveUI.View.NotaryServices.Templates
 							wizardVM.WizFieldsP[i].Value = wizardVM.WizFieldsP[i].Radios[j].Value;
 						}
 					}
+				}
+				else if (wizardVM.WizFieldsP[i].FieldType == DebenuFieldType.CheckBoxField)
+				{
+					wizardVM.WizFieldsP[i].Value = (uiFields[i][0] as CheckBox).IsChecked.GetValueOrDefault() ? "Yes" : "Off";
 				}
 			}
 		}
