@@ -102,10 +102,19 @@ namespace NotaryArchiveUI.View.NotaryServices.Templates
                 btnTemplatesReadyForSigning.Visibility = btnMyTemplates.Visibility = Visibility.Visible;
                 btnEditTemplate.Visibility =
                     btnDeleteTemplate.Visibility = btnDownloadTemplate.Visibility = Visibility.Hidden;
+                // Lists that hold personal templates are reloaded with the shared ones, the source
+                // set below, and the template box is emptied. SelectionFromAddEvent reloads them
+                // further down in any case.
+                if (_currentSearchTemplateSource == SearchTemplateSource.Manually && mode != TemplateViewMode.SelectionFromAddEvent)
+                {
+                    _currentSearchTemplateSource = SearchTemplateSource.Remote;
+                    LoadTemplatesToTable();
+                    cbLanguage.ItemsSource = null;
+                }
                 cbEventType.Text = "סוג אישור נוטריוני";
                 cbLanguage.Text = "שפה";
-                // Only SelectionFromAddEvent reloads the lists after this reset to Server. The
-                // other modes keep whatever cbEventType was last bound to.
+                // Otherwise only SelectionFromAddEvent reloads the lists after this reset to
+                // Server. The other modes keep whatever cbEventType was last bound to.
                 _addEventVM.TempSourceP = _currentSearchTemplateSource = SearchTemplateSource.Remote;
               
  
@@ -410,6 +419,8 @@ namespace NotaryArchiveUI.View.NotaryServices.Templates
                 btnEditTemplate.Tag = null;
                 _addEventVM.TempSourceP = _currentSearchTemplateSource = SearchTemplateSource.Remote;
                 LoadTemplatesToTable();
+                // The template box is filled again when a group is chosen.
+                cbLanguage.ItemsSource = null;
                 cbEventType.Text = "סוג אישור נוטריוני";
                 cbLanguage.Text = "שפה";
             }
@@ -662,9 +673,9 @@ namespace NotaryArchiveUI.View.NotaryServices.Templates
                         _currentTemplateTypeLists.First().Templates = _originalTemplateTypeLists.First().Templates;
                     }
                     btnDeleteTemplate.Visibility = Visibility.Hidden;
-                    // InitViewByMode sets the source to Server but reloads only in
-                    // SelectionFromAddEvent. The source is set again below before the reload so
-                    // both agree.
+                    // InitViewByMode sets the source to Server, reloads the lists with it and
+                    // empties the template box. The source is set again below before the reload
+                    // so both agree.
                     InitViewByMode(_currentMode);
                     btnEditTemplate.Tag = null;
                     _addEventVM.TempSourceP= _currentSearchTemplateSource = SearchTemplateSource.Remote;
