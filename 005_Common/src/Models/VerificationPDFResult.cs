@@ -16,7 +16,7 @@ namespace Common.Models
         public int NumberOfSigntures { get; set; }
         public int NumberOfSignturesSigned { get; set; }
         public int NumberOfSignturesNotSigned { get; set; }
-        private List<SignatureVerificationResult> SignatureSVerificationResults { get; set; } = new List<SignatureVerificationResult>();
+        public List<SignatureVerificationResult> SignatureSVerificationResults { get; set; } = new List<SignatureVerificationResult>();
 
 
 
