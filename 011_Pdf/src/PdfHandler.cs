@@ -307,8 +307,7 @@ namespace Pdf
 
                 foreach (var field in pdfFields.CheckBoxFields)
                 {
-                    var on = acroFields.GetAppearanceStates(field.Name).FirstOrDefault(isOn);
-                    acroFields.SetField(field.Name, field.IsChecked && on != null ? on : "Off");
+                    setCheckBox(acroFields, field.Name, field.IsChecked);
                 }
 
                 foreach (var group in pdfFields.RadioGroupFields.Where(x => !string.IsNullOrEmpty(x.SelectedRadioName)))
@@ -399,8 +398,7 @@ namespace Pdf
                     }
                     else if (field.FieldType == DebenuFieldType.CheckBoxField)
                     {
-                        var on = acroFields.GetAppearanceStates(field.FieldName).FirstOrDefault(isOn);
-                        acroFields.SetField(field.FieldName, isOn(field.Value) && on != null ? on : "Off");
+                        setCheckBox(acroFields, field.FieldName, isOn(field.Value));
                     }
                 }
             });
@@ -550,6 +548,13 @@ namespace Pdf
                 case 270: return Tuple.Create(box.Height - py, px);
                 default: return Tuple.Create(px, py);
             }
+        }
+
+        // A check box is turned on with its own on state, or Off where it has none.
+        private static void setCheckBox(AcroFields acroFields, string name, bool isChecked)
+        {
+            var on = acroFields.GetAppearanceStates(name).FirstOrDefault(isOn);
+            acroFields.SetField(name, isChecked && on != null ? on : "Off");
         }
 
         private static bool isOn(string state)
